@@ -940,6 +940,8 @@ namespace System
                 // count has dropped by exactly the number of picks, so it now marks where the
                 // picked block starts.
                 Array.Copy(source, count, arr, 0, max);
+                // The pool holds offsets from min.
+                for (int i = 0; i < max; i++) arr[i] += min;
             }
 
             return arr;

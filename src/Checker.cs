@@ -493,6 +493,7 @@ namespace System
         public static ITextChecker Create(string[] targets, StringSearchOption option)
         {
             //返回一个封装好内容的检查器
+            option.Target = targets;
             return new _validator4()
             {
                  _option = option

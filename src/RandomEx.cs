@@ -49,8 +49,8 @@ namespace System
         /// <returns></returns>
         public static string NextString(this Random r, char minChr, char maxChr, int minlen, int maxlen)
         {
-            // The length includes maxlen and is drawn from a separate new Random, not from r.
-            return NextString(r, minChr, maxChr, new Random().Next(minlen, maxlen + 1));
+            // The length includes maxlen.
+            return NextString(r, minChr, maxChr, r.Next(minlen, maxlen + 1));
         }
         /// <summary>
         /// 返回介于指定范围之间的一个值(字符整数型)
@@ -145,7 +145,7 @@ namespace System
         /// <param name="rnd"></param>
         /// <param name="oddsOfTrue">true值的几率</param>
         /// <returns></returns>
-        public static bool NextBoolean(this Random rnd, int oddsOfTrue)
+        public static bool NextBoolean(this Random rnd, double oddsOfTrue)
         {
             if (oddsOfTrue < 1 && oddsOfTrue > 0)
             {

@@ -33,7 +33,7 @@ namespace System.Reflection
             if (needParameterCount > parameterCount && needParameters[parameterCount].IsOptional)
             {
                 object[] paras = new object[needParameterCount];
-                parameters.CopyTo(paras, 0);
+                if (parameters != null) parameters.CopyTo(paras, 0);
                 for (int i = parameterCount; i < needParameterCount; i++)
                     paras[i] = needParameters[i].DefaultValue;
                 return method.Invoke(obj, paras);
@@ -56,7 +56,7 @@ namespace System.Reflection
             if (needParameterCount > parameterCount && needParameters[parameterCount].IsOptional)
             {
                 object[] paras = new object[needParameterCount];
-                parameters.CopyTo(paras, 0);
+                if (parameters != null) parameters.CopyTo(paras, 0);
                 for (int i = parameterCount; i < needParameterCount; i++)
                     paras[i] = needParameters[i].DefaultValue;
                 return constructor.Invoke(paras);
@@ -463,7 +463,7 @@ namespace System.Reflection
                     var fullname = ns + '.' + type;
                     t = Type.GetType(fullname);
                     if (t != null) return t;
-                    t = Assembly.LoadWithPartialName(ns).GetType(fullname);
+                    t = Assembly.LoadWithPartialName(ns)?.GetType(fullname);
                     if (t != null) return t;
                 }
             }
@@ -664,7 +664,7 @@ namespace System.Reflection
             {
                 if (type.IsArray)
                 {
-                    return _getArray(value, type, delimiters, trim, supportOptionalParameters, delimiters.Length);
+                    return _getArray(value, type, delimiters, trim, supportOptionalParameters, (type.Name.Length - type.GetElementTypeOfJaggedArray().Name.Length) / 2);
                 }
                 else if (type.IsGenericType)
                 {
@@ -869,7 +869,8 @@ namespace System.Reflection
                             if (objectInfo._type != null && !objectInfo._type.Equals(typeof(object)))
                                 if (!objectInfo._type.Equals(refObj._type))
                                     objectInfo._obj = refObj._obj.ConvertTo(objectInfo._type);
-                            objectInfo._obj = refObj._obj;
+                                else objectInfo._obj = refObj._obj;
+                            else objectInfo._obj = refObj._obj;
                             break;
                         case 3:
                             var parentObj = refObj._parentObj;
@@ -959,10 +960,10 @@ namespace System.Reflection
                                 refObj2 = refObj2.GetPropertyValue(curr);
                             refObj2Type = refObj2 == null ? null : refObj2.GetType();
                         }
-                        if (objectInfo._type != null && !objectInfo._type.Equals(typeof(object)) && !refObj2Type.Equals(objectInfo._type))
+                        if (objectInfo._type != null && !objectInfo._type.Equals(typeof(object)) && !objectInfo._type.Equals(refObj2Type))
                         {
                             objectInfo._obj = refObj2.ConvertTo(objectInfo._type);
-                            if (refObj2 == null)
+                            if (objectInfo._obj == null && refObj2 != null)
                                 throw new InvalidOperationException(ReflectionResources.ERR_ReflectionEx_TypeNotMatch);
                         }
                         else
@@ -1301,7 +1302,7 @@ namespace System.Reflection
                                     var methods = extType.GetMethods();
                                     foreach (var method in methods)
                                     {
-                                        if (method.IsStatic)
+                                        if (method.IsStatic && method.GetParameters().Length > 0)
                                         {
                                             var targetType = method.GetParameters()[0].ParameterType;
                                             if (!extensions.ContainsKey(targetType)) extensions.Add(targetType, extType);
@@ -1675,7 +1676,7 @@ namespace System.Reflection
             var iEnum = xml.GetEnumerator("</ObjectDescription>", true);
             var objs = new List<object>();
             var names = new List<string>();
-            var enc = Encoding.ASCII;
+            var enc = Encoding.Unicode;
             while (iEnum.MoveNext())
             {
                 string name;

@@ -51,7 +51,7 @@ namespace System.Text.Readers {
                 }
             }
 
-            if(_c != '\0') {//Does read stop
+            if(_c != '\0' && _readStopChar) {//Does read stop
                 _current = _c.ToString();
 
                 if(_cache != null)
@@ -59,15 +59,31 @@ namespace System.Text.Readers {
 
                 _c = '\0';
             } else {
+                _c = '\0';
                 //Does try to read: not return
                 if(_pos == _source.Length)
                     return false;
 
                 while(true) {
+                    if(_pos == _source.Length) {//The last token has no stop char after it
+                        _current = _source.Substring(_pre, _pos - _pre);
+
+                        if(_cache != null)
+                            _cache.Add(_current);
+
+                        _pre = _pos;
+                        break;
+                    }
                     _c = _source[_pos];
 
                     if(_stopChars.Contains(_c)) {
-                        if(_pos == _pre) {
+                        if(_pos == _pre && !_readStopChar) {
+                            _c = '\0';
+                            _pre = ++_pos;
+                            if(_pos == _source.Length)
+                                return false;
+                            continue;
+                        } else if(_pos == _pre) {
                             _current = _c.ToString();
 
                             if(_cache != null)
@@ -97,9 +113,10 @@ namespace System.Text.Readers {
         public void Reset() {
             _pos = 0;
 
-            if(_cache == null)
+            if(_cache == null) {
                 _pre = 0;
-            else if(_cache.Count > 0)
+                _c = '\0';
+            } else if(_cache.Count > 0)
                 _readCache = true;
         }
 

@@ -1,0 +1,6 @@
+#!/usr/bin/env bash
+# Builds the library and its tests, then runs every test under Mono and Xvfb.
+set -e
+cd "$(dirname "$0")/.."
+dotnet build tests/Tests.csproj -nologo -v q
+xvfb-run -a mono .packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe tests/bin/Debug/net48/Tests.dll -noshadow "$@"
