@@ -67,7 +67,7 @@ namespace System.Collections.Generic
         public bool Remove(TKey key)
         {
             for (int i = 0; i <= _idx; i++)
-                if (_keys[i].Equals(key))
+                if (EqualityComparer<TKey>.Default.Equals(_keys[i], key))
                 {
                     _keys.Remove(i);
                     _values.Remove(i);
@@ -107,13 +107,13 @@ namespace System.Collections.Generic
             get
             {
                 for (int i = 0; i <= _idx; i++)
-                    if (_keys[i].Equals(key)) return _values[i];
+                    if (EqualityComparer<TKey>.Default.Equals(_keys[i], key)) return _values[i];
                 throw new KeyNotFoundException(GenericResources.ERR_Common_KeyNotFound.Scan(key));
             }
             set
             {
                 for (int i = 0; i <= _idx; i++)
-                    if (_keys[i].Equals(key))
+                    if (EqualityComparer<TKey>.Default.Equals(_keys[i], key))
                     {
                         _values[i] = value;
                         return;
@@ -178,7 +178,7 @@ namespace System.Collections.Generic
         public int IndexOf(TValue value)
         {
             for (int i = 0; i <= _idx; i++)
-                if (_values[i].Equals(value)) return i;
+                if (EqualityComparer<TValue>.Default.Equals(_values[i], value)) return i;
             return -1;
         }
         /// <summary>Inserts an item to the IList at the specified index.</summary>
@@ -186,17 +186,12 @@ namespace System.Collections.Generic
         /// <param name="index">The zero-based index at which value should be inserted.</param>
         public void Insert(int index, TValue value)
         {
-            if (index == this._idx)
-            {
-                this._keys[index] = default(TKey);
-                this._values[index] = value;
-                return;
-            }
-            for (var i = index; i < this._idx; i++)
-            {
-                this._keys[index + 1] = this._keys[index];
-                this._values[index + 1] = this._values[index];
-            }
+            // The value is stored under default(TKey), as Add(TValue) does.
+            if (_idx + 1 == Capacity)
+                throw new InvalidOperationException(string.Format(GenericResources.ERR_ArrayDictionary_ExceedsCapacity, Capacity));
+            this._keys.Insert(index, default(TKey));
+            this._values.Insert(index, value);
+            _idx++;
         }
         /// <summary>Removes the IList item at the specified index.</summary>
         /// <param name="index">The zero-based index of the item to remove.</param>

@@ -159,8 +159,9 @@ namespace System.Collections.Generic
             bool result = _nlist.Remove((Tree<T>)child);
             if (result)
             {
-                // The child's link is cleared only when it was actually in the list.
-                child.Parent = null;
+                // The child's link is cleared only when it was actually in the list; the field is
+                // set directly, since the Parent setter would remove the child again.
+                ((Tree<T>)child)._parent = null;
                 return true;
             }
             return false;
@@ -468,7 +469,7 @@ namespace System.Collections.Generic
             if (_dict == null)
                 return;
             // Keys are copied first so that removal does not modify the collection being
-            // enumerated. The dictionary stays allocated, so HasChildren remains true.
+            // enumerated.
             var keys = _dict.Keys.ToArray();
             foreach (var key in keys)
             {
@@ -479,7 +480,7 @@ namespace System.Collections.Generic
         /// <summary>
         /// 判断当前节点是否有子节点
         /// </summary>
-        public bool HasChildren { get { return _dict != null; } }
+        public bool HasChildren { get { return _dict != null && _dict.Count > 0; } }
 
         IList<ITree<KeyValuePair<TKey, TValue>>> ITree<KeyValuePair<TKey, TValue>>.Nodes
         {
@@ -761,7 +762,7 @@ namespace System.Collections.Generic
             {
                 if (_parent != value)
                 {
-                    if (_parent == null || _parent.RemoveNode(value))
+                    if (_parent == null || _parent.RemoveNode(this))
                     {
                         _parent = value;
                     }
@@ -896,13 +897,13 @@ namespace System.Collections.Generic
         {
             if (_left == child)
             {
-                _left.Parent = null;
+                _left._parent = null;
                 _left = null;
                 return true;
             }
             else if (_right == child)
             {
-                _right.Parent = null;
+                _right._parent = null;
                 _right = null;
                 return true;
             }
