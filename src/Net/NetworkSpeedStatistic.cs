@@ -43,9 +43,7 @@ namespace System.Net
         private Object _updatelock;
         internal void Save(Stream fs)
         {
-            // Only recent statistics are written, so a stale record writes nothing at all. Any
-            // reader of the stream must agree on this.
-            if ((DateTime.Now - _n_lastupdate).TotalMinutes <= ValidSpeedHistoryTime)
+            // Every record is written; the reader skips a stale one.
             {
                 // The field order here must match the read order in the stream constructor
                 // exactly. Both arrays are written with a length prefix, and seven Int32 counters
@@ -80,6 +78,7 @@ namespace System.Net
             DateTime lastupdate = fs.ReadDateTime();
             if ((DateTime.Now - lastupdate).TotalMinutes <= ValidSpeedHistoryTime)
             {
+                _lastupdate = lastupdate;
                 _n_lastupdate = fs.ReadDateTime();
                 _historyidx = fs.ReadInt32();
                 int count = fs.ReadInt32();
@@ -155,10 +154,12 @@ namespace System.Net
                 {
                     _historyidx = 0;
                 }
-                _history_reliability[_historyidx] = reliability;
+                // The index keeps counting past the history length (a count at or past it means
+                // the history is full); the slot wraps around.
+                _history_reliability[_historyidx % _history_reliability.Length] = reliability;
                 // Each stored sample is the cumulative speed, total length divided by total time,
                 // not the speed of this download alone.
-                _history_speed[_historyidx++] = _len / _time;
+                _history_speed[_historyidx++ % _history_speed.Length] = (double)_len / _time;
                 _n_lastupdate = DateTime.Now;
                 _lastupdate = DateTime.Now;
             }
@@ -201,7 +202,7 @@ namespace System.Net
             {
                 // Reads the slot written by the most recent _update, which is the one just before
                 // _historyidx.
-                return _history_reliability[_historyidx - 1];
+                return _history_reliability[(_historyidx - 1) % _history_reliability.Length];
             }
         }
         /// <summary>
@@ -249,7 +250,7 @@ namespace System.Net
                 }
                 else
                 {
-                    return _len / _time;
+                    return (double)_len / _time;
                 }
             }
         }
@@ -404,7 +405,7 @@ namespace System.Net
             {
                 // Each term keeps the sign of the deviation from the overall speed, so values
                 // above and below the mean partly cancel.
-                double _speed = _len / _time;
+                double _speed = (double)_len / _time;
                 if (_historyidx >= _history_speed.Length)
                 {
                     return _history_speed.Sum(n => n - _speed > 0 ? Math.Pow(n - _speed, 2) : -Math.Pow(n - _speed, 2));
@@ -430,18 +431,11 @@ namespace System.Net
             _history_reliability = new double[SpeedHistoryCount];
             _updatelock = new Object();
         }
-        internal NetworkSpeedStatistic(int len, int time)
+        internal NetworkSpeedStatistic(int len, int time, double reliability)
+            : this()
         {
-            _len = len;
-            _time = time;
-            _n_lastupdate = DateTime.Now;
-            _history_speed = new double[SpeedHistoryCount];
-            _history_reliability = new double[SpeedHistoryCount];
-            // The initial sample fills slot 0 and _historyidx starts at 1. Time must be non-zero
-            // here.
-            _history_speed[0] = len / time;
-            _historyidx = 1;
-            _updatelock = new Object();
+            // The initial sample fills slot 0 and _historyidx starts at 1.
+            _update(len, time, reliability);
         }
     }
 }

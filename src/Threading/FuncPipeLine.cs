@@ -172,6 +172,16 @@ namespace System.Threading
 
                             if (len == 0)
                             {
+                                // A stopped link that gives nothing is drained.
+                                lock (l)
+                                {
+                                    if (l._stopped && l._products.Count == 0)
+                                    {
+                                        hasNext = false;
+                                        break;
+                                    }
+                                }
+
                                 // An empty poll sleeps breakTime milliseconds. A breakTime of zero
                                 // or less makes the worker spin without pausing.
                                 if (sleep > 0)
@@ -260,6 +270,16 @@ namespace System.Threading
 
                                 if (len == 0)
                                 {
+                                    // A stopped link that gives nothing is drained.
+                                    lock (l)
+                                    {
+                                        if (l._stopped && l._products.Count == 0)
+                                        {
+                                            hasNext = false;
+                                            break;
+                                        }
+                                    }
+
                                     if (sleep > 0)
                                     {
                                         Thread.Sleep(sleep);
@@ -361,6 +381,14 @@ namespace System.Threading
         public void StopWork()
         {
             this._runTag = false;
+            // An Action producer has no loop to mark its link stopped: what was put is all.
+            if (_innerProducer == null)
+            {
+                lock (_links[0])
+                {
+                    _links[0]._stopped = true;
+                }
+            }
         }
     }
 }

@@ -178,12 +178,13 @@ namespace System.Net.Download
                     totalsr.Write(recv.ReadBytes(readlen), 0, readlen);
                     item._finishlen += readlen;
                     // The stop flag is checked only between chunks, so a stop request takes effect
-                    // only after the current chunk has been read and written. A stopped download
-                    // does not raise the finished callback.
+                    // only after the current chunk has been read and written.
                     lock (item._stoplock)
                     {
                         if (item._stop)
                         {
+                            item._timeoutWatcher.Stop();
+                            item._status = DownloadState.TimeoutOrStopped;
                             item._stoptime = DateTime.Now;
                             if (response != null)
                             {
@@ -194,6 +195,14 @@ namespace System.Net.Download
                                 recvstream.Close();
                             }
                             item._totaltime += item.LastDownloadTime;
+                            if (!item._callbackcalled)
+                            {
+                                item._callbackcalled = true;
+                                if (downloadFinished != null)
+                                {
+                                    downloadFinished(item);
+                                }
+                            }
                             return;
                         }
                     }
@@ -283,13 +292,14 @@ namespace System.Net.Download
         /// Restarts an existing DownloadInfo, always in resume mode. The network check throws on
         /// the calling thread before any work is queued.
         /// </summary>
-        public static void BeginDownload(DownloadInfo item, DownloadCallback downloadFinished, DownloadCallback progressChanged)
+        public static void BeginDownload(DownloadInfo item, DownloadCallback downloadFinished, DownloadCallback progressChanged = null)
         {
             if (!NetworkInterface.GetIsNetworkAvailable())
             {
                 throw new InvalidOperationException(GeneralResources.ERR_NetworkNotAvailable);
             }
             item._callback = downloadFinished;
+            item._stop = item._callbackcalled = false;
             Action bgChunkedLoad = () =>
                 {
                     _bgdownload(item, true, downloadFinished, progressChanged);

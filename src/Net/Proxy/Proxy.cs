@@ -161,8 +161,10 @@ namespace System.Net.Proxy
         /// </summary>
         internal void Save(System.IO.Stream fs)
         {
-            System.IO.StreamEx.WriteInt32(fs, _proxyaddrs.Count);
-            foreach (var n in _proxyaddrs)
+            // Only the items that save themselves are counted and written.
+            var saved = _proxyaddrs.Where(n => n.Value.Saved).ToList();
+            System.IO.StreamEx.WriteInt32(fs, saved.Count);
+            foreach (var n in saved)
             {
                 System.IO.StreamEx.WriteString(fs, n.Key, compress: System.IO.Compression.ByteCompressionMethods.None, haslen: true);    //写入数据
                 n.Value.Save(fs);

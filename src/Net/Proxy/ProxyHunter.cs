@@ -3,10 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Download;
 using System.Text;
-using System.Text.Parsing;
-using System.Threading.Can;
 using System.Threading.Model;
-using System.Text.Settings;
 using System.IO;
 using System.Text.Analyzing;
 
@@ -161,7 +158,7 @@ namespace System.Net.Proxy
 		/// Starts fetching every listing page whose interval has passed; returns false if an update
 		/// is already running or nothing is due.
 		/// </summary>
-		public bool UpdateCache(string testurl, Proxy proxy)
+		public bool UpdateCache(string testurl, Proxy proxy, int testConcurrency)
 		{
 			lock (m_updatelock)
 			{
@@ -199,7 +196,7 @@ namespace System.Net.Proxy
 
 				// The worker callback reads Argument as an object array of address and
 				// concurrency.
-				var info_ = new ProductInfo(downloadInfos.ToArray(), new WorkerCallback(m_huntedCallback)) { Argument = testurl };
+				var info_ = new ProductInfo(downloadInfos.ToArray(), new WorkerCallback(m_huntedCallback)) { Argument = new object[] { testurl, testConcurrency } };
 				this.m_worker1.BeginWork(info_);
 
 				return true;
@@ -261,7 +258,7 @@ namespace System.Net.Proxy
 				return;
 			}
 
-			if (!updatesCache || !this.UpdateCache(testurl, updateProxy))
+			if (!updatesCache || !this.UpdateCache(testurl, updateProxy, testConcurrency))
 			{
 				this.m_innerHunt(testurl, this.m_proxyCache.Keys.ToArray(), testConcurrency);
 			}
@@ -367,7 +364,7 @@ namespace System.Net.Proxy
 				ReadOnlyCollection<Proxy> ps = m_pool.Proxys;
 				foreach (var item in ps)
 				{
-					if (!m_proxyCache.ContainsKey(item)) { m_proxyCache.Add(item, 0); }
+					if (item != null && !m_proxyCache.ContainsKey(item)) { m_proxyCache.Add(item, 0); }
 				}
 			}
 

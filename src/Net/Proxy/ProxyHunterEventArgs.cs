@@ -1,6 +1,5 @@
 using System.Net.Download;
 using System.Text.Analyzing;
-using System.Threading.Can;
 using System.Threading.Model;
 
 namespace System.Net.Proxy
@@ -35,4 +34,14 @@ namespace System.Net.Proxy
 
 		public double Speed { get { return this.m_speed; } }
 	}
+
+	/// <summary>
+	/// Raised when a hunted proxy has passed its first test.
+	/// </summary>
+	public delegate void ProxyHuntedEventHandler(object sender, ProxyHunterEventArgs e);
+
+	/// <summary>
+	/// Raised for every proxy test result.
+	/// </summary>
+	public delegate void ProxyTestedEventHandler(object sender, ProxyHunterEventArgs e);
 }

@@ -15,7 +15,7 @@ namespace System.Net.Proxy
         /// <summary>
         /// 获取此实例所关联的代理的位置信息。
         /// </summary>
-        public Uri ProxyUri { get { return _proxy.Address; } }
+        public Uri ProxyUri { get { return _proxy == null ? null : _proxy.Address; } }
         /// <summary>
         /// 获取最近更新的时间。
         /// </summary>
@@ -35,14 +35,14 @@ namespace System.Net.Proxy
             if (host.IsNullOrEmpty()) return;
             if (!_records.ContainsKey(host))
             {
-                _records.Add(host, new NetworkSpeedStatistic(len, time));
+                _records.Add(host, new NetworkSpeedStatistic(len, time, rel));
             }
             else _records[host]._update(len, time, rel);
             //Get TLD.
             var tld = host.Split('.').Last();
             if (!_suffix_records.ContainsKey(tld))
             {
-                _suffix_records.Add(tld, new NetworkSpeedStatistic(len, time));
+                _suffix_records.Add(tld, new NetworkSpeedStatistic(len, time, rel));
             }
             else _suffix_records[tld]._update(len, time, rel);
         }
@@ -132,13 +132,16 @@ namespace System.Net.Proxy
             }
         }
         /// <summary>
-        /// A stale item writes nothing at all, so the caller must account for items that may be
-        /// absent from the stream.
+        /// The pool saves only the items with a proxy that were updated recently.
         /// </summary>
+        internal bool Saved
+        {
+            get { return _proxy != null && (DateTime.Now - LastUpdate).TotalMinutes <= NetworkSpeedStatistic.ValidSpeedHistoryTime; }
+        }
+
         internal void Save(IO.Stream fs)
         {
             //Save the proxy.
-            if ((DateTime.Now - LastUpdate).TotalMinutes > NetworkSpeedStatistic.ValidSpeedHistoryTime) return;
             fs.WriteProxy(_proxy);
             _inf.Save(fs);
             IO.StreamEx.WriteInt32(fs, _records.Count);

@@ -41,7 +41,7 @@ namespace System.Threading.Model
                 }
                 else if (m_count < 0)
                 {
-                    throw new WorkerException("Properties.Resources.Err_System_Threading_Model_WorkerException_Unexpected", this);
+                    throw new WorkerException(Properties.Resources.Err_System_Threading_Model_WorkerException_Unexpected, this);
                 }
             }
         }

@@ -68,7 +68,7 @@ namespace System.Threading.Model
                     // The new value is only staged here. It takes effect at the next DoWork, so
                     // jobs already queued or running keep the old limit until then. Values below 1
                     // are rejected.
-                    throw new InvalidOperationException("Properties.Resources.Err_System_Threading_Model_WorkerException_InvalidConcurrency");
+                    throw new InvalidOperationException(Properties.Resources.Err_System_Threading_Model_WorkerException_InvalidConcurrency);
                 }
                 m_newconcurrency = value;
             }
@@ -101,7 +101,7 @@ namespace System.Threading.Model
             // A limit of 0 or less would never let any job start.
             if (concurrency < 1)
             {
-                throw new ArgumentException("Properties.Resources.Err_System_Threading_Model_WorkerException_InvalidConcurrency");
+                throw new ArgumentException(Properties.Resources.Err_System_Threading_Model_WorkerException_InvalidConcurrency);
             }
             m_concurrency = concurrency;
             m_colsupport = arrayAcceptable;
@@ -120,18 +120,6 @@ namespace System.Threading.Model
                 // queued item or releases it.
                 lock (m_callbacklock)
                 {
-                    //ProductInfo가 존재하지 않고 처리할 목록도 없으면 AllProductsProcessed 이벤트를 호출한다.
-                    if (m_idx == 0 && m_products.Count == 0)
-                    {
-                        // This fires whenever a job finishes while the queue is empty, even if
-                        // other jobs are still running. It can fire once per finished job.
-                        EventHandler handler = AllProductsProcessed;
-                        if (handler != null)
-                        {
-                            handler(this, EventArgs.Empty);
-                        }
-                    }
-
                     //항목 처리 완료에 따른 처리
                     if (m_count <= m_concurrency && m_idx < m_products.Count)
                     {
@@ -155,6 +143,15 @@ namespace System.Threading.Model
                     {
                         // Nothing is waiting, so the slot is released.
                         m_count--;
+                        //처리 중인 항목도 처리할 목록도 없으면 AllProductsProcessed 이벤트를 호출한다.
+                        if (m_count == 0)
+                        {
+                            EventHandler handler = AllProductsProcessed;
+                            if (handler != null)
+                            {
+                                handler(this, EventArgs.Empty);
+                            }
+                        }
                     }
                 }
             };
@@ -253,9 +250,8 @@ namespace System.Threading.Model
         /// <param name="callback">중지종료시 수행할 Callback</param>
         protected override void DoStop(WorkerStoppedCallback callback)
         {
-            // Stopping resets the counters and drops every queued item. Dropped items are never
-            // started.
-            m_count = 0;
+            // Stopping drops every queued item; dropped items are never started. Running jobs
+            // still release their slots as they end.
             m_idx = 0;
 
             m_products.Clear();

@@ -98,7 +98,7 @@ namespace System.Threading.Model
                 // m_workers, and a repeated index sends the product to that worker again.
                 if (indexes == null || indexes.Length == 0)
                 {
-                    throw new WorkerException("Properties.Resources.Err_System_Threading_Model_WorkerException_SelectionReturnsBlankIndexArray", this);
+                    throw new WorkerException(Properties.Resources.Err_System_Threading_Model_WorkerException_SelectionReturnsBlankIndexArray, this);
                 }
                 //index가 하나 이상이면 해당 index에 해당하는 Worker 처리
                 if (indexes.Length > 1)

@@ -151,7 +151,7 @@ namespace System.Threading.Model
                 if (m_status == default(ProductProcessStatusFlag))
                     m_status = ProductProcessStatusFlag.Cancelled;
                 else if (m_status == ProductProcessStatusFlag.Completed)
-                    throw new InvalidOperationException(string.Format(Properties.Resources.Err_System_Threading_Model_InvalidOperation_StatusConfliction, ProductProcessStatusFlag.Error, m_status));
+                    throw new InvalidOperationException(string.Format(Properties.Resources.Err_System_Threading_Model_InvalidOperation_StatusConfliction, ProductProcessStatusFlag.Cancelled, m_status));
             }
             finally
             {

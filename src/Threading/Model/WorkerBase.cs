@@ -31,7 +31,7 @@ namespace System.Threading.Model
             {
                 // Work is accepted only when no stop is pending and the product's status is still
                 // None. Any other product is dropped without a callback.
-                if (!m_stoptag && productInfo.ProcessStatus == ProcessStatus.None)
+                if (!m_stoptag && productInfo.ProcessStatus == ProductProcessStatusFlag.None)
                     DoWork(productInfo);
             }
         }
