@@ -169,10 +169,12 @@ namespace System.IO
         }
 
         /// <summary>
-        /// Writes the values from start on, without a count: the reader passes the count.
+        /// Writes the values from start on (nothing for null), without a count: the reader passes
+        /// the count.
         /// </summary>
         public static void WriteInt32s(this Stream stream, int[] values, int start)
         {
+            if (values == null) return;
             for (int i = start; i < values.Length; i++)
                 stream.WriteInt32(values[i]);
         }
@@ -188,9 +190,10 @@ namespace System.IO
         public static void WriteList(this Stream stream, IList<int> list, WritingMode mode, bool validityCheck)
         {
             if (validityCheck) stream.WriteCheckCode(IOCheckCodes.Common);
-            stream.WriteInt32(list.Count);
-            foreach (var n in list)
-                stream.WriteInt32(n);
+            stream.WriteInt32(list == null ? 0 : list.Count);
+            if (list != null)
+                foreach (var n in list)
+                    stream.WriteInt32(n);
         }
 
         /// <summary>

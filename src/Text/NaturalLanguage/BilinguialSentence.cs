@@ -13,12 +13,10 @@ namespace System.Text.NaturalLanguage {
             Translation = stream.ReadString(true);
             int countOfBM = stream.ReadInt32();
 
-            if(countOfBM > 0) {
-                _bmlist = new List<SegmentMapping>(countOfBM);
+            _bmlist = new List<SegmentMapping>(countOfBM);
 
-                while(countOfBM-- > 0)
-                    _bmlist.Add(stream.ReadSegmentMapping(false));
-            }
+            while(countOfBM-- > 0)
+                _bmlist.Add(stream.ReadSegmentMapping(false));
         }
 
         public string Translation { get; set; }
@@ -34,7 +32,7 @@ namespace System.Text.NaturalLanguage {
         public override void UpdateTo(Sentence targetSentence) {
             BilinguialSentence bisen = targetSentence as BilinguialSentence;
 
-            if(Translation != bisen.Translation)
+            if(bisen != null && Translation != bisen.Translation)
                 bisen.Translation = Translation;
         }
 

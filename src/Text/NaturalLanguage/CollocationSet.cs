@@ -21,10 +21,11 @@ namespace System.Text.NaturalLanguage
 		}
 
 		/// <summary>
-		/// Reads the layout SaveToStream writes: type string, entry count, then each key followed
-		/// by its integer list.
+		/// Reads the layout SaveToStream writes: the base fields, type string, entry count, then
+		/// each key followed by its integer list.
 		/// </summary>
 		public CollocationSet(IO.Stream stream)
+			: base(stream)
 		{
 			this._dict = new Dictionary<string, List<int>>();
 
@@ -55,8 +56,9 @@ namespace System.Text.NaturalLanguage
 			}
 		}
 
-		public void SaveToStream(IO.Stream stream)
+		public override void SaveToStream(IO.Stream stream)
 		{
+			base.SaveToStream(stream);
 			stream.WriteString(this.CollocationType);
 			stream.WriteInt32(this._dict.Count);
 
@@ -81,7 +83,7 @@ namespace System.Text.NaturalLanguage
 				}
 				else
 				{
-					stringBuilder.AppendLine(item.Key + ": " + item.Value.Count + "sentences");
+					stringBuilder.AppendLine(item.Key + ": " + item.Value.Count + " sentences");
 				}
 			}
 		}

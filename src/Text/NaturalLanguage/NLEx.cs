@@ -130,13 +130,18 @@ namespace System.Text.NaturalLanguage   //这个命名空间目前就是为了�
         /// <returns></returns>
         public static string[] GetWords(this String str, NaturalLanguages language)
         {
-            // Every branch returns null, so callers must be ready for a null array for any
-            // language.
             switch (language)
             {
                 case NaturalLanguages.English:
-                case NaturalLanguages.Chinese:  
-                    return null;
+                    // Runs of letters or digits, with an apostrophe inside a word kept: "don't".
+                    return Text.RegularExpressions.Regex.Matches(str, @"[\p{L}\d]+(?:'\p{L}+)?").Cast<Text.RegularExpressions.Match>().Select(m => m.Value).ToArray();
+
+                case NaturalLanguages.Chinese:
+                    // The segmenter separates the words with spaces; UTF-8 takes up to 4 bytes a
+                    // character.
+                    var result = new StringBuilder(str.Length * 5 + 16);
+                    ICTCLAS_ParagraphProcessE(str, result, 0);
+                    return result.ToString().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                 default:
                     return null;

@@ -29,7 +29,7 @@ namespace System.Text.NaturalLanguage {
                 return sen.Text == Text;
 
             string text = obj as string;
-            return obj != null && Text == text;
+            return text != null && Text == text;
         }
 
         public override int GetHashCode() {
