@@ -38,9 +38,8 @@ namespace System.Drawing
 			// The end pointer is one byte past the last row, used by EndOfBitmap.
 			_eptr = (byte*)_data.Scan0 + (_data.Stride * _data.Height);
 
-			// Derived from the buffer size, so row padding counts in: a 3 by 1 image at 3 bytes
-			// per pixel with stride 12 gives 12 / 3 = 4.
-			_bytesPerPixel = ((int)_eptr - (int)_data.Scan0) / (_data.Width * _data.Height);
+			// Taken from the pixel format; a row may hold padding past its last pixel.
+			_bytesPerPixel = Image.GetPixelFormatSize(pixelFormat) / 8;
 		}
 		public void Load(Bitmap bitmap, Imaging.ImageLockMode lockMode, Imaging.PixelFormat pixelFormat)
 		{
@@ -138,9 +137,8 @@ namespace System.Drawing
 				}
 				else
 				{
-					// Offsets assume a row of exactly Width pixels; for Width 6 at X 2 the pointer
-					// moves back 8 pixels.
-					_current -= BytesPerPixel * (Width + _position.X);
+					// Back one row (Stride bytes, padding included) and X pixels.
+					_current -= _data.Stride + BytesPerPixel * _position.X;
 					_position.X = 0;
 				}
 			}
@@ -150,11 +148,11 @@ namespace System.Drawing
 				// row 2, 0 1 2 3 *4 5
 				if (_position.X == 0)
 				{
-					_current -= BytesPerPixel;
+					_current -= _data.Stride - BytesPerPixel * (Width - 1);
 				}
 				else
 				{
-					_current -= BytesPerPixel * (_position.X + 1);
+					_current -= _data.Stride - BytesPerPixel * (Width - 1 - _position.X);
 				}
 				_position.X = Width - 1;
 			}
@@ -179,11 +177,11 @@ namespace System.Drawing
 				// row 2: 1 2
 				if (_position.X == Width - 1)
 				{
-					_current += BytesPerPixel;
+					_current += _data.Stride - BytesPerPixel * (Width - 1);
 				}
 				else
 				{
-					_current += BytesPerPixel * (Width - _position.X);
+					_current += _data.Stride - BytesPerPixel * _position.X;
 				}
 				_position.X = 0;
 			}
@@ -197,7 +195,7 @@ namespace System.Drawing
 				}
 				else
 				{
-					_current += BytesPerPixel * (Width + Width - _position.X - 1);
+					_current += _data.Stride + BytesPerPixel * (Width - 1 - _position.X);
 					_position.X = Width - 1;
 				}
 			}

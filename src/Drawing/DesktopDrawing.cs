@@ -81,6 +81,7 @@ namespace	System.Drawing
 			{
 				_surface.Close();
 				_surface.Dispose();
+				_surface	=	null;
 			}
 		}
 

@@ -46,11 +46,14 @@ namespace System.Drawing
             // count 7, then points 3 to 9.
             s.WriteInt32(points.Length - startIndex);
             // Each Point is 8 bytes, so data[i] is the whole of points[i].
-            ulong* data = (ulong*)Marshal.UnsafeAddrOfPinnedArrayElement(points, 0);
-
-            for (int i = startIndex; i < points.Length; i++)
+            fixed (Point* p = points)
             {
-                s.WriteUInt64(data[i]);
+                ulong* data = (ulong*)p;
+
+                for (int i = startIndex; i < points.Length; i++)
+                {
+                    s.WriteUInt64(data[i]);
+                }
             }
         }
 
@@ -278,31 +281,19 @@ namespace System.Drawing
         /// <param name="arguments"></param>
         private unsafe static void _gray(BitmapScanner info, object arguments)
         {
-            byte* pixel = info.StartPointer;
-            byte* endPixel = info.EndPointer;
             int bpp = info.BytesPerPixel;
 
             float[] args = (float[])arguments;
 
-            // Other pixel sizes leave the pixels unchanged. The loops stop only when they land
-            // exactly on EndPointer, so the scanned range must be a whole number of pixels.
-            switch (bpp)
+            // Other pixel sizes leave the pixels unchanged. The scanner walks each row and then
+            // the next, so the padding at the end of a row is never touched.
+            if (bpp != 3 && bpp != 4)
+                return;
+            do
             {
-                case 3:
-                    while (pixel != endPixel)
-                    {
-                        *pixel = *(pixel + 1) = *(pixel + 2) = (byte)MathEx.MinMax((int)(args[0] * pixel[0] + args[1] * pixel[1] + args[2] * pixel[2]), 0, 255);
-                        pixel += 3;
-                    }
-                    break;
-                case 4:
-                    while (pixel != endPixel)
-                    {
-                        *pixel = *(pixel + 1) = *(pixel + 2) = (byte)MathEx.MinMax((int)(args[0] * pixel[0] + args[1] * pixel[1] + args[2] * pixel[2]), 0, 255);
-                        pixel += 4;
-                    }
-                    break;
-            }
+                byte* pixel = info.Pointer;
+                *pixel = *(pixel + 1) = *(pixel + 2) = (byte)MathEx.MinMax((int)(args[0] * pixel[0] + args[1] * pixel[1] + args[2] * pixel[2]), 0, 255);
+            } while (info.Move(BitmapScanOrientation.Forward) || info.MoveToNextRow());
         }
 
         public static void MakeGray(this Bitmap bitmap, float redPower, float greenPower, float bluePower, Rectangle rect, System.Drawing.Imaging.PixelFormat format)

@@ -7,6 +7,14 @@ using System.Resources;
 
 namespace System.Windows.Forms
 {
+    using Point = System.Drawing.Point;
+    using ImagesAndIcons = System.Resources.ImagesAndIcons;
+
+    /// <summary>
+    /// Called with the handle of the window the window picker picked.
+    /// </summary>
+    public delegate void WindowPickedUpCallback(IntPtr hwnd);
+
     // Extensions to Windows.Forms types.
     public static class FormExtension
     {
@@ -91,12 +99,12 @@ namespace System.Windows.Forms
                     secc = "0" + ss.Seconds.ToString();
                 else secc = ss.Seconds.ToString();
                 c.Text = mm + " : " + secc;
-                // The callback runs only when the remaining time is exactly zero. Nothing here
-                // stops the timer, so later ticks keep subtracting and the callback does not run
-                // again unless the time is reset. If the timer was created with 0 seconds, the
-                // first tick already gives -1 s, and the callback never runs.
+                // The callback runs when the remaining time is exactly zero, and the timer stops
+                // there. If the timer was created with 0 seconds, the first tick already gives
+                // -1 s, and the callback never runs.
                 if (ss.TotalSeconds == 0)
                 {
+                    tt.Stop();
                     var cb = arr[2] as Action<object>;
                     if (cb != null)
                         cb(arr[3]);
@@ -249,7 +257,7 @@ namespace System.Windows.Forms
             var arguments = new object[6];
             arguments[0] = cursor;
             arguments[1] = borderPen;
-            // Throws ArgumentException if c already has a picker. MouseUp removes the entry again.
+            // Throws ArgumentException if c already has a picker.
             _registerDict.Add(c, arguments);
             c.BackgroundImage = cursor;
             c.BackgroundImageLayout = ImageLayout.Zoom;
@@ -333,7 +341,6 @@ namespace System.Windows.Forms
                         arguments[3] = null;
                         g.Dispose();
                         f.Dispose();
-                        _registerDict.Remove(c);
                         // arguments[5] is only set when MouseMove found a window other than the
                         // desktop. If the button is released without such a move, the unboxing
                         // cast to IntPtr reads null and throws.
@@ -465,10 +472,10 @@ namespace System.Windows.Forms
             {
                 e.Effect = ((Control.ModifierKeys & Keys.Control) == Keys.Control ? ops.CtrlPressedDragEffect : ops.PrimaryDragEffect);
             }
-            // The custom hook runs after the built-in rules, including when they set None.
-            // sourceNode or targetNode can be null here.
-            if (ops.CustomDragEffectProcess != null)
-                ops.CustomDragEffectProcess(sourceNode, targetNode, ops, e);
+            // The custom hook runs after the built-in rules, including when they set None, and
+            // cancels the drop by returning true. sourceNode or targetNode can be null here.
+            if (ops.CustomDragEffectProcess != null && ops.CustomDragEffectProcess(sourceNode, targetNode, ops, e))
+                e.Effect = DragDropEffects.None;
         }
 
         static void t_ItemDrag(object sender, ItemDragEventArgs e)
@@ -582,8 +589,7 @@ namespace System.Windows.Forms
                     }
                 }
             }
-            if (ops.OnDropCompleted != null)
-                ops.OnDropCompleted(movedNode, targetNode);
+            ops.OnDropCompleted(movedNode, targetNode);
         }
 
         /// <summary>
@@ -716,6 +722,7 @@ namespace System.Windows.Forms
         /// </summary>
         public static void SaveToStream(this TreeView t, Stream stream, params Action<Stream, object>[] saveMethods)
         {
+            var start = stream.Position;
             stream.WriteCheckCode(255);
             stream.WriteInt32(0);
             stream.WriteInt32(0);
@@ -760,12 +767,13 @@ namespace System.Windows.Forms
                 // empty, the header stays 0,0.
                 if ((i.SpecialPosition & SpecialPosition.Last) == SpecialPosition.Last)
                 {
-                    // Jumps back to the header. Because this is the last record, nothing else is
-                    // written afterwards from this position.
-                    stream.SeekToBegin();
+                    // Jumps back to the header, then to the end of the last record.
+                    var end = stream.Position;
+                    stream.SeekTo(start);
                     stream.SkipInt32();
                     stream.WriteInt32(i.Item.Level);
                     stream.WriteInt32(i.OrderNumber + 1);
+                    stream.SeekTo(end);
                 }
             }, null);
         }
@@ -1050,13 +1058,14 @@ namespace System.Windows.Forms
                         {
                             content = content.Substring(0, content.Length - indi.Length);
                             var index = content.IndexOfAny(argumentDelimiters);
-                            if (index != null)
+                            // Without a delimiter the whole text is the command, with no arguments.
+                            int position = index == null ? content.Length : index.Position;
                             {
-                                var command = content.Substring(0, index.Position);
+                                var command = content.Substring(0, position);
                                 // Text from the first delimiter on is split, and empty entries are
                                 // dropped. For example, "copy a  b;" with indicator ";" and
                                 // delimiter " " gives command "copy" and arguments ["a","b"].
-                                var argus2 = content.Substring(index.Position).Split(argumentDelimiters, StringSplitOptions.RemoveEmptyEntries);
+                                var argus2 = content.Substring(position).Split(argumentDelimiters, StringSplitOptions.RemoveEmptyEntries);
                                 if (!command.IsNullOrEmpty() && argumentDelimiters != null)
                                 {
                                     // Returning false stops ForEach at the first matching entry,
@@ -1110,106 +1119,4 @@ namespace System.Windows.Forms
         #endregion
     }
 
-    #region Auxiliary Types
-
-    // DragAndDrop
-
-    // Encapsulates options about the behavior of the dragging and dropping of TreeNode.
-    public class TreeNodeDragDropOptions
-    {
-        /// <summary>
-        /// Gets / sets the allowed drag effects when performing the data transfer of the dragging operation.
-        /// Default: DragDropEffects.All
-        /// </summary>
-        public DragDropEffects AllowedDragEffects { get; set; }
-
-        /// <summary>
-        /// Gets / sets whether dragging items between controls is allowed.
-        /// The drag and drop will be canceled if it is set to false.
-        /// Default: true
-        /// </summary>
-        public bool AllowCrossControl { get; set; }
-
-        /// <summary>
-        /// Gets / sets whether moving root nodes is allowed.
-        /// If false, moving any root node will be canceled.
-        /// Default: false
-        /// </summary>
-        public bool AllowRootDrag { get; set; }
-
-        /// <summary>
-        /// Gets / sets whether moving the node to a different level than the moved node is allowed.
-        /// If false, any attempt to move a node to a different level will be canceled.
-        /// Default: false
-        /// </summary>
-        public bool AllowCrossLevel { get; set; }
-
-        /// <summary>
-        /// Gets / sets the primary drag effect.
-        /// This is applied when Ctrl key is not pressed, unless changed in CustomDragEffectProcess delegate.
-        /// Default: DragDropEffects.Move
-        /// </summary>
-        public DragDropEffects PrimaryDragEffect { get; set; }
-
-        /// <summary>
-        /// Gets / sets drag effect when Ctrl key is pressed.
-        /// This is applied unless changed in CustomDragEffectProcess delegate.
-        /// Default: DragDropEffects.Copy
-        /// </summary>
-        public DragDropEffects CtrlPressedDragEffect { get; set; }
-
-        /// <summary>
-        /// Gets / sets whether to move node as a child node of the target node or as its sibling node where it is dropped on.
-        /// Default: false
-        /// </summary>
-        public bool MoveAsChild { get; set; }
-
-        /// <summary>
-        /// Gets / sets whether to expand the target node after moving as its child.
-        /// Default: false
-        /// </summary>
-        public bool ExpandAfterMovingAsChild { get; set; }
-
-        /// <summary>
-        /// Gets / sets whether to switch move mode when alt key is pressed while dragging.
-        /// Default: false
-        /// </summary>
-        public bool AltAsMoveModeSwitcher { get; set; }
-
-        /// <summary>
-        /// Gets / sets custom process when dragging.
-        /// </summary>
-        public Action<TreeNode, TreeNode, TreeNodeDragDropOptions, DragEventArgs> CustomDragEffectProcess { get; set; }
-
-        /// <summary>
-        /// Gets / sets custom process when dropped.
-        /// If it is set, all options above will be disabled, 
-        /// and will be replaced with user defined operation.
-        /// For example, no change will be made to the control after dropped.
-        /// </summary>
-        public Action<TreeNode, TreeNode, TreeNodeDragDropOptions, DragEventArgs> CustomDropProcess { get; set; }
-
-        /// <summary>
-        /// Invoked when everything is completed.
-        /// Default: null
-        /// </summary>
-        public Action<TreeNode, TreeNode> OnDropCompleted { get; set; }
-
-        /// <summary>
-        /// Defaults: all effects allowed, drags between trees allowed, root drags and level changes
-        /// blocked, Move normally and Copy with Ctrl. Other options keep their default values,
-        /// which are false or null.
-        /// </summary>
-        public TreeNodeDragDropOptions()
-        {
-            AllowedDragEffects = DragDropEffects.All;
-            AllowCrossControl = true;
-            AllowRootDrag = false;
-            AllowCrossLevel = false;
-            PrimaryDragEffect = DragDropEffects.Move;
-            CtrlPressedDragEffect = DragDropEffects.Copy;
-        }
-    }
-
-    #endregion
 }

@@ -72,7 +72,7 @@ namespace System.Windows.Forms
         }
 
         #region Tooltip
-        private int m_lhidx;
+        private int m_lhidx = -1;
         private ToolTip m_tooltip;
         public ShowToolTipFlag ShowToolTip { get; set; }
         public void HideToolTip()
@@ -156,7 +156,7 @@ namespace System.Windows.Forms
                 width = img.Width;
                 height = img.Height;
             }
-            RectangleF dest = new RectangleF(e.Bounds.Left + item.Indent + InternalMargin.Left + ImagePadding.Left, e.Bounds.Top + (ItemHeight - img.Height) / 2 + ImagePadding.Top, width, height);
+            RectangleF dest = new RectangleF(e.Bounds.Left + item.Indent + InternalMargin.Left + ImagePadding.Left, e.Bounds.Top + (ItemHeight - height) / 2 + ImagePadding.Top, width, height);
             item.m_imgrect = dest;
             g.DrawImage(img, dest, new RectangleF(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
             SizeF size = g.MeasureString(item.Text, Font);

@@ -6,6 +6,8 @@ namespace System.Windows.Forms
 {
     internal sealed partial class SR
     {
+        static SR loader;
+        ResourceManager resources;
 
         /// <summary>
         /// Loads resources named "System.Windows.Forms" from the assembly that defines SR, so the

@@ -2,6 +2,8 @@ using System.Windows.Forms;
 using System.Drawing;
 
 namespace System.Windows.Forms {
+    using Size = System.Drawing.Size;
+
     public class ToolStripAutoStretchTextBox : ToolStripTextBox {
         System.ComponentModel.IContainer components;
 
@@ -20,7 +22,7 @@ namespace System.Windows.Forms {
             int stretchCount = 0;
             foreach(ToolStripItem item in Owner.Items) {
                 if(!item.IsOnOverflow) {
-                    if(item is ToolStripAutoStretchCombobox) {
+                    if(item is ToolStripAutoStretchTextBox) {
                         stretchCount++;
                         width -= item.Margin.Horizontal;
                     } else {

@@ -7,6 +7,17 @@ using System.Windows.Forms;
 namespace System.Windows.Forms
 {
     /// <summary>
+    /// A custom step of a tree node drag (dragged node, target node, options, event); returning
+    /// true cancels the drag.
+    /// </summary>
+    public delegate bool TreeNodeDrapDropCustomProcessHandler(TreeNode draggedNode, TreeNode targetNode, TreeNodeDragDropOptions options, DragEventArgs e);
+
+    /// <summary>
+    /// Called once a tree node has been dropped.
+    /// </summary>
+    public delegate void TreeNodeDrapDropCompletedEventHandler(TreeNode draggedNode, TreeNode targetNode, TreeNodeDragDropOptions options);
+
+    /// <summary>
     /// 定义一个类，用于保存有关拖放目标相关的选项
     /// </summary>
     public class TreeNodeDragDropOptions

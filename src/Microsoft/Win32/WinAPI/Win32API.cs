@@ -45,6 +45,48 @@ namespace Microsoft.Win32.WinAPI
         public INPUTUNION inputUnion;
     }
 
+    /// <summary>
+    /// The native union of the three kinds of input; each member starts at the same place.
+    /// </summary>
+    [StructLayout(LayoutKind.Explicit)]
+    public struct INPUTUNION
+    {
+        [FieldOffset(0)]
+        public MOUSEINPUT mi;
+        [FieldOffset(0)]
+        public KEYBDINPUT ki;
+        [FieldOffset(0)]
+        public HARDWAREINPUT hi;
+    }
+
+    /// <summary>
+    /// Virtual-key codes of the keys the input simulator presses.
+    /// </summary>
+    public enum VirtualKeys : ushort
+    {
+        Tab = 0x09,
+        Return = 0x0D,
+        Shift = 0x10,
+        Control = 0x11,
+        Menu = 0x12,
+        Escape = 0x1B,
+        Delete = 0x2E,
+        A = 0x41,
+        C = 0x43,
+        F = 0x46,
+        N = 0x4E,
+        O = 0x4F,
+        P = 0x50,
+        S = 0x53,
+        V = 0x56,
+        W = 0x57,
+        X = 0x58,
+        Y = 0x59,
+        Z = 0x5A,
+        LWin = 0x5B,
+        F4 = 0x73
+    }
+
     public enum InputSource : int
     {
         Mouse = 0,
