@@ -59,6 +59,8 @@ HANDLE GetAncestor(HANDLE hwnd, unsigned flags) { (void)flags; return hwnd; }
 
 HANDLE GetForegroundWindow(void) { return DESKTOP; }
 
+int SetForegroundWindow(HANDLE hwnd) { return hwnd == DESKTOP; }
+
 int GetWindowRect(HANDLE hwnd, RECT *rect)
 {
     int width, height;

@@ -5,6 +5,9 @@ using System.Windows.Forms;
 
 namespace System.Windows.Input
 {
+    using Point = System.Drawing.Point;
+    using Size = System.Drawing.Size;
+
     /// <summary>
     /// Turns press and release events into click states. data1 is zero for a press and non-zero for
     /// a release; data2 is the input part that acted before this one.
@@ -130,8 +133,8 @@ namespace System.Windows.Input
                     }
                 }
                 // A quick press close to the last event raises the click level. Once the level
-                // exceeds MaxClick, the sequence restarts as a plain Down with ImmediateSubmit
-                // set.
+                // exceeds MaxClick, the sequence restarts at level 1 as a plain Down with
+                // ImmediateSubmit set.
                 if (isContinuous && MaxClick > 1)
                 {
                     _clickLevel++;
@@ -153,6 +156,7 @@ namespace System.Windows.Input
                     else
                     {
                         ImmediateSubmit = true;
+                        _clickLevel = 1;
                         Status = ButtonStatus.Down;
                     }
                 }

@@ -62,7 +62,7 @@ namespace System.Windows.Input {
                     CommonShortcut cs =
                         (CommonShortcut)Enum.Parse(typeof(CommonShortcut), Arguments);
 
-                    InputSimulator.SendInput(WindowAPI.GetActiveWindow(), cs, Cursor.Position);
+                    InputSimulator.SendInput(WindowAPI.GetActiveWindow(), cs, System.Windows.Forms.Cursor.Position);
                     break;
                 case ActionType.Run:
 
@@ -72,7 +72,7 @@ namespace System.Windows.Input {
 
                     try {
                         var k = ReflectionEx.GetObject(args[0], args[1]);
-                        k.GetType().GetMethod(args[2]).Invoke(k, new object[] { (args.Length == 2 ? null : args[3]) });
+                        k.GetType().GetMethod(args[2]).Invoke(k, new object[] { (args.Length == 3 ? null : args[3]) });
                         return true;
                     } catch {
                         return false;

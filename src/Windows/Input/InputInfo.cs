@@ -40,13 +40,13 @@ namespace System.Windows.Input
         {
             // A key that is already registered makes Dictionary.Add throw ArgumentException, so
             // check IsModifierRegistered first when the key may be present.
-            if (_modifiers.Count <= MaxModifierCount)
+            if (_modifiers.Count < MaxModifierCount)
                 _modifiers.Add((uint)KeyInterop.VirtualKeyFromKey(key), new InputButton(clickSpeed, clickSize, maxClick));
             else throw new InvalidOperationException(string.Format(System_Extension_Library.System.Windows.Input.System_Windows_Input.ERR_InputInfo_MaxNumberOfModifiers, MaxModifierCount, MaxModifierCount + 1));
         }
         public void RegisterModifier(uint vKeyCode, double clickSpeed, System.Drawing.Size clickSize, int maxClick)
         {
-            if (_modifiers.Count <= MaxModifierCount)
+            if (_modifiers.Count < MaxModifierCount)
                 _modifiers.Add(vKeyCode, new InputButton(clickSpeed, clickSize, maxClick));
             else throw new InvalidOperationException(string.Format(System_Extension_Library.System.Windows.Input.System_Windows_Input.ERR_InputInfo_MaxNumberOfModifiers, MaxModifierCount, MaxModifierCount + 1));
         }
@@ -290,8 +290,8 @@ namespace System.Windows.Input
             Install(MouseInstallationOptions.FullFunction, KeyboardInstallationOptions.FullFunction);
         }
         /// <summary>
-        /// LeftMouseButton is always included, and each option value adds the parts listed for it;
-        /// values not listed add nothing. Delegates to the flags overload, so a modifier that is
+        /// LeftMouseButton is always included, and each option value adds the parts its name
+        /// says; values not listed add nothing. Delegates to the flags overload, so a modifier that is
         /// already registered makes this throw too.
         /// </summary>
         public void Install(double clickSpeed, System.Drawing.Size clickSize, int maxClick, double rollSpeed, double moveSpeed, double keyInSpeed, MouseInstallationOptions options1, KeyboardInstallationOptions options2)
@@ -299,28 +299,28 @@ namespace System.Windows.Input
             Parts mergedParts = Parts.LeftMouseButton;
             switch (options1)
             {
-                case MouseInstallationOptions.TwoButtonsWithWheel:
-                    mergedParts |= Parts.MouseWheel;
-                    break;
-
                 case MouseInstallationOptions.TwoButtons:
                     mergedParts |= Parts.RightMouseButton;
                     break;
 
-                case MouseInstallationOptions.ThreeButtonsWithWheel:
-                    mergedParts |= Parts.RightCtrl;
+                case MouseInstallationOptions.TwoButtonsWithWheel:
+                    mergedParts |= Parts.RightMouseButton | Parts.MouseWheel;
                     break;
 
                 case MouseInstallationOptions.ThreeButtons:
-                    mergedParts |= Parts.X1MouseButton;
+                    mergedParts |= Parts.RightMouseButton | Parts.MiddleMouseButton;
+                    break;
+
+                case MouseInstallationOptions.ThreeButtonsWithWheel:
+                    mergedParts |= Parts.RightMouseButton | Parts.MiddleMouseButton | Parts.MouseWheel;
                     break;
 
                 case MouseInstallationOptions.FiveButtonsWithWheel:
-                    mergedParts |= Parts.RightCtrl;
+                    mergedParts |= Parts.RightMouseButton | Parts.MiddleMouseButton | Parts.X1MouseButton | Parts.X2MouseButton | Parts.MouseWheel;
                     break;
 
                 case MouseInstallationOptions.FullFunction:
-                    mergedParts |= Parts.PointTracer;
+                    mergedParts |= Parts.RightMouseButton | Parts.MiddleMouseButton | Parts.X1MouseButton | Parts.X2MouseButton | Parts.MouseWheel | Parts.PointTracer;
                     break;
 
                 default:
@@ -332,57 +332,24 @@ namespace System.Windows.Input
                     mergedParts |= Parts.KeyTracer;
                     break;
 
-                case KeyboardInstallationOptions.DoubleCtrlAltShiftWin:
-                    {
-                        mergedParts |=
-                            Parts.RightMouseButton |
-                            Parts.MiddleMouseButton |
-                            Parts.X2MouseButton |
-                            Parts.LeftAlt |
-                            Parts.KeyTracer;
-                    }
-                    break;
-
-                case KeyboardInstallationOptions.DoubleCtrlAltShift:
-                    {
-                        mergedParts |=
-                            Parts.RightMouseButton |
-                            Parts.MiddleMouseButton |
-                            Parts.X2MouseButton |
-                            Parts.LeftAlt |
-                            Parts.KeyTracer;
-                    }
+                case KeyboardInstallationOptions.CtrlAltShift:
+                    mergedParts |= Parts.KeyTracer | Parts.LeftCtrl | Parts.LeftAlt | Parts.LeftShift;
                     break;
 
                 case KeyboardInstallationOptions.CtrlAltShiftWin:
-                    {
-                        mergedParts |=
-                            Parts.MiddleMouseButton |
-                            Parts.X2MouseButton |
-                            Parts.LeftAlt |
-                            Parts.KeyTracer;
-                    }
+                    mergedParts |= Parts.KeyTracer | Parts.LeftCtrl | Parts.LeftAlt | Parts.LeftShift | Parts.LeftWin;
                     break;
 
-                case KeyboardInstallationOptions.CtrlAltShift:
-                    {
-                        mergedParts |=
-                            Parts.MiddleMouseButton |
-                            Parts.X2MouseButton |
-                            Parts.LeftAlt |
-                            Parts.KeyTracer;
-                    }
+                case KeyboardInstallationOptions.DoubleCtrlAltShift:
+                    mergedParts |= Parts.KeyTracer | Parts.LeftCtrl | Parts.RightCtrl | Parts.LeftAlt | Parts.RightAlt | Parts.LeftShift | Parts.RightShift;
+                    break;
+
+                case KeyboardInstallationOptions.DoubleCtrlAltShiftWin:
+                    mergedParts |= Parts.KeyTracer | Parts.LeftCtrl | Parts.RightCtrl | Parts.LeftAlt | Parts.RightAlt | Parts.LeftShift | Parts.RightShift | Parts.LeftWin | Parts.RightWin;
                     break;
 
                 case KeyboardInstallationOptions.FullFunction:
-                    {
-                        mergedParts |=
-                            Parts.RightMouseButton |
-                            Parts.MiddleMouseButton |
-                            Parts.X2MouseButton |
-                            Parts.LeftAlt |
-                            Parts.KeyTracer;
-                    }
+                    mergedParts |= Parts.KeyTracer | Parts.LeftCtrl | Parts.RightCtrl | Parts.LeftAlt | Parts.RightAlt | Parts.LeftShift | Parts.RightShift | Parts.LeftWin | Parts.RightWin | Parts.Fn;
                     break;
 
                 default:

@@ -3,6 +3,8 @@ using System.Drawing;
 
 namespace System.Windows.Input
 {
+    using Point = System.Drawing.Point;
+
     /// <summary>
     /// Base class for one input source. Update runs the continuity test and the state change under
     /// AsyncLock, and only accepted events move the stored timestamp and position.

@@ -290,9 +290,9 @@ namespace System.Windows.Input
             MinStrokePower = s.ReadDouble();
             MinStrokeLength = s.ReadInt32();
             VerticalLineAmbiguity = s.ReadDouble();
-            // The stored value already went through the reciprocal, so passing it through the
-            // setter again inverts it once more.
-            HorizontalLineAmbiguity = s.ReadDouble();
+            // The stored value already went through the reciprocal, so it goes straight to the
+            // field.
+            _horizontalLineAmbiguity = s.ReadDouble();
             LineAmbiguity = s.ReadDouble();
             _continuityAmbiguity = s.ReadDouble();
             _directionChangeAmbiguity = s.ReadInt32();
@@ -401,6 +401,13 @@ namespace System.Windows.Input
             int deferCount = 0;
 
             int inc = 0, dec = 0;
+            // The last sample that moves closes the open stroke; repeated samples after it carry
+            // nothing.
+            int last = pointsCount - 1;
+            while (last > 0 && pointRecord[last * BasePointInterval] == pointRecord[(last - 1) * BasePointInterval])
+            {
+                last--;
+            }
 
             for (int i = 1; i < pointsCount; i++)
             {
@@ -508,6 +515,15 @@ namespace System.Windows.Input
 
                 var curdeg = prev.GetAngle(q);
                 var deltadeg = curdeg - prevdeg;
+                // Angles run from 0 to 2pi, so the change is taken the short way round.
+                if (deltadeg > Math.PI)
+                {
+                    deltadeg -= 2 * Math.PI;
+                }
+                else if (deltadeg < -Math.PI)
+                {
+                    deltadeg += 2 * Math.PI;
+                }
                 if (stroke_deg.Count > 0)
                 {
                     // Large angle jumps count as real turns; small ones are treated as noise and
@@ -547,7 +563,7 @@ namespace System.Windows.Input
                 #endregion
 
                 // The final sample always closes the open stroke.
-                if (i == pointsCount - 1 && stroke_deg.Count > 0)
+                if (i == last && stroke_deg.Count > 0)
                 {
                     ambiguity = true;
                     newStroke = true;
@@ -590,9 +606,7 @@ namespace System.Windows.Input
                         {
                             temp_deg = temp_deg + stroke_deg[j];
                         }
-                        // Divided by the full count although only the first stop angles were
-                        // summed.
-                        temp_deg = temp_deg / stroke_deg.Count;
+                        temp_deg = temp_deg / stop;
 
                         for (int j = 0; j < stop; j++)
                         {
@@ -601,7 +615,7 @@ namespace System.Windows.Input
 
 
                         info._averageAngle = temp_deg;
-                        info._averageAngleDeviation = deviation / stroke_deg.Count;
+                        info._averageAngleDeviation = deviation / stop;
 
                         // Values above BL are the straight directions, which need no further shape
                         // analysis.
@@ -773,21 +787,18 @@ namespace System.Windows.Input
                 packed_data[i] = part;
             }
 
-            unsafe
-            {
-                // Reads the eight bytes as one ulong in machine byte order, so traits depend on
-                // endianness. Unused bytes are zero.
-                ulong* ptr = (ulong*)(void*)Marshal.UnsafeAddrOfPinnedArrayElement(packed_data, 0);
-                gesture._strokes = strokes;
-                gesture.trait = *ptr;
-            }
+            // Reads the eight bytes as one ulong in machine byte order, so traits depend on
+            // endianness. Unused bytes are zero.
+            gesture._strokes = strokes;
+            gesture.trait = BitConverter.ToUInt64(packed_data, 0);
 
             if (_gestureLib.ContainsKey(gesture.trait))
             {
                 gesture.SuggestedOutput = _gestureLib[gesture.trait].Value2;
             }
             gesture.time = (DateTime.Now - start).TotalSeconds;
-            gesture.points = pointRecord.ToArray();
+            // The sampled points, which the strokes' indices refer to.
+            gesture.points = Enumerable.Range(0, pointsCount).Select(k => pointRecord[k * BasePointInterval]).ToArray();
             return gesture;
         }
     }

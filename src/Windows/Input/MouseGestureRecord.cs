@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
+using System.IO;
 namespace System.Windows.Input
 {
     public class MouseGestureRecord:System.IO.RecordStream
@@ -41,9 +42,9 @@ namespace System.Windows.Input
                 int count = 0;
                 for (int i = 0; i < _lastSaveIndex; i++)
                 {
-                    // This skips the stored entries. For example, an entry with 3 points adds 64 +
-                    // 3 * 64 = 256.
-                    count += 8 * 8 + PointList[i].Value2.Length * 8 * 8;
+                    // This skips the stored entries: the UInt64 score, the Int32 point count and 8
+                    // bytes a point. For example, an entry with 3 points takes 8 + 4 + 24 = 36.
+                    count += 8 + 4 + PointList[i].Value2.Length * 8;
                 }
                 this.SeekForward(count);
 

@@ -65,12 +65,8 @@ namespace Microsoft.Win32.WinAPI
     public enum VirtualKeys : ushort
     {
         Tab = 0x09,
-        Return = 0x0D,
-        Shift = 0x10,
         Control = 0x11,
         Menu = 0x12,
-        Escape = 0x1B,
-        Delete = 0x2E,
         A = 0x41,
         C = 0x43,
         F = 0x46,
@@ -83,7 +79,6 @@ namespace Microsoft.Win32.WinAPI
         X = 0x58,
         Y = 0x59,
         Z = 0x5A,
-        LWin = 0x5B,
         F4 = 0x73
     }
 

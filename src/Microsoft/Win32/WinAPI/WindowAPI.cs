@@ -71,6 +71,9 @@ namespace Microsoft.Win32.WinAPI
         [DllImport("user32.dll")]
         static extern bool GetWindowRect(IntPtr hWnd, out RECT rect);
 
+        [DllImport("user32.dll")]
+        static extern IntPtr GetForegroundWindow();
+
         [DllImport("dwmapi.dll", EntryPoint = "DwmIsCompositionEnabled")]
         static extern int _dwmIsCompositionEnabled(out bool enabled);
 
@@ -95,6 +98,23 @@ namespace Microsoft.Win32.WinAPI
         public static IntPtr GetTopLevelWindowFromPoint(Point point)
         {
             return GetAncestor(WindowFromPoint(new POINT { X = point.X, Y = point.Y }), GA_ROOT);
+        }
+
+        /// <summary>
+        /// The window the user works in.
+        /// </summary>
+        public static IntPtr GetActiveWindow()
+        {
+            return GetForegroundWindow();
+        }
+
+        /// <summary>
+        /// Copies the selection of the active window and returns the text on the clipboard.
+        /// </summary>
+        public static string GetSelectedTextOfActiveWindow()
+        {
+            System.Windows.Input.InputSimulator.SendInput(GetActiveWindow(), System.Windows.Input.CommonShortcut.Copy, Cursor.Position);
+            return Clipboard.GetText();
         }
 
         public static IntPtr GetDesktop()
