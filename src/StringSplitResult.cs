@@ -15,6 +15,11 @@ namespace System
         public string Text { get { return _text; } }
         public char Separator { get { return _separator; } }
 
+        internal StringSplitResult(string text)
+            : this(text, (char)0)
+        {
+        }
+
         internal StringSplitResult(string text, char separator)
         {
             _text = text;

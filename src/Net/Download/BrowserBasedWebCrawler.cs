@@ -18,7 +18,7 @@ namespace System.Net.Download
 		private WebCrawlerMessages _status = WebCrawlerMessages.Status_Paused;
 		/// <summary>
 		/// Save state: 0 means a save may start, 1 means a save is running and 2 means the last
-		/// save finished. Save only starts from 0.
+		/// save finished. Save starts unless one is running.
 		/// </summary>
 		private byte _savingStatus;
 		/// <summary>
@@ -368,13 +368,13 @@ namespace System.Net.Download
 			{
 				if (this.MessageGenerated != null)
 					this.MessageGenerated(WebCrawlerMessages.NewFileQuery, d.Url);
-				DownloadEx.BeginDownload(new DownloadInfo(d.Url.StartsWith("http://") ? d.Url : "http://" + d.Url,
+				DownloadEx.BeginDownload(new DownloadInfo(d.Url.StartsWith("http://") || d.Url.StartsWith("https://") ? d.Url : "http://" + d.Url,
 						null, new MemoryStream(), 1024, 100000, null), info =>
 					{
 						if (info.Status == DownloadState.Completed)
 						{
 							var st = info.Stream as MemoryStream;
-							this._currItem.ReportSuccess(st.GetBuffer());
+							this._currItem.ReportSuccess(st.ToArray());
 						}
 						else
 						{
@@ -457,7 +457,7 @@ namespace System.Net.Download
 		/// </summary>
 		public void Save()
 		{
-			if (this._savingStatus == 0)
+			if (this._savingStatus != 1)
 			{
 				if (this.MessageGenerated != null)
 					this.MessageGenerated(WebCrawlerMessages.DataSaving, DateTime.Now);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Windows.Forms;
 namespace System.Net.Download
 {
@@ -123,7 +124,7 @@ namespace System.Net.Download
                         if (this._currTrip % 2 == 1)
                             offset = currHeight * (this._currStep - 1);
                         else
-                            offset = currHeight * (ScrollTrips - _currStep + 1);
+                            offset = currHeight * (ScrollSteps - _currStep);
 
                         browser.Document.Window.ScrollTo(0, offset);
                         if (cr != null) cr(QueryMessages.Scrolling, offset);
@@ -436,7 +437,7 @@ namespace System.Net.Download
                 {
                     _currFailed = false;
                     //if starting new query, then return Progress to previous goal
-                    if (this.CurrentQueryIndex == 0) this.Progress = 0;
+                    if ((_currQueryList == null ? 0 : _currQueryIndex) == 0) this.Progress = 0;
                     // This snapshot is what ReportFailure restores Progress to.
                     _currProgress = this.Progress;
                     _currentQuery = query;

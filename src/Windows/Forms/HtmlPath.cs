@@ -139,7 +139,7 @@ namespace System.Windows.Forms
             _pathlist.AddLast(seg);
         }
 
-        public void AddCheckerPath(IChecker<HtmlPath> checker, bool fromBeginningToEnd = true, bool onlyDriectChildren = false, int[] indexes = null)
+        public void AddCheckerPath(IChecker<HtmlElement> checker, bool fromBeginningToEnd = true, bool onlyDriectChildren = false, int[] indexes = null)
         {
             _htmlPathSeg seg = new _htmlPathSeg()
             {
@@ -302,7 +302,7 @@ namespace System.Windows.Forms
 
                             foreach (HtmlElement currentelem in currentElements)
                             {
-                                nextElements.AddRange(currentelem.GetElementsByCheckingText(checker, fromBeginninghtml, onlyDirectChildrenhtml, indexeshtml));
+                                nextElements.AddRange(currentelem.GetElementsByCheckingHtml(checker, fromBeginninghtml, onlyDirectChildrenhtml, indexeshtml));
                             }
                         }
                         break;

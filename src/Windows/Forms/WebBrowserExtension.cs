@@ -100,6 +100,7 @@ namespace System.Windows.Forms
         /// </summary>
         public static void AppendText(this HtmlElement element, string text, int indent, bool newLine = false, bool appendAsChild = false)
         {
+            element.AppendText(text, indent, null, Color.Black, newLine, appendAsChild);
         }
 
         /// <summary>
@@ -256,8 +257,9 @@ namespace System.Windows.Forms
         {
             // The element is looked up by id or name in the document's All collection, and the tag
             // search is scoped to it.
-            var all = document.All[pid];
-            var elements = all.GetElementsByTagName(tag);
+            // Without pid the whole body is searched, and without tag every element in it.
+            var all = pid == null ? document.Body : document.All[pid];
+            var elements = tag == null ? all.All : all.GetElementsByTagName(tag);
             int i = 0;
             foreach (HtmlElement e in elements)
             {
