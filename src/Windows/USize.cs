@@ -2,6 +2,17 @@ using System.Windows.Controls;
 
 namespace System.Windows
 {
+	public static class USizeExtension
+	{
+		/// <summary>
+		/// The size along the orientation: for Vertical, Width is the size's height.
+		/// </summary>
+		public static USize	ToUSize(this Size size, Orientation orientation)
+		{
+			return	new	USize(size,	orientation);
+		}
+	}
+
 	/// <summary>
 	/// Holds a size in orientation-relative terms: Width runs along the orientation axis. For
 	/// Vertical, Size(10,40) is stored as Width 40, Height 10.

@@ -84,14 +84,20 @@ namespace System.Windows.Controls
                         if (basedState == false)
                         {
                             double basedWidth = Math.Min(leftReservedSpace.Width, us.Width);
-                            toBeBasedRect = new URect(leftReservedSpace.X, 0, basedWidth, leftReservedSpace.Height, ori);
+                            // URect takes screen values, so main and cross are swapped back for
+                            // Vertical.
+                            toBeBasedRect = ori == Orientation.Horizontal
+                                ? new URect(leftReservedSpace.X, 0, basedWidth, leftReservedSpace.Height, ori)
+                                : new URect(0, leftReservedSpace.X, leftReservedSpace.Height, basedWidth, ori);
+                            invalidRectStart = i;
                             toBeBasedRect.DynamicSize = true;
                             
                             //Allocate sapce for the newly measured element.
                             leftReservedSpace.X += basedWidth;
                              actualSize.Width += basedWidth;
-                            // Exact equality means the new column consumed all remaining width.
-                            if (leftReservedSpace.X == leftReservedSpace.Width)
+                            // Moving X shrinks Width, so no width left means the new column consumed
+                            // all remaining width.
+                            if (leftReservedSpace.Width == 0)
                             {
                                 basedState = true; growing = false;
                             }
@@ -112,9 +118,11 @@ namespace System.Windows.Controls
                             if (growSize == leftReservedSpace.Width)
                             {//No space is left.
                                 basedState = true;
-                                leftReservedSpace.Width = 0;
                             }
-                            else leftReservedSpace.Width -= growSize;
+                            // The column takes the space: the reserved space moves on (shrinking
+                            // by as much) and the column itself widens.
+                            leftReservedSpace.X += growSize;
+                            toBeBasedRect.Width += growSize;
                             
                             //Rearrange the original sizes and allocation sapces
                             us.Width -= widthCrossed - growSize;//compress it..

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Resources;
+using System.Windows.Resources.Libraries;
 
 namespace System.Windows.Controls.Specific
 {
@@ -34,7 +35,7 @@ namespace System.Windows.Controls.Specific
         {
             // This needs Application.Current, and FindResource throws if the template key is not
             // found.
-            _content = this.ContentTemplate = (DataTemplate)Application.Current.FindResource(Libraries.ContentTemplates.TextedImageKey);
+            _content = this.ContentTemplate = (DataTemplate)Application.Current.FindResource(ContentTemplates.TextedImageKey);
 
         }
 

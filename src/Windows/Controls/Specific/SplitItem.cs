@@ -111,7 +111,10 @@ namespace System.Windows.Controls.Specific
 
             // Along the main axis each child is measured with unlimited space, so the desired
             // width here is the sum of their natural widths.
-            USize rSize = new USize(double.MaxValue, availSize.Height, orientation);
+            // USize takes screen values, so the unlimited main axis is the height for Vertical.
+            USize rSize = orientation == Orientation.Horizontal
+                ? new USize(double.MaxValue, availSize.Height, orientation)
+                : new USize(availSize.Height, double.MaxValue, orientation);
 
             double w = 0;
 
@@ -208,7 +211,7 @@ namespace System.Windows.Controls.Specific
             // The overflow is the desired size minus the final size and the main-axis margins. For
             // example, a desired 300, a final 250 and margins of 10 gives 40 taken from the main
             // child.
-            double delay = this.DesiredSize.Width - finalSize.Width - (orientation == Orientation.Horizontal ? this.Margin.Left + this.Margin.Right : this.Margin.Top+this.Margin.Bottom);
+            double delay = desSize.Width - fSize.Width - (orientation == Orientation.Horizontal ? this.Margin.Left + this.Margin.Right : this.Margin.Top+this.Margin.Bottom);
 
             if (delay > 0 && _elements[mainChildIndex] != null)
             {

@@ -14,7 +14,7 @@ namespace System.Windows.Resources.Libraries
                                                 typeof(ControlTemplate),
                                                 typeof(SplitButtonProperties));
 
-        public static void SetMainButtonTemplate( DependencyObject obj, Button value )
+        public static void SetMainButtonTemplate( DependencyObject obj, ControlTemplate value )
         {
             obj.SetValue( MainButtonTemplateProperty, value );
         }
