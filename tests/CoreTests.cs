@@ -242,6 +242,7 @@ namespace Tests
             public Target(int n, string s = "d") { N = n; S = s; }
             public int N { get; set; }
             public string S { get; set; }
+            public Target Other { get; set; }
             public int Twice(int v, int plus = 0) { return 2 * v + plus; }
             public static int Zero() { return 0; }
         }
@@ -277,6 +278,11 @@ namespace Tests
             Assert.Equal("é", ((Target)all[1]).S);
             Assert.Equal(new[] { "t", "t" }, names);
             Assert.Equal(2, (Xml + Xml).GetObjects().Length);
+            const string head = "<ObjectDescription><using ns=\"Tests\"/><object id=\"t\" type=\"CoreTests+Target\">";
+            var converted = (Target)(head + "<property name=\"N\" ref=\"five\"/></object><object id=\"five\" type=\"long\" value=\"5\"/></ObjectDescription>").GetObject();
+            Assert.Equal(5, converted.N);
+            var e = Assert.Throws<InvalidOperationException>(() => (head + "<property name=\"Other\" ref=\"u.N\"/></object><object id=\"u\" type=\"CoreTests+Target\" ctor=\"1,abc\"/></ObjectDescription>").GetObject());
+            Assert.Equal(System_Extension_Library_Messages.TypeNotMatch, e.Message);
         }
 
         [Fact]
@@ -375,5 +381,10 @@ namespace Tests
     {
         public static int Zero() { return 0; }
         public static int Plus(this CoreTests.Target t, int v) { return t.N + v; }
+    }
+
+    static class System_Extension_Library_Messages
+    {
+        public const string TypeNotMatch = "The value does not match the type.";
     }
 }

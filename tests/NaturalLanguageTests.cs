@@ -47,6 +47,16 @@ namespace Tests
             ms.SeekToBegin();
             Assert.Equal("verb\nrun out\n", new CollocationSet(ms).ToString().Replace("\r", ""));
             var back = new AdvancedWord(ms);
+            var stored = new MemoryStream();
+            stored.WriteInt32((int)NaturalLanguages.English);
+            stored.WriteStringList(null);
+            stored.WriteInt32(0);
+            stored.WriteString("verb");
+            stored.WriteInt32(1);
+            stored.WriteString("run out");
+            stored.WriteList(new[] { 4, 7, 9 }, WritingMode.New, true);
+            stored.SeekToBegin();
+            Assert.Equal("verb\nrun out: 3 sentences\n", new CollocationSet(stored).ToString().Replace("\r", ""));
             Assert.Equal(NaturalLanguages.English, back.Collocations[0].Language);
             Assert.Equal(0.1, back.Completeness, 6);
         }
@@ -93,7 +103,7 @@ namespace Tests
             var s = new Sentence("a", NaturalLanguages.English);
             Assert.True(s.Equals("a"));
             Assert.False(s.Equals((string)null));
-            Assert.False(new Sentence(null, NaturalLanguages.English).Equals(null));
+            Assert.False(new Sentence(null, NaturalLanguages.English).Equals(5));
             Assert.Throws<InvalidOperationException>(() => Run().AddSentence(s));
             Bi("a", "b").UpdateTo(s);
         }

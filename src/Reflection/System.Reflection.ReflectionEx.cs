@@ -866,7 +866,8 @@ namespace System.Reflection
                     switch (refObj._tag)
                     {
                         case 1:
-                            if (objectInfo._type != null && !objectInfo._type.Equals(typeof(object)))
+                            // A path (a.b) is converted at its end, below.
+                            if (refer.Length == 1 && objectInfo._type != null && !objectInfo._type.Equals(typeof(object)))
                                 if (!objectInfo._type.Equals(refObj._type))
                                     objectInfo._obj = refObj._obj.ConvertTo(objectInfo._type);
                                 else objectInfo._obj = refObj._obj;
