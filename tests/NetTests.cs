@@ -96,6 +96,14 @@ namespace Tests
                 Assert.True(done.Wait(10000));
                 Assert.Equal(DownloadState.TimeoutOrStopped, info.Status);
             }
+            using (var server = new LocalHttpServer(ServeData))
+            {
+                var done = new ManualResetEventSlim();
+                object product = null;
+                System.Threading.Model.Workers.DownloadWorker.BeginWork(new System.Threading.Model.ProductInfo(server.Url, p => { product = p.Product; done.Set(); }));
+                Assert.True(done.Wait(10000));
+                Assert.Equal(Data, ((MemoryStream)((DownloadInfo)product).Stream).ToArray());
+            }
         }
 
         [Fact]
@@ -184,7 +192,7 @@ namespace Tests
             using (var good = new LocalProxy("target page"))
             {
                 int dead = LocalHttpServer.FreePort();
-                using (var listing = new LocalHttpServer(c => LocalHttpServer.Send(c, Encoding.UTF8.GetBytes("proxies\n127.0.0.1:" + good.Port + "\n127.0.0.1:" + dead))))
+                using (var listing = new LocalHttpServer(c => { if (c.Request.Url.AbsolutePath.EndsWith("missing")) c.Response.StatusCode = 404; LocalHttpServer.Send(c, Encoding.UTF8.GetBytes("proxies\n127.0.0.1:" + good.Port + "\n127.0.0.1:" + dead)); }))
                 {
                     var pool = new ProxyPool();
                     var hunter = new ProxyHunter(pool, null, 1, new IHtmlAnalyzer[] { new ListingAnalyzer() }, 1);
@@ -194,6 +202,8 @@ namespace Tests
                     hunter.ProxyTested += (s, e) => { tested.Add(e); bothTested.Signal(); };
                     hunter.ProxyCaptured += (s, e) => captured.Add(e);
                     hunter.AddCacheSource(listing.Url, Encoding.UTF8, 1);
+                    // With nothing cached yet, this tests nothing and leaves the address free.
+                    hunter.Hunt("http://target.test/page", 2, false, null);
                     hunter.Hunt("http://target.test/page", 2, true, null);
                     Assert.True(bothTested.Wait(20000));
                     Assert.Equal("GET http://target.test/page HTTP/1.1", good.LastRequestLine);
@@ -211,6 +221,10 @@ namespace Tests
                     reloaded.ProxyTested += (s, e) => again.Signal();
                     reloaded.Hunt("http://target.test/other", 2, false, null);
                     Assert.True(again.Wait(20000));
+                    // A listing that cannot be fetched still ends the update.
+                    reloaded.AddCacheSource(listing.Url + "missing", Encoding.UTF8, 1);
+                    Assert.True(reloaded.UpdateCache("http://target.test/other", null, 2));
+                    Assert.True(SpinWait.SpinUntil(() => !reloaded.IsUpdatingCache, 10000));
                 }
             }
         }

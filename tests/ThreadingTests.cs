@@ -121,6 +121,28 @@ namespace Tests
             Assert.Equal(new object[] { 1, 2, 3 }, finals.OrderBy(x => x));
             Assert.Equal(2, max);
             Assert.Equal(1, processed);
+
+            // An inner worker that finishes inside BeginWork, then one that finishes at once on
+            // another thread: every element runs once and the event fires once.
+            var ran = new List<object>();
+            var sync = new ControlWorker(new ActionWorker(i => { ran.Add(i.Product); i.Callback(); }, false), 2, true);
+            processed = 0;
+            sync.AllProductsProcessed += (s, e) => processed++;
+            sync.BeginWork(new ProductInfo(new[] { 1, 2, 3 }, i => { }));
+            Assert.Equal(new object[] { 1, 2, 3 }, ran);
+            Assert.Equal(1, processed);
+            for (int run = 0; run < 30; run++)
+            {
+                var done = new ConcurrentBag<object>();
+                var quick = new ControlWorker(new ActionWorker(i => i.Callback(), true), 2, true);
+                int fired = 0;
+                quick.AllProductsProcessed += (s, e) => Interlocked.Increment(ref fired);
+                quick.BeginWork(new ProductInfo(new[] { 1, 2, 3, 4, 5 }, i => done.Add(i.Product)));
+                Assert.True(SpinWait.SpinUntil(() => fired > 0, 5000));
+                Thread.Sleep(5);
+                Assert.Equal(new object[] { 1, 2, 3, 4, 5 }, done.OrderBy(x => x));
+                Assert.Equal(1, fired);
+            }
         }
 
         [Fact]

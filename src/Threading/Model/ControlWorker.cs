@@ -46,6 +46,10 @@ namespace System.Threading.Model
         /// </summary>
         private int m_newconcurrency;
         /// <summary>
+        /// 처리 항목을 시작하는 중인가
+        /// </summary>
+        private bool m_starting;
+        /// <summary>
         /// Collection 형식을 지원하는가?
         /// </summary>
         public bool SupportsCollection
@@ -115,44 +119,12 @@ namespace System.Threading.Model
                 //상위 Product Callback을 호출한다.
                 info.Callback();
 
-                ProductInfo pinfo;
-                // This runs after each job finishes. It either hands the freed slot to the next
-                // queued item or releases it.
+                // This runs after each job finishes. It releases the slot, then the freed slot goes to
+                // the next queued item.
                 lock (m_callbacklock)
                 {
-                    //항목 처리 완료에 따른 처리
-                    if (m_count <= m_concurrency && m_idx < m_products.Count)
-                    {
-                        // The finished job's slot passes straight to the next queued item, so
-                        // m_count does not change. The item also gets this callback, so the chain
-                        // continues when it ends.
-                        pinfo = m_products[m_idx++];
-                        pinfo.PushCallback(m_callback);
-
-                        m_innerworker.BeginWork(pinfo);
-
-                        // Once the last queued item is taken, the list is emptied and the index
-                        // reset, so the queue does not grow without bound.
-                        if (m_idx != 0 && m_idx == m_products.Count)
-                        {
-                            m_products.Clear();
-                            m_idx = 0;
-                        }
-                    }
-                    else
-                    {
-                        // Nothing is waiting, so the slot is released.
-                        m_count--;
-                        //처리 중인 항목도 처리할 목록도 없으면 AllProductsProcessed 이벤트를 호출한다.
-                        if (m_count == 0)
-                        {
-                            EventHandler handler = AllProductsProcessed;
-                            if (handler != null)
-                            {
-                                handler(this, EventArgs.Empty);
-                            }
-                        }
-                    }
+                    m_count--;
+                    StartQueued();
                 }
             };
         }
@@ -172,76 +144,69 @@ namespace System.Threading.Model
 
             object prod = productInfo.Product;
             ICollection cprod = prod as ICollection;
-            // With collection support off, or a product that is not an ICollection, the whole
-            // product counts as one job.
-            if (!m_colsupport || cprod == null)
+            lock (m_callbacklock)
             {
-                //지원하지 않거나 Product가 Collection이 아니면
-                //가능하면 처리, 아니면 처리 항목에 추가
-                if (m_count < m_concurrency)
-                {
-                    m_count++;
-                    productInfo.PushCallback(m_callback);
-                    m_innerworker.BeginWork(productInfo);
-                }
-                else
+                // With collection support off, or a product that is not an ICollection, the whole
+                // product counts as one job. Otherwise each element takes its own slot, wrapped in
+                // its own ProductInfo, built from the element and the original info.
+                if (!m_colsupport || cprod == null)
                 {
                     m_products.Add(productInfo);
                 }
-            }
-            else
-            {
-                //동시 수행 가능한 수만큼 처리하고 나머지는 처리 항목에 추가한다.
-                int acount = m_concurrency - m_count;
-                // Each element takes its own slot. For example, with a limit of 4, 1 running and 5
-                // elements, acount is 3: three elements start now and two are queued.
-                if (acount >= cprod.Count)
-                {
-                    foreach (object p in cprod)
-                    {
-                        m_count++;
-
-                        // Each element is wrapped in its own ProductInfo, built from the element
-                        // and the original info.
-                        ProductInfo pinfo = new ProductInfo(p, productInfo);
-                        pinfo.PushCallback(m_callback);
-                        m_innerworker.BeginWork(pinfo);
-                    }
-                }
-                else if (acount > 0)
-                {
-                    foreach (object p in cprod)
-                    {
-                        if (acount-- > 0)
-                        {
-                            m_count++;
-                            ProductInfo pinfo = new ProductInfo(p, productInfo);
-                            pinfo.PushCallback(m_callback);
-                            m_innerworker.BeginWork(pinfo);
-                        }
-                        else
-                        {
-                            //계산하기 복잡해서... 항목 추가시에 생성... ㅜ.ㅜ
-                            m_products.Add(new ProductInfo(p, productInfo));
-                        }
-                    }
-                }
                 else
                 {
-                    //계산하기 복잡해서... 항목 추가시에 생성... ㅜ.ㅜ
                     foreach (object p in cprod)
                     {
-                        // No slot is free, so every element waits in the queue.
                         m_products.Add(new ProductInfo(p, productInfo));
                     }
                 }
+                //동시 수행 가능한 수만큼 처리하고 나머지는 처리 항목에 남긴다.
+                StartQueued();
+            }
+        }
+        /// <summary>
+        /// 처리 항목을 동시 수행 갯수만큼 처리한다. m_callbacklock 안에서 호출된다.
+        /// </summary>
+        private void StartQueued()
+        {
+            // A job that ends inside BeginWork comes back here on the same thread; the loop below
+            // then goes on with the slot it freed.
+            if (m_starting)
+            {
+                return;
+            }
+            m_starting = true;
+            try
+            {
+                while (m_count < m_concurrency && m_idx < m_products.Count)
+                {
+                    // Each started item gets this callback, so the chain continues when it ends.
+                    ProductInfo pinfo = m_products[m_idx++];
+                    m_count++;
+                    pinfo.PushCallback(m_callback);
+                    m_innerworker.BeginWork(pinfo);
+                }
+            }
+            finally
+            {
+                m_starting = false;
             }
 
-            // If earlier completions consumed the whole queue, it is compacted here as well.
-            if (m_idx != 0 && m_idx == m_products.Count)
+            // Once the last queued item is taken, the list is emptied and the index reset, so the
+            // queue does not grow without bound.
+            if (m_idx == m_products.Count)
             {
                 m_products.Clear();
                 m_idx = 0;
+                //처리 중인 항목도 처리할 목록도 없으면 AllProductsProcessed 이벤트를 호출한다.
+                if (m_count == 0)
+                {
+                    EventHandler handler = AllProductsProcessed;
+                    if (handler != null)
+                    {
+                        handler(this, EventArgs.Empty);
+                    }
+                }
             }
         }
         /// <summary>
@@ -252,9 +217,11 @@ namespace System.Threading.Model
         {
             // Stopping drops every queued item; dropped items are never started. Running jobs
             // still release their slots as they end.
-            m_idx = 0;
-
-            m_products.Clear();
+            lock (m_callbacklock)
+            {
+                m_idx = 0;
+                m_products.Clear();
+            }
             m_innerworker.StopWork(callback);
         }
     }

@@ -92,6 +92,17 @@ namespace System.Threading.Model
         {
             //此时，下载已经完成了。
             var dinfo = pinfo.Product as Net.Download.DownloadInfo;
+            // A failed download has nothing to analyse: it reaches the final callback with no output
+            // and its error.
+            if (dinfo.Status != Net.Download.DownloadState.Completed)
+            {
+                pinfo.Product = null;
+                if (dinfo.Status == Net.Download.DownloadState.TimeoutOrStopped)
+                    pinfo.SetTimeout();
+                else
+                    pinfo.SetError(dinfo._exp);
+                return;
+            }
             var html = dinfo.GetString();
             if (m_analyzer.CanAnalyze(html))
             {
@@ -122,7 +133,8 @@ namespace System.Threading.Model
             }
             else
                 pinfo.Product = null;
-            // Reached on every path. Product is null when the analyzer rejects the page.
+            // Reached on every path of a finished download. Product is null when the analyzer rejects
+            // the page.
             pinfo.Callback();
         }
 

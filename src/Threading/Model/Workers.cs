@@ -11,7 +11,7 @@ namespace System.Threading.Model
             {
                 var url = pinfo.Product as string;
                 if (url != null)
-                    info = new DownloadInfo(url,null,new IO.MemoryStream(), 4*1024, 15000);
+                    pinfo.Product = info = new DownloadInfo(url,null,new IO.MemoryStream(), 4*1024, 15000);
             }
             // The download callback recovers this ProductInfo from InternalArgument so that it can
             // signal completion on the same product.
