@@ -159,8 +159,8 @@ namespace System
                 return;
             }
             // Each type is tested in turn and its tag and field order must match
-            // ReadTextValidator; a checker of any other type writes no tag byte at all, leaving
-            // the stream out of step for the reader.
+            // ReadTextValidator; a checker of any other type is written as tag 0, so it reads back
+            // as null and the stream stays in step.
             _validator1 v1;
             if ((v1 = (validator as _validator1)) != null)
             {
@@ -202,6 +202,7 @@ namespace System
                 stream.WriteInt32(v5._startIndex);
                 return;
             }
+            stream.WriteByte(0);
         }
         #endregion
 

@@ -185,6 +185,8 @@ namespace Tests
             var checker = TextChecker.Create(new[] { "x", "y" }, option);
             Assert.True(checker.Check("a<b>yx</b>"));
             Assert.False(checker.Check("x<b>y</b>"));
+            TextChecker.Create(new[] { "z" }, option);
+            Assert.True(checker.Check("a<b>yx</b>"));
         }
 
         [Fact]
@@ -196,6 +198,7 @@ namespace Tests
             ms.WriteStringSearchOption(new StringSearchOption { StartPosition = 1, Target = new[] { "t" }, Mode = StringSearchMode.SequentialAll });
             ms.WriteTextValidator(TextChecker.Create("needle", 3));
             ms.WriteTextValidator(TextChecker.Create(new[] { "a", "b" }, StringSearchMode.All));
+            ms.WriteTextValidator(TextChecker.REGCreate(@"\d+"));
             ms.WriteInt32Range(new Range<int>(-4, 9));
             ms.SeekToBegin();
             var r = ms.ReadStringRetrieveOption();
@@ -207,6 +210,7 @@ namespace Tests
             Assert.True(v.Check("xxxneedle"));
             Assert.False(v.Check("needle"));
             Assert.True(ms.ReadTextValidator().Check("ba"));
+            Assert.Null(ms.ReadTextValidator());
             var range = ms.ReadInt32Range();
             Assert.Equal(-4, range.LowerBound);
             Assert.Equal(9, range.UpperBound);
@@ -260,6 +264,8 @@ namespace Tests
             Assert.Equal(new[] { 1, 2, 3 }, "1,2,3".ConvertTo(typeof(int[])));
             Assert.Equal(new[] { new[] { 1, 2 }, new[] { 3 } }, "1,2;3".ConvertTo(typeof(int[][])));
             Assert.Equal(5L, "long:5".ConvertToBasicObject());
+            Assert.Equal(new List<int> { 1, 2, 3 }, "1,2,3".ConvertTo(typeof(List<int>)));
+            Assert.Equal(new Dictionary<string, int> { { "a", 1 } }, "a,1".ConvertTo(typeof(Dictionary<string, int>)));
             var sb = (StringBuilder)ReflectionEx.GetObject(typeof(StringBuilder).Assembly.Location, "System.Text.StringBuilder");
             Assert.Equal(0, sb.Length);
         }

@@ -65,6 +65,7 @@ namespace Tests
         {
             var host = new MemoryStream();
             var task = Task(host);
+            Assert.Equal(60, task.Timeout);
             task.Scrolling = true;
             task.Commands.Add(new WebCrawlerCommand { Enabled = true, ScriptText = "@ClickByID,next", RetrieveCommand = "@ByIDcontent" });
             task.AddSeed("http://news.test/start");
@@ -87,8 +88,13 @@ namespace Tests
             Assert.True(back.AddLink("http://news.test/c"));
             Assert.Equal("http://news.test/b", Url(back.NextQuery()));
             back.SaveLinks();
+            back.Timeout = 1500;
+            back.MaxFailure = 2;
+            back.SaveInfo(false);
             var third = new WebCrawlerTask("x", host);
             Assert.Equal(2, third.UnprocessedLinkCount);
+            Assert.Equal(1500, third.Timeout);
+            Assert.Equal(2, third.MaxFailure);
             var field = typeof(WebCrawlerTask).GetField("_links", BindingFlags.NonPublic | BindingFlags.Instance);
             var kept = ((IEnumerable)field.GetValue(third)).Cast<object>()
                 .Select(w => (CrawlerData)w.GetType().GetField("Data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w))

@@ -111,7 +111,8 @@ namespace Tests
         [Fact]
         public void WordListsAreShipped()
         {
-            Assert.Contains("the", WordLists.EasyWords);
+            using (new FileStream(Path.Combine(Path.GetDirectoryName(typeof(WordLists).Assembly.Location), "msword.dat"), FileMode.Open, FileAccess.Read))
+                Assert.Contains("the", WordLists.EasyWords);
             Assert.NotEmpty(WordLists.IntermediateWords);
             Assert.NotEmpty(WordLists.DifficultWords);
             Assert.NotEmpty(WordLists.HardWords);

@@ -679,7 +679,7 @@ namespace System.Reflection
                         dynamic ret2 = Activator.CreateInstance(type);
                         foreach (var r in ret)
                         {
-                            ret2.Add(_convertTo(r, argument));
+                            ret2.Add((dynamic)_convertTo(r, argument));
                         }
                         return ret2;
                         #endregion
@@ -694,7 +694,7 @@ namespace System.Reflection
                         dynamic ret2 = Activator.CreateInstance(type);
                         for (int i = 0; i < ret.Length; i += 2)
                         {
-                            ret2.Add(_convertTo(ret[i], key, supportOptionalParameters), _convertTo(ret[i + 1], val, supportOptionalParameters));
+                            ret2.Add((dynamic)_convertTo(ret[i], key, supportOptionalParameters), (dynamic)_convertTo(ret[i + 1], val, supportOptionalParameters));
                         }
                         return ret2;
                         #endregion

@@ -495,9 +495,7 @@ namespace System.Net.Download
                     // set timeout
                     if (EnableTimeOut)
                     {
-                        // The cast applies to TimeOut before the multiplication, so fractional
-                        // seconds are dropped: 2.5 becomes 2000 ms.
-                        _timeoutTimer.Interval = (int)TimeOut * 1000;
+                        _timeoutTimer.Interval = (int)(TimeOut * 1000);
                         // This is the reference time for the wall-clock check in the load poll.
                         _prevTime = DateTime.Now;
                         _timeoutTimer.Start();

@@ -22,7 +22,7 @@ namespace System.Net.Download
         HashSet<string> _known = new HashSet<string>();
         CrawlerDataWrapper _current;
         int _commandIndex;
-        bool _infoChanged = true;
+        byte[] _savedInfo;
         volatile bool _saving;
         object _lock = new object();
 
@@ -35,7 +35,7 @@ namespace System.Net.Download
             Name = name;
             Commands = new List<WebCrawlerCommand>();
             MaxFailure = 3;
-            Timeout = 60000;
+            Timeout = 60;
             _host = host;
             if (host.Length == 0)
             {
@@ -51,11 +51,13 @@ namespace System.Net.Download
                 _records.LoadInfo();
                 _loadInfo(_records[InfoRecord]);
                 _loadLinks(_records[LinksRecord]);
-                _infoChanged = false;
             }
         }
 
         public string Name { get; set; }
+        /// <summary>
+        /// Seconds a page may take, as the crawler's TimeOut.
+        /// </summary>
         public double Timeout { get; set; }
         public bool TimeoutAsFailure { get; set; }
         public bool Scrolling { get; set; }
@@ -312,20 +314,17 @@ namespace System.Net.Download
         }
 
         /// <summary>
-        /// Writes the task's settings and commands into the host stream, when they changed or
-        /// when forced.
+        /// Writes the task's settings and commands into the host stream, when they differ from
+        /// what this task last saved or when forced.
         /// </summary>
         public void SaveInfo(bool force)
         {
-            if (!force && !_infoChanged)
-                return;
             _saving = true;
             try
             {
                 lock (_lock)
                 {
-                    var record = _records[InfoRecord];
-                    record.SetLength(0);
+                    var record = new MemoryStream();
                     record.WriteString(Name, false);
                     record.WriteDouble(Timeout);
                     record.WriteBoolean(TimeoutAsFailure);
@@ -339,9 +338,14 @@ namespace System.Net.Download
                     record.WriteInt32(Commands.Count);
                     foreach (var c in Commands)
                         c.SaveToStream(record);
-                    record.SaveInfo();
+                    var info = record.ToArray();
+                    if (!force && _savedInfo != null && info.SequenceEqual(_savedInfo))
+                        return;
+                    _records[InfoRecord].SetLength(0);
+                    _records[InfoRecord].Write(info, 0, info.Length);
+                    _records[InfoRecord].SaveInfo();
                     _saveList();
-                    _infoChanged = false;
+                    _savedInfo = info;
                 }
             }
             finally

@@ -13,9 +13,7 @@ namespace System.Text.NaturalLanguage
         {
             get
             {
-                // The file is opened read-write although it is only read, so a read-only file or a
-                // file locked by another process makes the getter throw.
-                using (FileStream fs = StreamEx.GetFileStream("msword.dat", FileMode.Open, FileAccess.ReadWrite))
+                using (FileStream fs = StreamEx.GetFileStream("msword.dat", FileMode.Open, FileAccess.Read))
                 {
                     return fs.ReadStringList(true);
                 }
@@ -26,7 +24,7 @@ namespace System.Text.NaturalLanguage
         {
             get
             {
-                using (FileStream fs = StreamEx.GetFileStream("cet4word.dat", FileMode.Open, FileAccess.ReadWrite))
+                using (FileStream fs = StreamEx.GetFileStream("cet4word.dat", FileMode.Open, FileAccess.Read))
                 {
                     return fs.ReadStringList(true);
                 }
@@ -37,7 +35,7 @@ namespace System.Text.NaturalLanguage
         {
             get
             {
-                using (FileStream fs = StreamEx.GetFileStream("cet6words.dat", FileMode.Open, FileAccess.ReadWrite))
+                using (FileStream fs = StreamEx.GetFileStream("cet6words.dat", FileMode.Open, FileAccess.Read))
                 {
                     return fs.ReadStringList(true);
                 }
@@ -48,7 +46,7 @@ namespace System.Text.NaturalLanguage
         {
             get
             {
-                using (FileStream fs = StreamEx.GetFileStream("hardwords.dat", FileMode.Open, FileAccess.ReadWrite))
+                using (FileStream fs = StreamEx.GetFileStream("hardwords.dat", FileMode.Open, FileAccess.Read))
                 {
                     return fs.ReadStringList(true);
                 }
