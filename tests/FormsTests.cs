@@ -161,9 +161,12 @@ namespace Tests
             int calls = 0;
             label.MakeCountDownTimer(1, a => calls++);
             Assert.Equal("00 : 01", label.Text);
+            var zero = new Label();
+            zero.MakeCountDownTimer(0, a => calls++);
             Pump(2600);
             Assert.Equal("00 : 00", label.Text);
-            Assert.Equal(1, calls);
+            Assert.Equal("00 : 00", zero.Text);
+            Assert.Equal(2, calls);
             label.ResetCountDownTimer(5);
             label.ResumeCountDownTimer();
             label.PauseCountDownTimer();
@@ -373,9 +376,14 @@ namespace Tests
                 var picker = new Picker();
                 form.Controls.Add(picker);
                 form.Show();
-                picker.MakeWindowPickUpActivator(form, Pens.Red, null);
+                var picked = new List<IntPtr>();
+                picker.MakeWindowPickUpActivator(form, Pens.Red, picked.Add);
                 Assert.NotNull(picker.BackgroundImage);
+                // A window picked by an earlier press is not reported by a press over the desktop.
+                var registered = (Dictionary<object, object>)typeof(FormExtension).GetField("_registerDict", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                ((object[])registered[picker])[5] = new IntPtr(42);
                 picker.Press();
+                Assert.Empty(picked);
                 Assert.Equal(1.0, form.Opacity);
                 Assert.Throws<ArgumentException>(() => picker.MakeWindowPickUpActivator(form, Pens.Red, null));
             }
@@ -394,8 +402,10 @@ namespace Tests
                 dd.DrawLines(Pens.Red, new[] { new PointF(1, 1), new PointF(5, 9), new PointF(9, 1) });
                 dd.HideDrawingSurface();
                 Assert.False(dd.Visible);
+                dd.ResumeDrawingSurface();
                 dd.CloseDrawingSurface();
                 Assert.False(dd.SurfaceReady);
+                Assert.False(dd.Visible);
                 dd.DrawLine(Pens.Red, new PointF(1, 1), new PointF(2, 2));
             }
         }

@@ -71,7 +71,8 @@ namespace Tests
             Assert.True(info.IsModifierRegistered(0x10Fu));
             Assert.Equal(0, info.GetModifierStatus(0x100u));
             Assert.False(info.IsModified);
-            Assert.Throws<InvalidOperationException>(() => info.RegisterModifier(0x200, 400, new Size(4, 4), 2));
+            var full = Assert.Throws<InvalidOperationException>(() => info.RegisterModifier(0x200, 400, new Size(4, 4), 2));
+            Assert.Contains(InputInfo.MaxModifierCount.ToString(), full.Message);
             info.UnregisterAllModifiers();
 
             info.Install(MouseInstallationOptions.TwoButtonsWithWheel, KeyboardInstallationOptions.OnlyNonModifierKeys);
@@ -79,6 +80,10 @@ namespace Tests
             Assert.NotNull(info.Wheel);
             Assert.Null(info.MiddleButton);
             Assert.NotNull(info.KeyTracer);
+            // No part has acted yet, and the middle and X buttons are not installed.
+            Assert.Equal("00000000000000000000000000000000", info.GetInputCode().ToString());
+            Assert.Equal("", info.GetInputString());
+            Assert.StartsWith("InputCode: ", info.ToString());
             var five = new InputInfo();
             five.Install(MouseInstallationOptions.FiveButtonsWithWheel, KeyboardInstallationOptions.OnlyNonModifierKeys);
             Assert.True(new object[] { five.MiddleButton, five.X1Button, five.X2Button, five.Wheel }.All(p => p != null));

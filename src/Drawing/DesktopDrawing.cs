@@ -114,7 +114,7 @@ namespace	System.Drawing
 			get
 			{
 				// In CompatibleMode the form is hidden, so the flag carries the state.
-				return	_visible	||	_surface.Visible;
+				return	_surface	!=	null	&&	(_visible	||	_surface.Visible);
 			}
 		}
 

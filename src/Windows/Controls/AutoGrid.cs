@@ -69,7 +69,9 @@ namespace System.Windows.Controls
                     // the current column width so they wrap to fit it.
                     if (basedState==true)
                     {
-                        ele.Measure(new Size(toBeBasedRect.Width, double.PositiveInfinity));
+                        ele.Measure(ori == Orientation.Horizontal
+                            ? new Size(toBeBasedRect.Width, double.PositiveInfinity)
+                            : new Size(double.PositiveInfinity, toBeBasedRect.Width));
                     }
                     else
                     {
@@ -129,7 +131,10 @@ namespace System.Windows.Controls
                             actualSize.Width += growSize;
                             for (int j = invalidRectStart; j < i; j++)
                             {
-                                _rects[j].Width += growSize;
+                                if (ori == Orientation.Horizontal)
+                                    _rects[j].Width += growSize;
+                                else
+                                    _rects[j].Height += growSize;
                             }
                         }
                     }

@@ -89,6 +89,8 @@ namespace System.Windows.Forms
                 // Counts down one second per tick. Interval is 1000 ms, so the displayed time
                 // follows the real time only as closely as WinForms timer ticks do.
                 ss = ss.Subtract(new TimeSpan(TimeSpan.TicksPerSecond));
+                if (ss < TimeSpan.Zero)
+                    ss = TimeSpan.Zero;
                 arr[0] = ss;
                 var c = arr[1] as Control;
                 string mm, secc;
@@ -99,9 +101,8 @@ namespace System.Windows.Forms
                     secc = "0" + ss.Seconds.ToString();
                 else secc = ss.Seconds.ToString();
                 c.Text = mm + " : " + secc;
-                // The callback runs when the remaining time is exactly zero, and the timer stops
-                // there. If the timer was created with 0 seconds, the first tick already gives
-                // -1 s, and the callback never runs.
+                // The callback runs when the remaining time reaches zero, and the timer stops there;
+                // a timer created with 0 seconds stops at its first tick.
                 if (ss.TotalSeconds == 0)
                 {
                     tt.Stop();
@@ -310,6 +311,8 @@ namespace System.Windows.Forms
                     arguments[3] = g;
                     Rectangle r = Rectangle.Empty;
                     arguments[4] = r;
+                    // Each press starts with no window picked.
+                    arguments[5] = null;
                     f.Show();
                     // The hotspot is always half the size of the original bitmap. When cursorZoom
                     // is not 1, the zoomed image has a different size, so the hotspot is at half
@@ -342,9 +345,8 @@ namespace System.Windows.Forms
                         g.Dispose();
                         f.Dispose();
                         // arguments[5] is only set when MouseMove found a window other than the
-                        // desktop. If the button is released without such a move, the unboxing
-                        // cast to IntPtr reads null and throws.
-                        if (callback != null)
+                        // desktop; a release without one calls nothing back.
+                        if (callback != null && arguments[5] != null)
                             callback((IntPtr)arguments[5]);
                         parentForm.Opacity = 1;
                         c.Cursor = Cursors.Default;

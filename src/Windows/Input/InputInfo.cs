@@ -391,9 +391,11 @@ namespace System.Windows.Input
             ulong x1 = (ulong)(X1Button != null ? X1Button.GetStatusCode() : 0);
             ulong x2 = (ulong)(X2Button != null ? X2Button.GetStatusCode() : 0);
             ulong wheel = (ulong)(Wheel != null ? Wheel.GetStatusCode() : 0);
-            // When no branch below matches the active part, the button half stays 0 whatever the
-            // button states are.
+            // When no part has acted, or no branch below matches the active part, the button half
+            // stays 0 whatever the button states are.
             ulong btnStatus = 0;
+            if (_actPart == null)
+                return new Key128Bit(btnStatus, GetModificationCode());
             if (_actPart == LeftButton)
             {
                 btnStatus = 1ul | (left << 4) | (right << 8) | (middle << 12) | (x1 << 16) | (x2 << 20) | (wheel << 24);
@@ -484,11 +486,13 @@ namespace System.Windows.Input
         /// Puts the modifier text first. After it comes every other installed part with a non-zero
         /// Status, in the fixed order left, right, middle, X1, X2, wheel, and the active part goes
         /// last even at status 0. For example: "[LeftCtrl_1][RightButton_1][LeftButton_2]". When no
-        /// part matches, only the modifier text is returned.
+        /// part has acted, only the modifier text is returned.
         /// </summary>
         public string GetInputString()
         {
             StringBuilder stb = new StringBuilder();
+            if (_actPart == null)
+                return GetModificationString();
             if (_actPart == LeftButton)
             {
                 if (RightButton != null && RightButton.Status != 0)

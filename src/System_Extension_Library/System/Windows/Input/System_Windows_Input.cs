@@ -135,12 +135,10 @@ namespace System_Extension_Library.System.Windows.Input {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to InputInfo can not have more than ten modifiers..
+        ///   Looks up a localized string similar to InputInfo can not have more than {0} modifiers..
         /// </summary>
         internal static string ERR_InputInfo_MaxNumberOfModifiers {
             get {
-                // The limit of ten appears only in the message text. No count is checked in this
-                // class.
                 return ResourceManager.GetString("ERR_InputInfo_MaxNumberOfModifiers", resourceCulture);
             }
         }
