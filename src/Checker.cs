@@ -492,8 +492,8 @@ namespace System
         /// <param name="option">检查器的匹配方式</param>
         public static ITextChecker Create(string[] targets, StringSearchOption option)
         {
-            //返回一个封装好内容的检查器; the checker keeps its own copy, so the caller's option is
-            //left as it is.
+            //返回一个封装好内容的检查器
+            // The checker keeps its own copy, so the caller's option is left as it is.
             return new _validator4()
             {
                  _option = new StringSearchOption()
