@@ -673,17 +673,17 @@ namespace System
 
         /// <summary>
         /// Writes items of enum1 that have no equal in enum2. The inputs are sorted ascending and
-        /// the enumerators are already positioned on their first item. The walk stops as soon as
-        /// either side runs out.
+        /// the enumerators are already positioned on their first item. Once enum2 runs out, the
+        /// rest of enum1 is written.
         /// </summary>
         public static void SubtractAscArray<T>(IEnumerator<T> enum1, IEnumerator<T> enum2, IList<T> output)
           where T : IComparable
         {
             var m1 = true;
             var m2 = true;
-            while (m1 && m2)
+            while (m1)
             {
-                var diff = enum1.Current.CompareTo(enum2.Current);
+                var diff = m2 ? enum1.Current.CompareTo(enum2.Current) : -1;
                 if (diff < 0)
                 {
                     output.Add(enum1.Current);
@@ -709,9 +709,9 @@ namespace System
         {
             var m1 = true;
             var m2 = true;
-            while (m1 && m2)
+            while (m1)
             {
-                var diff = enum1.Current.CompareTo(enum2.Current);
+                var diff = m2 ? enum1.Current.CompareTo(enum2.Current) : 1;
                 if (diff > 0)
                 {
                     output.Add(enum1.Current);

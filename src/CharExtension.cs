@@ -38,9 +38,7 @@ namespace System
 
         public static bool IsASCII(this char c)
         {
-            // Any value up to 255 counts, so this is true for the whole Latin-1 range, not only 0
-            // to 127.
-            return c <= 255;
+            return c <= 127;
         }
 
         public static bool IsLetterOrDigit(this char c)

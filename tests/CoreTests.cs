@@ -60,6 +60,12 @@ namespace Tests
             output.Clear();
             ArrayOps.SubtractDesArray(Start(6, 4, 2, 1), Start(4, 1), output);
             Assert.Equal(new[] { 6, 2 }, output);
+            output.Clear();
+            ArrayOps.SubtractDesArray(Start(6, 4, 2, 1), Start(6, 4), output);
+            Assert.Equal(new[] { 2, 1 }, output);
+            output.Clear();
+            ArrayOps.SubtractAscArray(Start(1, 2, 5, 7), Start(2), output);
+            Assert.Equal(new[] { 1, 5, 7 }, output);
         }
 
         static IEnumerator<int> Start(params int[] values)
@@ -130,6 +136,7 @@ namespace Tests
         {
             Assert.True('a'.IsASCIILetter());
             Assert.False('中'.IsASCII());
+            Assert.False('é'.IsASCII());
             Assert.Equal(0xB, ((byte)0xAB).LowerHalf());
             Assert.Equal(0xA, ((byte)0xAB).HigherHalf());
             Assert.Equal("0000ABCD", 0xABCDu.ToHex());
@@ -249,6 +256,14 @@ namespace Tests
             public Target Other { get; set; }
             public int Twice(int v, int plus = 0) { return 2 * v + plus; }
             public static int Zero() { return 0; }
+            public void Fail(int v) { throw new FormatException(); }
+        }
+
+        public class Picky
+        {
+            public Picky(int n) { if (n < 0) throw new ArgumentOutOfRangeException(); N = n; }
+            public Picky(string s) { N = s.Length; }
+            public int N;
         }
 
         [Fact]
@@ -258,6 +273,11 @@ namespace Tests
             Assert.Equal(4, t.N);
             Assert.Equal("d", t.S);
             Assert.Equal(14, typeof(Target).InvokeMethod("Twice", t, new[] { "7" }));
+            Assert.IsType<FormatException>(Assert.Throws<TargetInvocationException>(() => typeof(Target).InvokeMethod("Fail", t, new[] { "1" })).InnerException);
+            Assert.Equal(2, ((Picky)typeof(Picky).InvokeConstructor(new[] { "-1" })).N);
+            var pair = (Pair<string, int>)"a,1".ConvertTo(typeof(Pair<string, int>));
+            Assert.Equal("a", pair.Value1);
+            Assert.Equal(1, pair.Value2);
             Assert.True(typeof(Target).HasMethod("Twice"));
             Assert.Equal(0, typeof(Target).GetMethod("Zero").Invoke(null, null, true));
             Assert.Equal(typeof(List<int>), "List<int>".ConvertToType());
@@ -287,6 +307,7 @@ namespace Tests
             const string head = "<ObjectDescription><using ns=\"Tests\"/><object id=\"t\" type=\"CoreTests+Target\">";
             var converted = (Target)(head + "<property name=\"N\" ref=\"five\"/></object><object id=\"five\" type=\"long\" value=\"5\"/></ObjectDescription>").GetObject();
             Assert.Equal(5, converted.N);
+            Assert.Equal(new[] { new Version(1, 2), new Version(3, 4) }, "<ObjectDescription><using ns=\"System\"/><object id=\"a\" type=\"Version[]\"><Version value=\"1.2\"/><Version value=\"3.4\"/></object></ObjectDescription>".GetObject());
             var e = Assert.Throws<InvalidOperationException>(() => (head + "<property name=\"Other\" ref=\"u.N\"/></object><object id=\"u\" type=\"CoreTests+Target\" ctor=\"1,abc\"/></ObjectDescription>").GetObject());
             Assert.Equal(System_Extension_Library_Messages.TypeNotMatch, e.Message);
         }

@@ -117,7 +117,7 @@ namespace System.Reflection
                 }
                 catch
                 {
-                    return null;
+                    continue;
                 }
             }
             return null;
@@ -196,10 +196,9 @@ namespace System.Reflection
                         return true;
                     }
                 }
-                catch
+                catch (Exception e) when (!(e is TargetInvocationException))
                 {
-                    output = null;
-                    return false;
+                    continue;
                 }
             }
             output = null;
@@ -251,10 +250,9 @@ namespace System.Reflection
                         return true;
                     }
                 }
-                catch
+                catch (Exception e) when (!(e is TargetInvocationException))
                 {
-                    output = null;
-                    return false;
+                    continue;
                 }
             }
             output = null;
@@ -726,7 +724,7 @@ namespace System.Reflection
                             else return null;
                             #endregion
                         }
-                        else if (genericType == typeof(Pair<>))//pair
+                        else if (genericType == typeof(Pair<>) || genericType == typeof(Pair<,>))//pair
                         {
                             #region
                             var striped = value.Split(new[] { delimiter });
@@ -756,9 +754,9 @@ namespace System.Reflection
                                 {
                                     var proceed1 = _convertTo(striped[0], subTypes[0], supportOptionalParameters);
                                     var proceed2 = _convertTo(striped[1], subTypes[1], supportOptionalParameters);
-                                    dynamic pair = Activator.CreateInstance(type);
-                                    pair.Value1 = proceed1;
-                                    pair.Value2 = proceed2;
+                                    dynamic pair = Activator.CreateInstance(type, proceed1, proceed2);
+                                    pair.Value1 = (dynamic)proceed1;
+                                    pair.Value2 = (dynamic)proceed2;
                                     return pair;
                                 }
                             }
@@ -1606,7 +1604,7 @@ namespace System.Reflection
                                 }
                         }
                     }
-                    if (done || xtr.IsEmptyElement || xtr.NodeType == XmlNodeType.EndElement)
+                    if (done || tag > 0 && xtr.IsEmptyElement || xtr.NodeType == XmlNodeType.EndElement)
                     {
                         if (curObjPar._tag > 0)
                         {
