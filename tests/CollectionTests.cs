@@ -30,6 +30,10 @@ namespace Tests
             d.CopyTo(pairs, 0);
             Assert.Equal(7, pairs[1].Value);
             Assert.Throws<KeyNotFoundException>(() => d["z"]);
+            d["z"] = 3;
+            Assert.Equal(3, d["z"]);
+            Assert.False(d.Remove(new KeyValuePair<string, int>("z", 4)));
+            Assert.Empty(new ArrayDictionary<string, int>().Keys);
             while (d.Count < ArrayDictionary<string, int>.Capacity) d.Add("k" + d.Count, 0);
             Assert.Throws<InvalidOperationException>(() => d.Insert(0, 1));
         }
@@ -43,6 +47,10 @@ namespace Tests
             Assert.Throws<InvalidOperationException>(() => d.Add("a", 0));
             Assert.True(d.Remove("z"));
             Assert.Equal(2, d.Count);
+            d["b"] = 4;
+            Assert.Equal(4, d["b"]);
+            Assert.False(d.Remove(new KeyValuePair<string, int>("a", 0)));
+            Assert.Equal(3, d.Count);
         }
 
         [Fact]

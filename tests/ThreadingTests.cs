@@ -73,6 +73,8 @@ namespace Tests
             var worker = new ActionWorker(i => { order.Add("work " + i.Product); i.Callback(); }, false);
             worker.BeginWork(info);
             Assert.Equal(new[] { "work p", "final Completed" }, order);
+            info.SetTimeout();
+            Assert.Equal(ProductProcessStatusFlag.Completed, info.ProcessStatus);
             Assert.Throws<InvalidOperationException>(() => info.Cancel());
             var e = Assert.Throws<InvalidOperationException>(() => info.SetError(new Exception()));
             Assert.Contains("Error", e.Message);
@@ -83,6 +85,9 @@ namespace Tests
             var late = new ProductInfo(1, i => order.Add("timeout " + i.Timeout));
             late.SetTimeout();
             Assert.Equal("timeout True", order.Last());
+            var timed = new ProductInfo(2, i => order.Add("timed " + i.ProcessStatus));
+            new ActionWorker(i => { i.SetTimeout(); i.Callback(); }, false).BeginWork(timed);
+            Assert.Equal("timed Error", order.Last());
         }
 
         [Fact]

@@ -47,8 +47,7 @@ namespace System.Collections.Generic
         /// <summary>Gets a collection containing the keys in the dictionary.</summary>
         public ICollection<TKey> Keys
         {
-            // Returns null rather than an empty collection when nothing is stored.
-            get { return _idx == -1 ? null : _keys.Sub(0, _idx + 1); }
+            get { return _keys.Sub(0, _idx + 1); }
         }
         /// <summary>Finds the location of specified key.</summary>
         /// <param name="key">Key to look for.</param>
@@ -118,7 +117,7 @@ namespace System.Collections.Generic
                         _values[i] = value;
                         return;
                     }
-                throw new KeyNotFoundException(GenericResources.ERR_Common_KeyNotFound.Scan(key));
+                Add(key, value);
             }
         }
         /// <summary>Adds an item to the dictionary.</summary>
@@ -138,7 +137,8 @@ namespace System.Collections.Generic
         /// <param name="pair">The pair.</param>
         public bool Remove(KeyValuePair<TKey, TValue> pair)
         {
-            return Remove(pair.Key);
+            var i = IndexOf(pair.Key);
+            return i != -1 && EqualityComparer<TValue>.Default.Equals(_values[i], pair.Value) && Remove(pair.Key);
         }
         /// <summary>Copies the elements to an array, starting at a specified item in the ICollection{T}.</summary>
         /// <param name="array">The destination array.</param>

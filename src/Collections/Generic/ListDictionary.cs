@@ -73,7 +73,7 @@ namespace System.Collections.Generic {
                     }
                 }
 
-                throw new KeyNotFoundException();
+                _list.AddLast(new KeyValuePair<TKey, TValue>(key, value));
             }
         }
 
@@ -102,7 +102,7 @@ namespace System.Collections.Generic {
         }
 
         public bool Remove(KeyValuePair<TKey, TValue> pair) {
-            return Remove(pair.Key);
+            return _list.Remove(pair);
         }
 
         public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator() {

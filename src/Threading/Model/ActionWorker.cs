@@ -33,11 +33,10 @@ namespace System.Threading.Model
             lock (callbacklock)
             {
                 info.Callback();
-                m_count--;
+                Interlocked.Decrement(ref m_count);
                 if (m_count == 0 && m_stopcallback != null)
                 {
-                    m_stopcallback();
-                    m_stopcallback = null;
+                    Interlocked.Exchange(ref m_stopcallback, null)?.Invoke();
                 }
                 else if (m_count < 0)
                 {
@@ -48,16 +47,11 @@ namespace System.Threading.Model
 
         protected override void DoStop(WorkerStoppedCallback callback)
         {
-            // Work is still running, so the stop is reported later from m_callback.
-            if (m_count > 0)
-            {
-                m_stopcallback = callback;
-            }
-            else
-            {
-                callback();
-                m_stopcallback = null;
-            }
+            // The callback is stored first, so a job still running reports the stop from
+            // m_callback; whoever takes it back reports it, once.
+            Interlocked.Exchange(ref m_stopcallback, callback);
+            if (m_count == 0)
+                Interlocked.Exchange(ref m_stopcallback, null)?.Invoke();
         }
 
         protected override void DoWork(ProductInfo productInfo)
@@ -65,8 +59,7 @@ namespace System.Threading.Model
             // The callback is registered before counting, so completion always pairs with an
             // increment.
             productInfo.PushCallback(m_callback);
-            // Incremented outside callbacklock, while m_callback decrements it inside the lock.
-            m_count++;
+            Interlocked.Increment(ref m_count);
             if (m_isasync)
             {
                 // Asynchronous runs go through the delegate thread pool, and the caller returns

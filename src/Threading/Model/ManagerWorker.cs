@@ -98,10 +98,10 @@ namespace System.Threading.Model
                 {
                     m_timeoutCount++;
                 }
-
-                //항목 처리 종료 Callback 호출
-                pinfo.Callback();
             }
+
+            //항목 처리 종료 Callback 호출
+            pinfo.Callback();
         }
         /// <summary>
         /// 작업 처리
@@ -116,13 +116,16 @@ namespace System.Threading.Model
             productInfo.PushCallback(removeProduct);
 
             //프로세스 처리 목록 추가
-            m_productsInProcess.Add(productInfo);
-            // An async product adds two set entries. One such product raises InProcessProductCount
-            // by 2, not 1.
-            IAsyncInfo ainfo = productInfo.Product as IAsyncInfo;
-            if (ainfo != null)
+            lock (m_removelock)
             {
-                m_productsInProcess.Add(ainfo);
+                m_productsInProcess.Add(productInfo);
+                // An async product adds two set entries. One such product raises InProcessProductCount
+                // by 2, not 1.
+                IAsyncInfo ainfo = productInfo.Product as IAsyncInfo;
+                if (ainfo != null)
+                {
+                    m_productsInProcess.Add(ainfo);
+                }
             }
 
             //실제 Worker에 위임

@@ -67,7 +67,9 @@ namespace System.Threading.Model
         public void Callback()
         {
             // Throws InvalidOperationException if the stack is empty, so each pushed callback can
-            // be invoked at most once.
+            // be invoked at most once; after an error or timeout drained it, a worker still
+            // finishing finds nothing left to call.
+            if (m_callbacks.Count == 0 && m_status == ProductProcessStatusFlag.Error) return;
             WorkerCallback callback = m_callbacks.Pop();
             if (callback != null)
                 callback(this);
@@ -109,6 +111,8 @@ namespace System.Threading.Model
             try
             {
                 Monitor.Enter(m_statuslock, ref locktaken);
+                // A product already settled keeps its status.
+                if (m_status != default(ProductProcessStatusFlag)) return;
                 m_timeout = true;
                 m_status = ProductProcessStatusFlag.Error;
                 // Runs the remaining callbacks while holding the status lock; Monitor is
