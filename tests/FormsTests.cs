@@ -80,6 +80,7 @@ namespace Tests
             using (var trail = pts.GetTrailBitmap(Color.Blue))
                 Assert.Equal(bound.Size, trail.Size);
             Assert.Null(new Point[0].GetTrailBitmap(Pens.Black));
+            Assert.Null(new[] { new Point(1, 4) }.GetTrailBitmap(Pens.Black));
         }
 
         [Fact]

@@ -159,7 +159,7 @@ namespace	System.Drawing
 			}
 			else
 			{
-				// The same points go to every monitor's device context.
+				// The same points go to every monitor's device context, each shifted to its screen.
 				foreach	(var	srface	in	_surface.CompatibilitySurfaces)
 					srface.
 						SurfaceGraphics
@@ -252,8 +252,27 @@ namespace	System.Drawing
 
 			// Re-running setup after display or preference changes rebuilds the graphics for the
 			// current screens and composition state.
-			SystemEvents.DisplaySettingsChanged += (o, e) => { _initialize(); };
-			SystemEvents.UserPreferenceChanged	+= (o, e) => { _initialize(); };
+			SystemEvents.DisplaySettingsChanged += _settingsChanged;
+			SystemEvents.UserPreferenceChanged	+= _settingsChanged;
+		}
+
+		void	_settingsChanged(object o, EventArgs e)	{	_initialize();	}
+
+		// The static events would keep a closed surface alive and set it up again.
+		protected override void Dispose(bool disposing)
+		{
+			SystemEvents.DisplaySettingsChanged -= _settingsChanged;
+			SystemEvents.UserPreferenceChanged	-= _settingsChanged;
+			_releaseCompatibilitySurfaces();
+			base.Dispose(disposing);
+		}
+
+		void	_releaseCompatibilitySurfaces()
+		{
+			if	(CompatibilitySurfaces	!=	null)
+				foreach	(var	s	in	CompatibilitySurfaces)
+					s.Dispose();
+			CompatibilitySurfaces	=	null;
 		}
 
 		void	_initialize()
@@ -290,15 +309,20 @@ namespace	System.Drawing
 			}
 			else
 			{
-				// One DC per screen, created from its device name.
+				// One DC per screen, created from its device name. Each DC starts at its screen's
+				// corner, so its graphics are shifted to take desktop coordinates.
+				_releaseCompatibilitySurfaces();
 				CompatibilitySurfaces	= 
 
 					(from	s	in	Screen.AllScreens
 					let	_dc = WindowAPI.CreateDC(null, s.DeviceName, null, IntPtr.Zero)
 					select	new	_compatibleDesktopDrawingSurface
 					{
+						DC = _dc,
 						SurfaceGraphics = Graphics.FromHdc(_dc)
 					}).ToArray();
+				for	(int i = 0; i < CompatibilitySurfaces.Length; i++)
+					CompatibilitySurfaces[i].SurfaceGraphics.TranslateTransform(-Screen.AllScreens[i].Bounds.X, -Screen.AllScreens[i].Bounds.Y);
 			}
 		}
 	}
@@ -307,10 +331,13 @@ namespace	System.Drawing
 	{
 		public Graphics			SurfaceGraphics;
 
+		public	IntPtr	DC;
+
 		public	void Dispose()
 		{
 			if	(SurfaceGraphics != null)
 				SurfaceGraphics.Dispose();
+			WindowAPI.DeleteDC(DC);
 		}
 	}
 

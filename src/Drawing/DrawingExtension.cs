@@ -222,8 +222,8 @@ namespace System.Drawing
         /// <returns>실체화된 Bitmap 객체, 실패하면 null을 리턴해요</returns>
         public static Bitmap GetTrailBitmap(this IList<Point> points, Pen pen)
         {
-            // A null or empty list gives null and not an empty bitmap.
-            if (points == null || points.Count == 0) return null;
+            // A null list, or one with no two points to join, gives null and not an empty bitmap.
+            if (points == null || points.Count < 2) return null;
             Rectangle bound;
             Point[] newPoints = points.GetNormalizedPoints(out bound);
             

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Win32 functions the library calls in user32.dll, dwmapi.dll, gdi32.dll
- * (CreateDC) and kernel32.dll (GlobalMemoryStatus), which do not exist off Windows. Built into
+ * (CreateDC, DeleteDC) and kernel32.dll (GlobalMemoryStatus), which do not exist off Windows. Built into
  * libwin32.so next to the library; System_Extension_Library.dll.config points Mono at it. It
  * answers plainly as a desktop with no other windows would: every point is on the desktop
  * window, whose rectangle is the X screen's; composition is on; memory figures come from
@@ -126,6 +126,11 @@ HANDLE CreateDC(const char *driver, const char *device, const char *output, cons
     static intptr_t next = 0x100;
     (void)driver; (void)device; (void)output; (void)mode;
     return (HANDLE)(next++);
+}
+
+int DeleteDC(HANDLE dc)
+{
+    return dc != 0;
 }
 
 /* kernel32 */

@@ -217,8 +217,7 @@ namespace System.Windows.Controls
         private Stack<Rect> _spaceStack;
         private Rect[] _rects;
         /// <summary>
-        /// Relies on MeasureOverride having run since the last arrange; _rects is cleared here, so
-        /// a second arrange without a measure would throw.
+        /// Arranges the children in the rects of the last measure, which stay for a later arrange.
         /// </summary>
         protected override Size ArrangeOverride(Size finalSize)
         {
@@ -227,7 +226,6 @@ namespace System.Windows.Controls
                 var ele = InternalChildren[i] as FrameworkElement;
                 ele.Arrange(_rects[i]);
             }
-            _rects = null;
             return finalSize;
         }
         /// <summary>

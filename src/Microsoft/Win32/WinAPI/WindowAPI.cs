@@ -59,6 +59,9 @@ namespace Microsoft.Win32.WinAPI
         [DllImport("gdi32.dll")]
         public static extern IntPtr CreateDC(string driver, string device, string output, IntPtr initData);
 
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteDC(IntPtr dc);
+
         [DllImport("user32.dll")]
         static extern IntPtr WindowFromPoint(POINT point);
 

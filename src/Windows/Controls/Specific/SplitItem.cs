@@ -16,11 +16,11 @@ namespace System.Windows.Controls.Specific
         /// <summary>
         /// A Separator must be a Line. It is placed between the two children.
         /// </summary>
-        public static readonly DependencyProperty SeparatorProperty = DependencyProperty.Register("Separator", typeof(Line), typeof(SplitItem));
+        public static readonly DependencyProperty SeparatorProperty = DependencyProperty.Register("Separator", typeof(Line), typeof(SplitItem), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure));
 
-        public static readonly DependencyProperty ChildAProperty = DependencyProperty.Register("ChildA", typeof(UIElement), typeof(SplitItem));
+        public static readonly DependencyProperty ChildAProperty = DependencyProperty.Register("ChildA", typeof(UIElement), typeof(SplitItem), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure));
 
-        public static readonly DependencyProperty ChildBProperty = DependencyProperty.Register("ChildB", typeof(UIElement), typeof(SplitItem));
+        public static readonly DependencyProperty ChildBProperty = DependencyProperty.Register("ChildB", typeof(UIElement), typeof(SplitItem), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure));
 
         /// <summary>
         /// Changing the orientation invalidates measure, arrange and render.
@@ -178,6 +178,12 @@ namespace System.Windows.Controls.Specific
             {
                 h = _sizes[relativeIndex].Height = _sizes[mainChildIndex].Height;
             }
+            else if (double.IsInfinity(h))
+            {
+                // With unlimited cross-axis space the children present set the height.
+                h = 0;
+                foreach (USize s in _sizes) if (s != null) h = Math.Max(h, s.Height);
+            }
 
             availSize.Width = w;
 
@@ -187,7 +193,7 @@ namespace System.Windows.Controls.Specific
         }
 
         /// <summary>
-        /// Relies on _sizes and _elements from the last measure, and clears them at the end.
+        /// Relies on _sizes and _elements from the last measure, which stay for a later arrange.
         /// </summary>
         protected override Size ArrangeOverride(Size finalSize)
         {
@@ -213,11 +219,6 @@ namespace System.Windows.Controls.Specific
             // child.
             double delay = desSize.Width - fSize.Width - (orientation == Orientation.Horizontal ? this.Margin.Left + this.Margin.Right : this.Margin.Top+this.Margin.Bottom);
 
-            if (delay > 0 && _elements[mainChildIndex] != null)
-            {
-                _sizes[mainChildIndex].Width -= delay;
-            }
-
             double left = 0;
 
             double top = 0;
@@ -227,7 +228,10 @@ namespace System.Windows.Controls.Specific
                 // Slots with a null element are skipped, so a missing child takes no space.
                 if (_sizes[i] != null)
                 {
-                    Size size = _sizes[i];
+                    USize usize = new USize(_sizes[i]);
+                    // The main child takes the overflow, down to zero width.
+                    if (i == mainChildIndex && delay > 0) usize.Width = Math.Max(0, usize.Width - delay);
+                    Size size = usize;
 
                     _elements[i].Arrange(new Rect(left, top, size.Width, size.Height));
 
@@ -241,10 +245,6 @@ namespace System.Windows.Controls.Specific
                     }
                 }
             }
-
-            _elements = null;
-
-            _sizes = null;
 
             return finalSize;
         }
