@@ -63,6 +63,15 @@ namespace Tests
                 SpinWait.SpinUntil(() => fresh.Status == DownloadState.Completed, 10000);
                 Assert.Equal(Data.Length, fresh.GetString().Length);
             }
+            using (var plain = new LocalHttpServer(c => LocalHttpServer.Send(c, Data)))
+            {
+                var part = new MemoryStream();
+                part.Write(Data, 0, 4000);
+                var ended = new ManualResetEventSlim();
+                DownloadEx.BeginDownload(new DownloadInfo(plain.Url, null, part, 1024, 5000), i => ended.Set(), null);
+                Assert.True(ended.Wait(10000));
+                Assert.Equal(Data, part.ToArray());
+            }
         }
 
         [Fact]
@@ -138,6 +147,7 @@ namespace Tests
             Assert.Equal(6, stat.HostSpecifiedStatistic["a.org"].TotalTime / 2);
             Assert.False(pool.ReportFailure(new Proxy("127.0.0.9", 9), "a.org"));
             Assert.True(pool.ReportFailure(slow, "b.net"));
+            Assert.True(pool.ReportFailure(null, "a.org"));
             Assert.Equal(0, pool.First(x => x.ProxyUri == slow.Address).HostSpecifiedStatistic["b.net"].Variance);
             Assert.Equal(fast, pool.Pick("a.org"));
 

@@ -440,9 +440,11 @@ namespace System.Net.Download
 
 		public void Pause()
 		{
-			this._status = WebCrawlerMessages.Status_Pausing;
+			// With no query running (paused or completed) nothing would finish the pause, so it
+			// is paused at once.
+			this._status = this._status == WebCrawlerMessages.Status_InProgress || this._status == WebCrawlerMessages.Status_Pausing ? WebCrawlerMessages.Status_Pausing : WebCrawlerMessages.Status_Paused;
 			if (this.MessageGenerated != null)
-				this.MessageGenerated(WebCrawlerMessages.Status_Pausing, null);
+				this.MessageGenerated(this._status, null);
 		}
 
 		/// <summary>

@@ -139,6 +139,13 @@ namespace System.Net.Download
                 }
                 DateTime begin = DateTime.Now;
                 item._response = response = (HttpWebResponse)request.GetResponse();
+                if (item._beginlen != 0 && response.StatusCode != HttpStatusCode.PartialContent)
+                {
+                    // The server ignored the range and sends the whole body, which replaces the
+                    // bytes already in the stream.
+                    totalsr.SetLength(0);
+                    item._beginlen = item._finishlen = 0;
+                }
                 // _restime measures only the time until response headers arrive, in milliseconds.
                 item._restime = (Int32)(DateTime.Now - begin).TotalMilliseconds;
                 if (progressChanged != null)

@@ -543,7 +543,7 @@ namespace System.Net.Download
 
                 // record import query list
                 // "currQueryList == null" also has the functionality to "isolate" a query
-                if (queries.Length > 1) _currQueryList = queries;
+                _currQueryList = queries.Length > 1 ? queries : null;
                 // The lock is re-entered on the same thread inside BeginQuery(string).
                 BeginQuery(firstQuery);
             }

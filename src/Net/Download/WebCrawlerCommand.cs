@@ -20,8 +20,8 @@ namespace System.Net.Download
 				if (rstr.StartsWith("@ByID"))
 				{
 					// Substring(5) removes the five character "@ByID" prefix before trimming the
-					// element id.
-					result = browser.Document.All[rstr.Substring(5).Trim()].InnerHtml;
+					// element id. An id not in the page gives null.
+					result = browser.Document.All[rstr.Substring(5).Trim()]?.InnerHtml;
 				}
 			}
 			else if (_rcmdtype == 2)

@@ -313,16 +313,19 @@ namespace System.Net.Proxy
             }
 
             ProxyPoolItem item;
-            // The check and the add are not under the same lock, so two first reports for one
-            // address can race and the second Add will throw.
-            if (!_proxyaddrs.ContainsKey(addr))                 //代理的名字不包含在已知地址列表中
+            // The check and the add share the add lock, so two first reports for one address
+            // make one item.
+            lock (m_addlock)
             {
-                item = new ProxyPoolItem(proxy);
-                _add(item, addr);
-            }
-            else
-            {
-                item = _proxyaddrs[addr];
+                if (!_proxyaddrs.ContainsKey(addr))                 //代理的名字不包含在已知地址列表中
+                {
+                    item = new ProxyPoolItem(proxy);
+                    _add(item, addr);
+                }
+                else
+                {
+                    item = _proxyaddrs[addr];
+                }
             }
 
             item._report(host, length, time, reliability);
@@ -360,14 +363,17 @@ namespace System.Net.Proxy
             }
 
             ProxyPoolItem item;
-            if (!_proxyaddrs.ContainsKey(addr))
+            lock (m_addlock)
             {
-                item = new ProxyPoolItem(ditem.Proxy);
-                _add(item, addr);
-            }
-            else
-            {
-                item = _proxyaddrs[addr];
+                if (!_proxyaddrs.ContainsKey(addr))
+                {
+                    item = new ProxyPoolItem(ditem.Proxy);
+                    _add(item, addr);
+                }
+                else
+                {
+                    item = _proxyaddrs[addr];
+                }
             }
 
             int len = ditem.Length;
@@ -392,9 +398,9 @@ namespace System.Net.Proxy
         /// <returns>有此代理记录返回true,否则返回false。</returns>
         public bool ReportFailure(Proxy proxy, string host)
         {
-            // A null proxy throws here. Unknown proxies are not added; the method just returns
-            // false.
-            string addr = proxy.Address.AbsoluteUri;
+            // A null proxy is the direct connection, recorded as "noproxy". Unknown proxies are
+            // not added; the method just returns false.
+            string addr = proxy == null ? "noproxy" : proxy.Address.AbsoluteUri;
             if (!_proxyaddrs.ContainsKey(addr)) return false;
             ProxyPoolItem item = _proxyaddrs[addr];
             item._reportfail(host);

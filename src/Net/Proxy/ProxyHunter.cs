@@ -82,22 +82,28 @@ namespace System.Net.Proxy
 					if (downloadInfo.Proxy != null)
 					{
 						// A success resets the consecutive failure count to zero.
-						if (!m_proxyCache.ContainsKey(downloadInfo.Proxy)) { m_proxyCache.Add(downloadInfo.Proxy, 0); }
-						else { m_proxyCache[downloadInfo.Proxy] = 0; }
+						lock (m_proxyCache)
+						{
+							if (!m_proxyCache.ContainsKey(downloadInfo.Proxy)) { m_proxyCache.Add(downloadInfo.Proxy, 0); }
+							else { m_proxyCache[downloadInfo.Proxy] = 0; }
+						}
 					}
 					if (this.m_pool != null) { this.m_pool.Report(downloadInfo); }
 				}
 				else if (!wasSuccess)
 				{
-					if (this.m_proxyCache.ContainsKey(downloadInfo.Proxy))
+					lock (m_proxyCache)
 					{
-						// Only proxies already cached are counted; once the count exceeds
-						// m_maxCacheFailure the proxy is dropped, so with a limit of 2 the third
-						// straight failure removes it.
-						m_proxyCache[downloadInfo.Proxy]++;
-						if (m_proxyCache[downloadInfo.Proxy] > m_maxCacheFailure)
+						if (this.m_proxyCache.ContainsKey(downloadInfo.Proxy))
 						{
-							this.m_proxyCache.Remove(downloadInfo.Proxy);
+							// Only proxies already cached are counted; once the count exceeds
+							// m_maxCacheFailure the proxy is dropped, so with a limit of 2 the third
+							// straight failure removes it.
+							m_proxyCache[downloadInfo.Proxy]++;
+							if (m_proxyCache[downloadInfo.Proxy] > m_maxCacheFailure)
+							{
+								this.m_proxyCache.Remove(downloadInfo.Proxy);
+							}
 						}
 					}
 
@@ -217,11 +223,12 @@ namespace System.Net.Proxy
 
 				if (collection != null)
 				{
-					foreach (var item in collection)
-					{
-						if (!m_proxyCache.ContainsKey(item)) { m_proxyCache.Add(item, 0); }
-					}
-					this.m_innerHunt(testurl, this.m_proxyCache.Keys.ToArray(), concurrency);
+					lock (m_proxyCache)
+						foreach (var item in collection)
+						{
+							if (!m_proxyCache.ContainsKey(item)) { m_proxyCache.Add(item, 0); }
+						}
+					this.m_innerHunt(testurl, this.m_proxyCacheKeys, concurrency);
 				}
 
 				// Cleared before replaying so the queued Hunt calls below test instead of queueing
@@ -252,16 +259,28 @@ namespace System.Net.Proxy
 		/// </summary>
 		public void Hunt(string testurl, int testConcurrency, bool updatesCache, Proxy updateProxy)
 		{
-			if (this.m_isupdatingcache)
+			// The update callback reads and clears the queue under the same lock.
+			lock (m_updatelock)
 			{
-				m_temptesturls.Add(new object[] { testurl, testConcurrency });
-				return;
+				if (this.m_isupdatingcache)
+				{
+					m_temptesturls.Add(new object[] { testurl, testConcurrency });
+					return;
+				}
 			}
 
 			if (!updatesCache || !this.UpdateCache(testurl, updateProxy, testConcurrency))
 			{
-				this.m_innerHunt(testurl, this.m_proxyCache.Keys.ToArray(), testConcurrency);
+				this.m_innerHunt(testurl, this.m_proxyCacheKeys, testConcurrency);
 			}
+		}
+
+		/// <summary>
+		/// The cached proxies, read under the cache's own lock, which test results take too.
+		/// </summary>
+		private Proxy[] m_proxyCacheKeys
+		{
+			get { lock (m_proxyCache) return this.m_proxyCache.Keys.ToArray(); }
 		}
 		public void AddCacheSource(string url, Text.Encoding encoding, double interval)
 		{
@@ -275,10 +294,11 @@ namespace System.Net.Proxy
 		/// </summary>
 		public void UpdateCache(params Proxy[] proxys)
 		{
-			foreach (var item in proxys)
-			{
-				if (!m_proxyCache.ContainsKey(item)) { m_proxyCache.Add(item, 0); }
-			}
+			lock (m_proxyCache)
+				foreach (var item in proxys)
+				{
+					if (!m_proxyCache.ContainsKey(item)) { m_proxyCache.Add(item, 0); }
+				}
 		}
 
 		/// <summary>
@@ -321,7 +341,7 @@ namespace System.Net.Proxy
 		/// </summary>
 		private void m_worker2inner_AllProductsProcessed(object sender, EventArgs e)
 		{
-			this.m_worker2collection.Remove((sender as ControlWorker).Argument as string);
+			lock (m_huntlock) this.m_worker2collection.Remove((sender as ControlWorker).Argument as string);
 		}
 
 		/// <summary>
@@ -383,11 +403,14 @@ namespace System.Net.Proxy
 		/// </summary>
 		public void SaveCache(System.IO.Stream cacheStream)
 		{
-			cacheStream.WriteInt32(this.m_proxyCache.Count);
-			foreach (var item in this.m_proxyCache)
+			lock (m_proxyCache)
 			{
-				cacheStream.WriteProxy(item.Key);
-				cacheStream.WriteInt32(item.Value);
+				cacheStream.WriteInt32(this.m_proxyCache.Count);
+				foreach (var item in this.m_proxyCache)
+				{
+					cacheStream.WriteProxy(item.Key);
+					cacheStream.WriteInt32(item.Value);
+				}
 			}
 			cacheStream.WriteInt32(this.m_lastupdateRecord.Count);
 			foreach (var item in this.m_lastupdateRecord)
