@@ -294,7 +294,7 @@ namespace Tests
 
         class DrawList : ListBoxView
         {
-            public void Draw(Graphics g, int index) { OnDrawItem(new DrawItemEventArgs(g, Font, new Rectangle(0, index * ItemHeight, 200, ItemHeight), index, DrawItemState.Default)); }
+            public void Draw(Graphics g, int index, int width = 200) { OnDrawItem(new DrawItemEventArgs(g, Font, new Rectangle(0, index * ItemHeight, width, ItemHeight), index, DrawItemState.Default)); }
         }
 
         [Fact]
@@ -307,7 +307,13 @@ namespace Tests
             list.AddItemWithKey("long", item);
             using (var bmp = new Bitmap(200, 40))
             using (var g = Graphics.FromImage(bmp))
+            {
                 list.Draw(g, 1);
+                var text = (RectangleF)typeof(ListBoxViewItem).GetProperty("TextRectangle", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(item);
+                var image = (RectangleF)typeof(ListBoxViewItem).GetProperty("ImageRectangle", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(item);
+                Assert.Equal(image.Right + list.ImagePadding.Right, text.X);
+                list.Draw(g, 1, 20);
+            }
             var rect = (RectangleF)typeof(ListBoxViewItem).GetProperty("ImageRectangle", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(item);
             Assert.Equal(16, rect.Y);
             Assert.Equal(16, rect.Height);
@@ -337,6 +343,10 @@ namespace Tests
             Assert.Equal(new[] { "a", "b", "C" }, lv.Items.Cast<ListViewItem>().Select(i => i.Text));
             lv.Click(0);
             Assert.Equal(new[] { "C", "b", "a" }, lv.Items.Cast<ListViewItem>().Select(i => i.Text));
+            lv.Columns.Add("note");
+            lv.Items[0].SubItems.Add("z");
+            lv.Click(2);
+            Assert.Equal("C", lv.Items[2].Text);
             }
         }
 

@@ -44,6 +44,8 @@ namespace Tests
             var slow = new InputButton(400, new Size(4, 4), 3);
             Press(slow, Now - 1200, false);
             Assert.Equal(ButtonStatus.Up, Press(slow, Now - 100, true));
+            Assert.Equal(ButtonStatus.Down, Press(slow, Now - 50, false));
+            Assert.Equal(ButtonStatus.Click, Press(slow, Now - 40, true));
         }
 
         [Fact]
@@ -58,6 +60,8 @@ namespace Tests
             Assert.Equal(1, w.ContinualRollCount);
             Assert.Equal(-120, w.WheelDelta);
             Assert.Equal((byte)MouseWheelStatus.Down, w.GetStatusCode());
+            w.Update(0xFFFFFF00u, Point.Empty, (int)MouseWheelStatus.Up, 120);
+            Assert.Equal(MouseWheelStatus.Nothing, w.Status);
             w.Reset();
             Assert.Equal(MouseWheelStatus.Nothing, w.Status);
         }
@@ -104,10 +108,12 @@ namespace Tests
             Assert.True(new InputCommand(ActionType.Run, "true").Execute());
             Assert.False(new InputCommand(ActionType.Hotkey, "Copy").Execute());
             Assert.Throws<ArgumentException>(() => new InputCommand(ActionType.Hotkey, "Nope").Execute());
-            Clipboard.SetText("picked");
-            var show = new InputCommand(ActionType.ShowMessageBox, "got " + InputCommand.ClipBoardDelegate);
-            show.Execute();
-            Assert.Equal("got picked", show.Arguments);
+            var picked = new InputCommand(ActionType.Dll, dll + ",Tests.DllTarget,Run," + InputCommand.ClipBoardDelegate);
+            Clipboard.SetText("first");
+            picked.Execute();
+            Clipboard.SetText("second");
+            picked.Execute();
+            Assert.Equal(new[] { "none", "x", "first", "second" }, DllTarget.Calls);
             Assert.Equal(5u, InputSimulator.SendInput(WindowAPI.GetActiveWindow(), CommonShortcut.Paste, new Point(10, 10)));
 
             var ms = new MemoryStream();

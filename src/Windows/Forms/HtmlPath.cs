@@ -211,6 +211,8 @@ namespace System.Windows.Forms
                                     foreach (string Id in currentids)
                                         nextElements.Add(currentelem.All[Id]);
                                 }
+                            // An id absent under an element gives no entry.
+                            nextElements.RemoveAll(n => n == null);
                         }
                         break;
                     case _htmlPathSegType.TagName:

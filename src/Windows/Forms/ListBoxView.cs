@@ -160,8 +160,8 @@ namespace System.Windows.Forms
             item.m_imgrect = dest;
             g.DrawImage(img, dest, new RectangleF(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
             SizeF size = g.MeasureString(item.Text, Font);
-            // Text starts after the unscaled image width, even when ZoomImage shrinks the image.
-            float start = dest.Left + img.Width + ImagePadding.Right/*左边距*/;
+            // Text starts after the image as drawn, zoomed or not.
+            float start = dest.Left + width + ImagePadding.Right/*左边距*/;
             PointF ptstart = new PointF(start, e.Bounds.Top + (ItemHeight - size.Height) / 2);
 
             float reserve;
@@ -180,7 +180,7 @@ namespace System.Windows.Forms
                 // 100px of overrun plus a 15px suspension at 10px per char cuts about 11 chars.
                 float avg = size.Width / item.Text.Length;
                 reserve += m_susize.Width;
-                int reserveexc = Math.Min(item.Text.Length, item.Text.Length - (int)(reserve / avg) + 1);
+                int reserveexc = Math.Max(0, Math.Min(item.Text.Length, item.Text.Length - (int)(reserve / avg) + 1));
                 string content = item.Text.Substring(0, reserveexc) + m_suspension;
                 size = g.MeasureString(content, Font);
                 reserve = e.Bounds.Right - InternalMargin.Right - start;
@@ -200,9 +200,8 @@ namespace System.Windows.Forms
                 }
                 else
                 {
-                    // Shrinks until it fits; if no prefix fits, reserveexc falls below zero and
-                    // Substring throws.
-                    while (size.Width > reserve)
+                    // Shrinks until it fits; if no prefix fits, only the suspension points are drawn.
+                    while (size.Width > reserve && reserveexc > 0)
                     {
                         content = item.Text.Substring(0, --reserveexc) + m_suspension;
                         size = g.MeasureString(content, Font);

@@ -84,8 +84,9 @@ namespace System.Windows.Forms
             ListViewItem listviewX = (ListViewItem)x;
             ListViewItem listviewY = (ListViewItem)y;
 
-            // Compare the two items.
-            compareResult = ObjectCompare.Compare(listviewX.SubItems[ColumnToSort].Text, listviewY.SubItems[ColumnToSort].Text);
+            // Compare the two items. A row without that column sorts as empty text.
+            compareResult = ObjectCompare.Compare(listviewX.SubItems.Count > ColumnToSort ? listviewX.SubItems[ColumnToSort].Text : string.Empty,
+                listviewY.SubItems.Count > ColumnToSort ? listviewY.SubItems[ColumnToSort].Text : string.Empty);
 
             // Calculate correct return value based on object comparison.
             if (OrderOfSort == SortOrder.Ascending)

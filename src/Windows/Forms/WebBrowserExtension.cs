@@ -122,9 +122,9 @@ namespace System.Windows.Forms
             if (font != null)
             {
                 child.SetAttribute("face", font.Name);
-                // The font size is written as the point size in text form, e.g. 9 for a 9-point
-                // font.
-                child.SetAttribute("size", font.Size);
+                // The size attribute takes the 1 to 7 scale (8, 10, 12, 14, 18, 24 and 36 points);
+                // the point size goes to the nearest step, e.g. 2 for a 9-point font.
+                child.SetAttribute("size", (1 + new[] { 9f, 11f, 13f, 16f, 21f, 30f }.Count(s => font.SizeInPoints >= s)).ToString());
             }
             // Color.Name gives a known color name such as Red, or a hex form for colors built from
             // values.
@@ -259,6 +259,8 @@ namespace System.Windows.Forms
             // search is scoped to it.
             // Without pid the whole body is searched, and without tag every element in it.
             var all = pid == null ? document.Body : document.All[pid];
+            // An id not in the page leaves nothing to click.
+            if (all == null) return;
             var elements = tag == null ? all.All : all.GetElementsByTagName(tag);
             int i = 0;
             foreach (HtmlElement e in elements)

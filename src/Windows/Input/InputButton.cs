@@ -152,6 +152,13 @@ namespace System.Windows.Input
                         {
                             Status = ButtonStatus.MultipleDown;
                         }
+                        else
+                        {
+                            // After an Up or Nothing a quick press starts a new sequence.
+                            ImmediateSubmit = false;
+                            _clickLevel = 1;
+                            Status = ButtonStatus.Down;
+                        }
                     }
                     else
                     {

@@ -47,28 +47,30 @@ namespace System.Windows.Input {
 
         public bool Execute() {
             string selectedText = null;
-            if(Arguments.Contains(ClipBoardDelegate)) {
+            // The placeholder stays in Arguments, so each run takes the selection of the moment.
+            string arguments = Arguments;
+            if(arguments.Contains(ClipBoardDelegate)) {
                 if(StringEx.IsNullOrEmpty(selectedText))
                     selectedText = WindowAPI.GetSelectedTextOfActiveWindow();
 
-                Arguments = Arguments.Replace(ClipBoardDelegate, selectedText);
+                arguments = arguments.Replace(ClipBoardDelegate, selectedText);
             }
 
             switch(ActionType) {
                 case ActionType.ShowMessageBox:
-                    Console.WriteLine(Arguments);
+                    System.Windows.Forms.MessageBox.Show(arguments);
                     break;
                 case ActionType.Hotkey:
                     CommonShortcut cs =
-                        (CommonShortcut)Enum.Parse(typeof(CommonShortcut), Arguments);
+                        (CommonShortcut)Enum.Parse(typeof(CommonShortcut), arguments);
 
                     InputSimulator.SendInput(WindowAPI.GetActiveWindow(), cs, System.Windows.Forms.Cursor.Position);
                     break;
                 case ActionType.Run:
 
-                    return Process.Start(Arguments) != null;
+                    return Process.Start(arguments) != null;
                 case ActionType.Dll:
-                    string[] args = Arguments.Split(new string[] { InputCommand.ArgumentSeparator }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] args = arguments.Split(new string[] { InputCommand.ArgumentSeparator }, StringSplitOptions.RemoveEmptyEntries);
 
                     try {
                         var k = ReflectionEx.GetObject(args[0], args[1]);
@@ -78,10 +80,10 @@ namespace System.Windows.Input {
                         return false;
                     }
                 case ActionType.KeyStroke:
-                    System.Windows.Forms.SendKeys.Send(Arguments);
+                    System.Windows.Forms.SendKeys.Send(arguments);
                     return true;
                 case ActionType.InputStroke:
-                    string[] strokes = Arguments.Split(new char[] { '{', '}' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] strokes = arguments.Split(new char[] { '{', '}' }, StringSplitOptions.RemoveEmptyEntries);
 
                     foreach(string stroke in strokes) {
                         string[] parts = stroke.Split(new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries);

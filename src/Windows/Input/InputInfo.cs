@@ -18,7 +18,7 @@ namespace System.Windows.Input
         private bool _error = false;
         private InputPart _actPart = null;
         private InputPart _prevActPart = null;
-        private uint _lparam = 0;
+        private nint _lparam = 0;
         private uint _wparam = 0;
         private ushort _latestInputMessage = 0;
         private nuint _extraMessage = 0;

@@ -52,8 +52,9 @@ namespace System.Windows.Input
             {
                 // Status decays to Nothing once the elapsed ticks times 0.6 exceed RollSpeed.
                 // Example: with RollSpeed 500, the reset comes more than about 833 ms after
-                // TimeStamp. Reading Status, and so ToString, can change the stored state.
-                if ((System.Environment.TickCount - (long)this.TimeStamp) * 0.6 > RollSpeed)
+                // TimeStamp. Reading Status, and so ToString, can change the stored state. Both
+                // sides are taken as Int32, so the difference stays right when the tick count wraps.
+                if ((System.Environment.TickCount - (Int32)this.TimeStamp) * 0.6 > RollSpeed)
                 {
                     _status = MouseWheelStatus.Nothing;
                 }
