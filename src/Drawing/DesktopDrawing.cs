@@ -312,9 +312,10 @@ namespace	System.Drawing
 				// One DC per screen, created from its device name. Each DC starts at its screen's
 				// corner, so its graphics are shifted to take desktop coordinates.
 				_releaseCompatibilitySurfaces();
+				var	screens	=	Screen.AllScreens;
 				CompatibilitySurfaces	= 
 
-					(from	s	in	Screen.AllScreens
+					(from	s	in	screens
 					let	_dc = WindowAPI.CreateDC(null, s.DeviceName, null, IntPtr.Zero)
 					select	new	_compatibleDesktopDrawingSurface
 					{
@@ -322,7 +323,7 @@ namespace	System.Drawing
 						SurfaceGraphics = Graphics.FromHdc(_dc)
 					}).ToArray();
 				for	(int i = 0; i < CompatibilitySurfaces.Length; i++)
-					CompatibilitySurfaces[i].SurfaceGraphics.TranslateTransform(-Screen.AllScreens[i].Bounds.X, -Screen.AllScreens[i].Bounds.Y);
+					CompatibilitySurfaces[i].SurfaceGraphics.TranslateTransform(-screens[i].Bounds.X, -screens[i].Bounds.Y);
 			}
 		}
 	}

@@ -755,8 +755,6 @@ namespace System.Reflection
                                     var proceed1 = _convertTo(striped[0], subTypes[0], supportOptionalParameters);
                                     var proceed2 = _convertTo(striped[1], subTypes[1], supportOptionalParameters);
                                     dynamic pair = Activator.CreateInstance(type, proceed1, proceed2);
-                                    pair.Value1 = (dynamic)proceed1;
-                                    pair.Value2 = (dynamic)proceed2;
                                     return pair;
                                 }
                             }

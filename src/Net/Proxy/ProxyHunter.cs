@@ -223,11 +223,7 @@ namespace System.Net.Proxy
 
 				if (collection != null)
 				{
-					lock (m_proxyCache)
-						foreach (var item in collection)
-						{
-							if (!m_proxyCache.ContainsKey(item)) { m_proxyCache.Add(item, 0); }
-						}
+					this.UpdateCache(collection);
 					this.m_innerHunt(testurl, this.m_proxyCacheKeys, concurrency);
 				}
 
