@@ -50,9 +50,9 @@ namespace System.Collections.Generic
         /// <param name="count"></param>
         public static void AddRange<T>(this IList<T> srcList, IList<T> list, int startIndex, int count)
         {
-            // lm is the exclusive end, e.g. start 2 and count 3 copy items 2, 3 and 4; a range
+            // end is exclusive, e.g. start 2 and count 3 copy items 2, 3 and 4; a range
             // past list.Count throws partway, leaving the earlier items already added.
-            for (int i = startIndex, lm = startIndex + count; i < lm; i++)
+            for (int i = startIndex, end = startIndex + count; i < end; i++)
             {
                 //Add the loop item into srcList
                 srcList.Add(list[i]);

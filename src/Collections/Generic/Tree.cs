@@ -16,7 +16,7 @@ namespace System.Collections.Generic
         /// Stays null until a child is added or Nodes is set, so the Nodes getter can return null.
         /// </summary>
         Tree<T> _parent;//父级
-        List<Tree<T>> _nlist;//子级
+        List<Tree<T>> _children;//子级
         /// <summary>
         /// 数据值
         /// </summary>
@@ -65,33 +65,33 @@ namespace System.Collections.Generic
             {
                 return true;
             }
-            var n = TreeEx.GetBreadthFirstEnumerator<T>(this);
-            var m = TreeEx.GetBreadthFirstEnumerator<T>(other);
+            var thisNodes = TreeEx.GetBreadthFirstEnumerator<T>(this);
+            var otherNodes = TreeEx.GetBreadthFirstEnumerator<T>(other);
 
-            while (n.MoveNext())
+            while (thisNodes.MoveNext())
             {
-                if (m.MoveNext())
+                if (otherNodes.MoveNext())
                 {
-                    var nn = n.Current;
-                    var mm = m.Current;
+                    var node = thisNodes.Current;
+                    var otherNode = otherNodes.Current;
 
-                    var nnNull = nn == null;
-                    var mmNull = mm == null;
+                    var nodeIsNull = node == null;
+                    var otherIsNull = otherNode == null;
 
-                    if (nnNull != mmNull)
+                    if (nodeIsNull != otherIsNull)
                     {
                         return false;
                     }
 
-                    if (!nnNull)
+                    if (!nodeIsNull)
                     {
-                        var nno = nn.Value;
-                        var mmo = mm.Value;
+                        var value = node.Value;
+                        var otherValue = otherNode.Value;
 
-                        var nt = nno == null;
-                        var mt = mmo == null;
+                        var valueIsNull = value == null;
+                        var otherValueIsNull = otherValue == null;
 
-                        if (nt != mt || (!nt && !nno.Equals(mmo)))
+                        if (valueIsNull != otherValueIsNull || (!valueIsNull && !value.Equals(otherValue)))
                         {
                             return false;
                         }
@@ -104,7 +104,7 @@ namespace System.Collections.Generic
             }
 
             // The other tree still has nodes after this one ran out, so it is larger.
-            if (m.MoveNext())
+            if (otherNodes.MoveNext())
                 return false;
 
             return true;
@@ -116,25 +116,25 @@ namespace System.Collections.Generic
         /// <remarks>允许空值</remarks>
         public IList<Tree<T>> Nodes
         {
-            get { return _nlist; }
+            get { return _children; }
             set
             {
                 // The existing list is reused and cleared. Children removed this way keep their
                 // old _parent reference.
-                if (_nlist == null)
+                if (_children == null)
                 {
-                    _nlist = new List<Tree<T>>();
+                    _children = new List<Tree<T>>();
                 }
                 else
                 {
-                    _nlist.Clear();
+                    _children.Clear();
                 }
                 // A null or empty value leaves an empty list, not null, so after any set Nodes is
                 // never null.
                 if (value != null && value.Count > 0)
                 {
                     // Null entries are added to the list as they are but get no parent link.
-                    _nlist.AddRange(value);
+                    _children.AddRange(value);
                     foreach (var item in value)
                     {
                         if (item != null)
@@ -156,7 +156,7 @@ namespace System.Collections.Generic
             if (child.Parent != this)
                 throw new InvalidOperationException(System_Extension_Library.System.Collections.Generic.GenericResources.ERR_Tree_NotParent);
             // Requires a Tree<T>; any other ITree<T> implementation throws InvalidCastException.
-            bool result = _nlist.Remove((Tree<T>)child);
+            bool result = _children.Remove((Tree<T>)child);
             if (result)
             {
                 // The child's link is cleared only when it was actually in the list; the field is
@@ -176,10 +176,10 @@ namespace System.Collections.Generic
         {
             get
             {
-                if (_nlist == null)
+                if (_children == null)
                     return null;
                 // Returns a copy, so changes to the returned array do not reach the tree.
-                return _nlist.ToArray();
+                return _children.ToArray();
             }
             // The cast succeeds only if the list object also implements IList<Tree<T>>, such as a
             // Tree<T>[] array; a List<ITree<T>> throws InvalidCastException.
@@ -193,14 +193,14 @@ namespace System.Collections.Generic
         /// <returns>新建的子级节点</returns>
         public Tree<T> AddNode()
         {
-            if (_nlist == null)
+            if (_children == null)
             {
-                _nlist = new List<Tree<T>>();
+                _children = new List<Tree<T>>();
             }
             // The field is set directly rather than through Parent, since a new node has no
             // previous parent to detach from.
             Tree<T> node = new Tree<T> { _parent = this };
-            _nlist.Add(node);
+            _children.Add(node);
             return node;
         }
 
@@ -211,12 +211,12 @@ namespace System.Collections.Generic
         /// <returns>新建的子级节点</returns>
         public Tree<T> AddNode(T value)
         {
-            if (_nlist == null)
+            if (_children == null)
             {
-                _nlist = new List<Tree<T>>();
+                _children = new List<Tree<T>>();
             }
             Tree<T> node = new Tree<T> { _parent = this, Value = value };
-            _nlist.Add(node);
+            _children.Add(node);
             return node;
         }
 
@@ -840,34 +840,34 @@ namespace System.Collections.Generic
             {
                 return true;
             }
-            var n = TreeEx.GetBreadthFirstEnumerator(this);
-            var m = TreeEx.GetBreadthFirstEnumerator(other);
+            var thisNodes = TreeEx.GetBreadthFirstEnumerator(this);
+            var otherNodes = TreeEx.GetBreadthFirstEnumerator(other);
 
             // Same breadth-first structural comparison as Tree<T>.Equals.
-            while (n.MoveNext())
+            while (thisNodes.MoveNext())
             {
-                if (m.MoveNext())
+                if (otherNodes.MoveNext())
                 {
-                    var nn = n.Current;
-                    var mm = m.Current;
+                    var node = thisNodes.Current;
+                    var otherNode = otherNodes.Current;
 
-                    var nnNull = nn == null;
-                    var mmNull = mm == null;
+                    var nodeIsNull = node == null;
+                    var otherIsNull = otherNode == null;
 
-                    if (nnNull != mmNull)
+                    if (nodeIsNull != otherIsNull)
                     {
                         return false;
                     }
 
-                    if (!nnNull)
+                    if (!nodeIsNull)
                     {
-                        var nno = nn.Value;
-                        var mmo = mm.Value;
+                        var value = node.Value;
+                        var otherValue = otherNode.Value;
 
-                        var nt = nno == null;
-                        var mt = mmo == null;
+                        var valueIsNull = value == null;
+                        var otherValueIsNull = otherValue == null;
 
-                        if (nt != mt || (!nt && !nno.Equals(mmo)))
+                        if (valueIsNull != otherValueIsNull || (!valueIsNull && !value.Equals(otherValue)))
                         {
                             return false;
                         }
@@ -879,7 +879,7 @@ namespace System.Collections.Generic
                 }
             }
 
-            if (m.MoveNext())
+            if (otherNodes.MoveNext())
                 return false;
 
             return true;

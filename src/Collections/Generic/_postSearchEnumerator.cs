@@ -72,34 +72,34 @@ namespace System.Collections.Generic
             {
                 if (_stack.Count == 0)
                     return false;
-                var n = _stack.Peek();
-                var ts = n.Value1;
-                var ns = ts.Nodes;
-                var k = n.Value2;
+                var top = _stack.Peek();
+                var parent = top.Value1;
+                var children = parent.Nodes;
+                var next = top.Value2;
                 // Once every child has been visited, the parent itself is yielded.
-                if (k == ns.Count)
+                if (next == children.Count)
                 {
                     _pop = true;
                     _stack.Pop();
-                    _curr = ts;
+                    _curr = parent;
                 }
                 else
                 {
                     _pop = false;
-                    _curr = ns[n.Value2++];
+                    _curr = children[top.Value2++];
                     if (_curr != null)
                     {
-                        ns = _curr.Nodes;
+                        children = _curr.Nodes;
                         // Each next sibling is followed down to its deepest first child before
                         // anything is yielded. A null child stops the descent and is yielded as it
                         // is.
-                        while (ns != null && ns.Count > 0)
+                        while (children != null && children.Count > 0)
                         {
                             _stack.Push(new Pair<ITree<T>, Int32>(_curr, 1));
-                            _curr = ns[0];
+                            _curr = children[0];
                             if (_curr == null)
                                 break;
-                            ns = _curr.Nodes;
+                            children = _curr.Nodes;
                         }
                     }
                 }

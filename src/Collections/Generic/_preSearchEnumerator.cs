@@ -70,23 +70,23 @@ namespace System.Collections.Generic
             {
                 if (_stack.Count == 0)
                     return false;
-                var n = _stack.Peek();
-                var ts = n.Value1.Nodes;
-                var k = n.Value2;
+                var top = _stack.Peek();
+                var children = top.Value1.Nodes;
+                var next = top.Value2;
                 // Parents whose children are all visited are popped until one with a remaining
                 // child is found. An empty stack ends the walk.
-                while (k == ts.Count)
+                while (next == children.Count)
                 {
                     _stack.Pop();
                     if (_stack.Count == 0)
                         return false;
-                    n = _stack.Peek();
-                    ts = n.Value1.Nodes;
-                    k = n.Value2;
+                    top = _stack.Peek();
+                    children = top.Value1.Nodes;
+                    next = top.Value2;
                 }
                 // The stored index advances in place, so the next climb to this parent resumes at
                 // the following child.
-                _curr = ts[n.Value2++];
+                _curr = children[top.Value2++];
             }
             return true;
         }
