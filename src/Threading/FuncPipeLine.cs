@@ -6,21 +6,21 @@ using System.Threading;
 namespace System.Threading
 {
     /// <summary>
-    /// Per-link state: the buffer between two stages, the minimum batch size (_mp), the idle sleep,
-    /// and a flag set once the upstream stage has finished.
+    /// Per-link state: the buffer between two stages, the minimum batch size, the idle sleep, and
+    /// a flag set once the upstream stage has finished.
     /// </summary>
     internal class _pipeLineInfo
     {
         internal int _sleep;
         internal List<object> _products;
         internal bool _stopped;
-        internal int _mp;
+        internal int _minProductCount;
 
-        internal _pipeLineInfo(int sleep, int mp)
+        internal _pipeLineInfo(int sleep, int minProductCount)
         {
             _sleep = sleep;
             _stopped = false;
-            _mp = mp;
+            _minProductCount = minProductCount;
             _products = new List<object>();
         }
     }
@@ -38,11 +38,11 @@ namespace System.Threading
 
         private Action<object> _consumer;
 
-        private Func<object, object>[] _ipipes;
+        private Func<object, object>[] _pipes;
 
         private _pipeLineInfo[] _links;
 
-        private Action<int>[] _acts;
+        private Action<int>[] _workers;
 
         private bool _runTag;
 
@@ -109,13 +109,13 @@ namespace System.Threading
 
                 _consumer = consumer;
 
-                _ipipes = pipes;
+                _pipes = pipes;
 
                 _initialSleep = initialSleep;
 
                 // One link per pipe plus the producer's link. A null pipes array gives one link,
                 // so the producer feeds the consumer directly.
-                int linklen = _ipipes == null ? 1 : _ipipes.Length + 1;
+                int linklen = _pipes == null ? 1 : _pipes.Length + 1;
 
                 _links = new _pipeLineInfo[linklen];
 
@@ -126,43 +126,43 @@ namespace System.Threading
 
                 // Slot 0 is the producer, slots 1 to linklen-1 are the pipes, and the last slot is
                 // the consumer.
-                _acts = new Action<int>[linklen + 1];
+                _workers = new Action<int>[linklen + 1];
 
-                _acts[0] = (int i) =>
+                _workers[0] = (int i) =>
                 {
                     _producer();
                 };
 
-                _acts[linklen] = (int i) =>
+                _workers[linklen] = (int i) =>
                 {
                     // Each worker's start is staggered by initialSleep times its index, so later
                     // stages begin after earlier ones have had time to fill their links.
                     Thread.Sleep(_initialSleep * i);
 
-                    int lastp = linklen - 1;
+                    int inputIndex = linklen - 1;
 
-                    _pipeLineInfo l = _links[lastp];
+                    _pipeLineInfo input = _links[inputIndex];
 
                     // The last stage drains the final link and hands each item to the consumer; it
                     // raises Completed once that link is stopped and empty.
                     bool hasNext = true;
 
-                    int sleep = l._sleep;
+                    int sleep = input._sleep;
 
                     while (hasNext)
                     {
                         object[] objs = null;
 
-                        lock (l)
+                        lock (input)
                         {
                             // A batch is taken only once the link holds at least minProductCount
                             // items, or once upstream has stopped, so the tail smaller than the
                             // minimum still gets through.
-                            if (l._stopped || l._products.Count >= l._mp)
+                            if (input._stopped || input._products.Count >= input._minProductCount)
                             {
-                                objs = l._products.ToArray();
+                                objs = input._products.ToArray();
 
-                                l._products.Clear();
+                                input._products.Clear();
                             }
                         }
 
@@ -173,9 +173,9 @@ namespace System.Threading
                             if (len == 0)
                             {
                                 // A stopped link that gives nothing is drained.
-                                lock (l)
+                                lock (input)
                                 {
-                                    if (l._stopped && l._products.Count == 0)
+                                    if (input._stopped && input._products.Count == 0)
                                     {
                                         hasNext = false;
                                         break;
@@ -200,15 +200,15 @@ namespace System.Threading
 
                                 // The stopped check runs after consuming, so items added while the
                                 // batch was being processed are drained before the loop exits.
-                                lock (l)
+                                lock (input)
                                 {
-                                    if (l._stopped)
+                                    if (input._stopped)
                                     {
-                                        if (l._products.Count > 0)
+                                        if (input._products.Count > 0)
                                         {
-                                            objs = l._products.ToArray();
+                                            objs = input._products.ToArray();
 
-                                            l._products.Clear();
+                                            input._products.Clear();
 
                                             continue;
                                         }
@@ -232,35 +232,31 @@ namespace System.Threading
 
                 for (int i = 1; i < linklen; i++)
                 {
-                    // The copy gives each lambda its own variable, although the body uses the
-                    // index passed to it by BeginWork.
-                    int ip = i;
-
-                    _acts[ip] = (int j) =>
+                    _workers[i] = (int j) =>
                     {
                         Thread.Sleep(_initialSleep * j);
 
-                        int lastp = j - 1;
+                        int inputIndex = j - 1;
 
                         bool hasNext = true;
 
-                        _pipeLineInfo l = _links[lastp];
+                        _pipeLineInfo input = _links[inputIndex];
 
-                        _pipeLineInfo n = _links[j];
+                        _pipeLineInfo output = _links[j];
 
-                        int sleep = l._sleep;
+                        int sleep = input._sleep;
 
                         while (hasNext)
                         {
                             object[] objs = null;
 
-                            lock (l)
+                            lock (input)
                             {
-                                if (l._stopped || l._products.Count >= l._mp)
+                                if (input._stopped || input._products.Count >= input._minProductCount)
                                 {
-                                    objs = l._products.ToArray();
+                                    objs = input._products.ToArray();
 
-                                    l._products.Clear();
+                                    input._products.Clear();
                                 }
                             }
 
@@ -271,9 +267,9 @@ namespace System.Threading
                                 if (len == 0)
                                 {
                                     // A stopped link that gives nothing is drained.
-                                    lock (l)
+                                    lock (input)
                                     {
-                                        if (l._stopped && l._products.Count == 0)
+                                        if (input._stopped && input._products.Count == 0)
                                         {
                                             hasNext = false;
                                             break;
@@ -289,34 +285,34 @@ namespace System.Threading
                                 }
                                 else
                                 {
-                                    object[] reults = new object[len];
+                                    object[] results = new object[len];
 
                                     for (int k = 0; k < len; k++)
                                     {
                                         object r = objs[k];
 
-                                        // Pipe lastp turns link lastp into link j, so the pipe
-                                        // array and the links are offset by one.
-                                        reults[k] = _ipipes[lastp](r);
+                                        // Pipe inputIndex turns link inputIndex into link j, so
+                                        // the pipe array and the links are offset by one.
+                                        results[k] = _pipes[inputIndex](r);
                                     }
 
 
                                     // Results are published under the downstream lock, and only
                                     // after the whole batch has been transformed.
-                                    lock (n)
+                                    lock (output)
                                     {
-                                        n._products.AddRange(reults);
+                                        output._products.AddRange(results);
                                     }
 
-                                    lock (l)
+                                    lock (input)
                                     {
-                                        if (l._stopped)
+                                        if (input._stopped)
                                         {
-                                            if (l._products.Count > 0)
+                                            if (input._products.Count > 0)
                                             {
-                                                objs = l._products.ToArray();
+                                                objs = input._products.ToArray();
 
-                                                l._products.Clear();
+                                                input._products.Clear();
 
                                                 continue;
                                             }
@@ -334,7 +330,7 @@ namespace System.Threading
 
                         // This is set only after the upstream link is stopped and drained, which
                         // spreads the stop down the chain one stage at a time.
-                        n._stopped = true;
+                        output._stopped = true;
                     };
                 }
             }
@@ -366,11 +362,11 @@ namespace System.Threading
             // once.
             this._runTag = true;
 
-            for(int i = 0;i < this._acts.Length;i++)
+            for(int i = 0;i < this._workers.Length;i++)
             {
                 // Delegate BeginInvoke queues each worker on the thread pool. Nothing ends them
                 // except the stop sequence.
-                this._acts[i].BeginInvoke(i, null, null);
+                this._workers[i].BeginInvoke(i, null, null);
             }
         }
 

@@ -15,10 +15,10 @@ namespace System.Timers
             this.m_timeoutAction = timeoutAction;
             this.Enabled = false;
             this.AutoReset = false;
-            this.Elapsed += new ElapsedEventHandler(m_timer_Elapsed);
+            this.Elapsed += new ElapsedEventHandler(OnElapsed);
         }
 
-        private void m_timer_Elapsed(object sender, ElapsedEventArgs e)
+        private void OnElapsed(object sender, ElapsedEventArgs e)
         {
             // Stopping before the action runs lets the action call Start again without the timer
             // being left enabled.

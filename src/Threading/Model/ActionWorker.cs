@@ -28,7 +28,7 @@ namespace System.Threading.Model
         /// Runs once per finished product; the last one to finish fires any pending stop callback
         /// once.
         /// </summary>
-        private void m_callback(ProductInfo info)
+        private void ProductCallback(ProductInfo info)
         {
             lock (callbacklock)
             {
@@ -48,7 +48,7 @@ namespace System.Threading.Model
         protected override void DoStop(WorkerStoppedCallback callback)
         {
             // The callback is stored first, so a job still running reports the stop from
-            // m_callback; whoever takes it back reports it, once.
+            // ProductCallback; whoever takes it back reports it, once.
             Interlocked.Exchange(ref m_stopcallback, callback);
             if (m_count == 0)
                 Interlocked.Exchange(ref m_stopcallback, null)?.Invoke();
@@ -58,7 +58,7 @@ namespace System.Threading.Model
         {
             // The callback is registered before counting, so completion always pairs with an
             // increment.
-            productInfo.PushCallback(m_callback);
+            productInfo.PushCallback(ProductCallback);
             Interlocked.Increment(ref m_count);
             if (m_isasync)
             {

@@ -142,22 +142,21 @@ namespace System.Threading.Model
                 m_newconcurrency = 0;
             }
 
-            object prod = productInfo.Product;
-            ICollection cprod = prod as ICollection;
+            ICollection collection = productInfo.Product as ICollection;
             lock (m_callbacklock)
             {
                 // With collection support off, or a product that is not an ICollection, the whole
                 // product counts as one job. Otherwise each element takes its own slot, wrapped in
                 // its own ProductInfo, built from the element and the original info.
-                if (!m_colsupport || cprod == null)
+                if (!m_colsupport || collection == null)
                 {
                     m_products.Add(productInfo);
                 }
                 else
                 {
-                    foreach (object p in cprod)
+                    foreach (object element in collection)
                     {
-                        m_products.Add(new ProductInfo(p, productInfo));
+                        m_products.Add(new ProductInfo(element, productInfo));
                     }
                 }
                 //동시 수행 가능한 수만큼 처리하고 나머지는 처리 항목에 남긴다.

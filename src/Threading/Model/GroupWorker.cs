@@ -23,7 +23,7 @@ namespace System.Threading.Model
         /// <summary>
         /// 작업 중지가 완료된 Worker 처리
         /// </summary>
-        private void m_stopwork()
+        private void OnWorkerStopped()
         {
             lock (m_stopcallbacklock)
             {
@@ -125,9 +125,9 @@ namespace System.Threading.Model
             //모든 Worker에 대한 작업 중지 처리
             for (int i = 0; i < m_workers.Length; i++)
             {
-                // Each worker reports through m_stopwork, which counts the reports, rather than
+                // Each worker reports through OnWorkerStopped, which counts the reports, rather than
                 // calling the caller's callback directly.
-                m_workers[i].StopWork(new WorkerStoppedCallback(m_stopwork));
+                m_workers[i].StopWork(new WorkerStoppedCallback(OnWorkerStopped));
             }
         }
     }

@@ -67,7 +67,7 @@ namespace System.Threading.Model
             {
                 // When the product is itself an IAsyncInfo, both it and its ProductInfo are in the
                 // set. Both must be removed, or InProcessProductCount never returns to zero.
-                IAsyncInfo pinfo2 = pinfo.Product as IAsyncInfo;
+                IAsyncInfo ainfo = pinfo.Product as IAsyncInfo;
 
                 //원본 목록에서 제거
                 if (m_productsInProcess.Contains(pinfo))
@@ -76,9 +76,9 @@ namespace System.Threading.Model
                 }
 
                 //Inner Product를 가지고 있다면 해당 항목도 제거
-                if (pinfo2 != null && m_productsInProcess.Contains(pinfo2))
+                if (ainfo != null && m_productsInProcess.Contains(ainfo))
                 {
-                    m_productsInProcess.Remove(pinfo2);
+                    m_productsInProcess.Remove(ainfo);
                 }
 
                 //상태정보 보정

@@ -32,10 +32,10 @@ namespace System.Threading.Model
             m_callbacks = new Stack<WorkerCallback>(); 
             // ToArray yields top-first, so pushing in reverse order rebuilds the same stack order
             // in the copy.
-            WorkerCallback[] cs = info.m_callbacks.ToArray();
-            for (int i = cs.Length-1; i >-1; --i)
+            WorkerCallback[] callbacks = info.m_callbacks.ToArray();
+            for (int i = callbacks.Length-1; i >-1; --i)
             {
-                m_callbacks.Push(cs[i]);
+                m_callbacks.Push(callbacks[i]);
             }
             m_output = info.m_output;
             Argument = info.Argument;

@@ -106,19 +106,19 @@ namespace System.Threading.Model
             var html = dinfo.GetString();
             if (m_analyzer.CanAnalyze(html))
             {
-                var ar = m_analyzer.Analyze(html);
-                if (ar != null)
+                var result = m_analyzer.Analyze(html);
+                if (result != null)
                 {
                     // Product is replaced by the analyzer output, so callers receive Output rather
                     // than the DownloadInfo.
-                    pinfo.Product = ar.Output;
+                    pinfo.Product = result.Output;
                     //继续分析每个链接
-                    if (ar.Links != null && ar.Links.Length > 0)
+                    if (result.Links != null && result.Links.Length > 0)
                     {
-                        var dinfos = new Net.Download.DownloadInfo[ar.Links.Length];
+                        var dinfos = new Net.Download.DownloadInfo[result.Links.Length];
                         for (int i = 0; i < dinfos.Length; i++)
                         {
-                            var url = ar.Links[i];
+                            var url = result.Links[i];
                             // Follow-up downloads reuse the parent's proxy and the same stream and
                             // size arguments as a bare URL in Workers.
                             dinfos[i] = new Net.Download.DownloadInfo(url, dinfo.Proxy, new IO.MemoryStream(), 4 * 1024, 15000);
