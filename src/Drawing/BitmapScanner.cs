@@ -17,7 +17,7 @@ namespace System.Drawing
 		private Imaging.BitmapData _data;
 		private Bitmap _bitmap;
 
-		unsafe private byte* _eptr,
+		unsafe private byte* _end,
 			_current;
 
 		private int _bytesPerPixel;
@@ -36,7 +36,7 @@ namespace System.Drawing
 			_bitmap = bitmap;
 			_current = (byte*)_data.Scan0;
 			// The end pointer is one byte past the last row, used by EndOfBitmap.
-			_eptr = (byte*)_data.Scan0 + (_data.Stride * _data.Height);
+			_end = (byte*)_data.Scan0 + (_data.Stride * _data.Height);
 
 			// Taken from the pixel format; a row may hold padding past its last pixel.
 			_bytesPerPixel = Image.GetPixelFormatSize(pixelFormat) / 8;
@@ -58,7 +58,7 @@ namespace System.Drawing
 
 		unsafe public byte* StartPointer { get { return (byte*)_data.Scan0; } }
 
-		unsafe public byte* EndPointer { get { return _eptr; } }
+		unsafe public byte* EndPointer { get { return _end; } }
 
 		unsafe public byte* Pointer { get { return _current; } }
 
@@ -122,7 +122,6 @@ namespace System.Drawing
 		/// </summary>
 		unsafe public bool MoveToPreviousRow(bool startOfRow = false)
 		{
-			int Width = this.Width;
 
 			if (_position.Y == 0) { return false; }
 
@@ -166,7 +165,6 @@ namespace System.Drawing
 		/// </summary>
 		unsafe public bool MoveToNextRow(bool startOfRow = true)
 		{
-			int Width = this.Width;
 
 			if (_position.Y == Height - 1) { return false; }
 
@@ -209,7 +207,7 @@ namespace System.Drawing
 		/// </summary>
 		unsafe public bool MoveToPreviousColumn(bool startOfColumn = false)
 		{
-			int Height = this.Height - 1;
+			int lastRow = this.Height - 1;
 
 			if (_position.X == 0) { return false; }
 
@@ -228,15 +226,15 @@ namespace System.Drawing
 			}
 			else
 			{
-				if (_position.Y == Height)
+				if (_position.Y == lastRow)
 				{
 					_current -= BytesPerPixel;
 				}
 				else
 				{
-					_current += _data.Stride * (Height - _position.Y) - BytesPerPixel;
+					_current += _data.Stride * (lastRow - _position.Y) - BytesPerPixel;
 				}
-				_position.Y = Height;
+				_position.Y = lastRow;
 			}
 
 			return true;
@@ -248,7 +246,7 @@ namespace System.Drawing
 		/// </summary>
 		unsafe public bool MoveToNextColumn(bool startOfColumn = true)
 		{
-			int Height = this.Height - 1;
+			int lastRow = this.Height - 1;
 
 			if (_position.X == Width - 1) { return false; }
 
@@ -267,14 +265,14 @@ namespace System.Drawing
 			}
 			else
 			{
-				if (_position.Y == Height)
+				if (_position.Y == lastRow)
 				{
 					_current += BytesPerPixel;
 				}
 				else
 				{
-					_current += _data.Stride * (Height - _position.Y) + BytesPerPixel;
-					_position.Y = Height;
+					_current += _data.Stride * (lastRow - _position.Y) + BytesPerPixel;
+					_position.Y = lastRow;
 				}
 			}
 
@@ -349,6 +347,6 @@ namespace System.Drawing
 		/// <summary>
 		/// True only when the pointer sits exactly at the end pointer.
 		/// </summary>
-		unsafe public bool EndOfBitmap { get { return _current == _eptr; } }
+		unsafe public bool EndOfBitmap { get { return _current == _end; } }
 	}
 }

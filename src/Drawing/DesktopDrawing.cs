@@ -160,8 +160,8 @@ namespace	System.Drawing
 			else
 			{
 				// The same points go to every monitor's device context, each shifted to its screen.
-				foreach	(var	srface	in	_surface.CompatibilitySurfaces)
-					srface.
+				foreach	(var	surface	in	_surface.CompatibilitySurfaces)
+					surface.
 						SurfaceGraphics
 						.DrawLines(pen, points);
 			}
@@ -191,8 +191,8 @@ namespace	System.Drawing
 			}
 			else
 			{
-				foreach	(var	srface	in	_surface.CompatibilitySurfaces)
-					srface.
+				foreach	(var	surface	in	_surface.CompatibilitySurfaces)
+					surface.
 						SurfaceGraphics
 						.DrawLine(pen, p1, p2);
 			}
@@ -242,7 +242,7 @@ namespace	System.Drawing
 		internal	_compatibleDesktopDrawingSurface[]		CompatibilitySurfaces;
 		#endregion
 
-		Color	_defaultTransParentColor	=	Color.Fuchsia;
+		Color	_defaultTransparentColor	=	Color.Fuchsia;
 
 		internal	Size	_screenOffSet		=	new	Size();
 
@@ -283,8 +283,8 @@ namespace	System.Drawing
 			// the form is hidden and drawing switches to per-screen DCs.
 			if	(WindowAPI.IsCompositionEnabled)
 			{
-				BackColor		=	_defaultTransParentColor;
-				TransparencyKey	=	_defaultTransParentColor;
+				BackColor		=	_defaultTransparentColor;
+				TransparencyKey	=	_defaultTransparentColor;
 				// Lines drawn on the surface appear at 40% opacity.
 				Opacity			=	0.40;
 			}
@@ -305,7 +305,7 @@ namespace	System.Drawing
 			{
 				// Tied to the current window handle. Each call to _initialize replaces it.
 				Graphics	= this.CreateGraphics();
-				Graphics.Clear(_defaultTransParentColor);
+				Graphics.Clear(_defaultTransparentColor);
 			}
 			else
 			{
@@ -368,10 +368,10 @@ namespace	System.Drawing
 		{
 			get
 			{
-				CreateParams	cP	=	base.CreateParams;
+				CreateParams	createParams	=	base.CreateParams;
 				// WS_EX_NOACTIVATE
-				cP.ExStyle |= 0x08000000;
-				return cP;
+				createParams.ExStyle |= 0x08000000;
+				return createParams;
 			}
 		}
 	}

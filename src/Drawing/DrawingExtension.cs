@@ -171,14 +171,14 @@ namespace System.Drawing
             // GetHicon gives an icon handle. Its icon info is copied so the hotspot can be set and
             // the result turned into a cursor.
             IntPtr ptr = bmp.GetHicon();
-            WindowAPI.ICONINFO tmp = new WindowAPI.ICONINFO();
-            WindowAPI.GetIconInfo(ptr, out tmp);
-            tmp.xHotspot = xHotSpot;
-            tmp.yHotspot = yHotSpot;
+            WindowAPI.ICONINFO iconInfo = new WindowAPI.ICONINFO();
+            WindowAPI.GetIconInfo(ptr, out iconInfo);
+            iconInfo.xHotspot = xHotSpot;
+            iconInfo.yHotspot = yHotSpot;
             // fIcon false tells CreateIconIndirect to build a cursor, which uses the hotspot,
             // rather than an icon.
-            tmp.fIcon = false;
-            ptr = WindowAPI.CreateIconIndirect(ref tmp);
+            iconInfo.fIcon = false;
+            ptr = WindowAPI.CreateIconIndirect(ref iconInfo);
             return new Cursor(ptr);
         }
 
@@ -370,8 +370,7 @@ namespace System.Drawing
         {
             // The Image overloads cast to Bitmap; any other image type throws
             // InvalidCastException.
-            Bitmap bitmap = (Bitmap)image;
-            Process(bitmap, process, arguments, rect, lockMode, imageFormat);
+            Process((Bitmap)image, process, arguments, rect, lockMode, imageFormat);
         }
         public static void Process(this Image image, Action<BitmapScanner, object> process, object arguments,
             Rectangle rect, System.Drawing.Imaging.PixelFormat imageFormat)

@@ -44,14 +44,14 @@ namespace System.Windows.Controls
             _rects = new Rect[count];
             Size infSize = new Size(double.PositiveInfinity, double.PositiveInfinity);
             int i = 0;
-            Orientation ori = Orientation;
+            Orientation orientation = Orientation;
 
             if (Mode == AutoGridMode.Simple)
             {
                 // URect and USize take the orientation, so Width and Height below mean the main
                 // and cross axes rather than screen axes.
-                URect leftReservedSpace = new URect(0, 0, availableSize, ori),
-                      toBeBasedRect = null;
+                URect leftReservedSpace = new URect(0, 0, availableSize, orientation),
+                      columnRect = null;
                 leftReservedSpace.DynamicSize = true;
 
                 //modes
@@ -59,7 +59,7 @@ namespace System.Windows.Controls
                 bool? basedState = false; 
 
                 bool growing = true;
-                USize actualSize = new USize(0,0,ori);
+                USize actualSize = new USize(0,0,orientation);
 
                 int invalidRectStart = 0;
                 for (; i < count; i++)
@@ -69,30 +69,30 @@ namespace System.Windows.Controls
                     // the current column width so they wrap to fit it.
                     if (basedState==true)
                     {
-                        ele.Measure(ori == Orientation.Horizontal
-                            ? new Size(toBeBasedRect.Width, double.PositiveInfinity)
-                            : new Size(double.PositiveInfinity, toBeBasedRect.Width));
+                        ele.Measure(orientation == Orientation.Horizontal
+                            ? new Size(columnRect.Width, double.PositiveInfinity)
+                            : new Size(double.PositiveInfinity, columnRect.Width));
                     }
                     else
                     {
                         ele.Measure(infSize);
                     }
-                    USize us = ele.DesiredSize.ToUSize(ori);
+                    USize childSize = ele.DesiredSize.ToUSize(orientation);
                     // A child taller than the current column starts a new column; once the width
                     // is used up, any such child stops the layout and the remaining children keep
                     // empty rects.
-                    if (toBeBasedRect == null || us.Height > toBeBasedRect.Height)
+                    if (columnRect == null || childSize.Height > columnRect.Height)
                     {
                         if (basedState == false)
                         {
-                            double basedWidth = Math.Min(leftReservedSpace.Width, us.Width);
+                            double basedWidth = Math.Min(leftReservedSpace.Width, childSize.Width);
                             // URect takes screen values, so main and cross are swapped back for
                             // Vertical.
-                            toBeBasedRect = ori == Orientation.Horizontal
-                                ? new URect(leftReservedSpace.X, 0, basedWidth, leftReservedSpace.Height, ori)
-                                : new URect(0, leftReservedSpace.X, leftReservedSpace.Height, basedWidth, ori);
+                            columnRect = orientation == Orientation.Horizontal
+                                ? new URect(leftReservedSpace.X, 0, basedWidth, leftReservedSpace.Height, orientation)
+                                : new URect(0, leftReservedSpace.X, leftReservedSpace.Height, basedWidth, orientation);
                             invalidRectStart = i;
-                            toBeBasedRect.DynamicSize = true;
+                            columnRect.DynamicSize = true;
                             
                             //Allocate sapce for the newly measured element.
                             leftReservedSpace.X += basedWidth;
@@ -111,7 +111,7 @@ namespace System.Windows.Controls
                     // A child wider than its column widens the column by up to the space left and
                     // is compressed by the rest; earlier rects from invalidRectStart are widened
                     // to match.
-                    double widthCrossed = us.Width - toBeBasedRect.Width;
+                    double widthCrossed = childSize.Width - columnRect.Width;
                     if (widthCrossed>0)
                     {
                         if (growing == true)
@@ -124,24 +124,24 @@ namespace System.Windows.Controls
                             // The column takes the space: the reserved space moves on (shrinking
                             // by as much) and the column itself widens.
                             leftReservedSpace.X += growSize;
-                            toBeBasedRect.Width += growSize;
+                            columnRect.Width += growSize;
                             
                             //Rearrange the original sizes and allocation sapces
-                            us.Width -= widthCrossed - growSize;//compress it..
+                            childSize.Width -= widthCrossed - growSize;//compress it..
                             actualSize.Width += growSize;
                             for (int j = invalidRectStart; j < i; j++)
                             {
-                                if (ori == Orientation.Horizontal)
+                                if (orientation == Orientation.Horizontal)
                                     _rects[j].Width += growSize;
                                 else
                                     _rects[j].Height += growSize;
                             }
                         }
                     }
-                    _rects[i] = new Rect(toBeBasedRect.Point, us);
+                    _rects[i] = new Rect(columnRect.Point, childSize);
                    
-                    toBeBasedRect.Y += us.Height;
-                    actualSize.Height =Math.Max(actualSize.Height ,toBeBasedRect.Y);
+                    columnRect.Y += childSize.Height;
+                    actualSize.Height =Math.Max(actualSize.Height ,columnRect.Y);
                 }
                 // In this mode availableSize may be infinite, and the result is the summed column
                 // width and the tallest column.
@@ -161,49 +161,49 @@ namespace System.Windows.Controls
                     //To check whether stacks have recieved all children
                     var ele = InternalChildren[i] as FrameworkElement;
                     ele.Measure(infSize);
-                    var fabsed = ele.DesiredSize; //all absolute width and height
+                    var desired = ele.DesiredSize; //all absolute width and height
                     var currentRect = _spaceStack.Pop();
                     
-                    double abh = currentRect.Width - fabsed.Width;
-                    double aev = currentRect.Height - fabsed.Height;
+                    double spareWidth = currentRect.Width - desired.Width;
+                    double spareHeight = currentRect.Height - desired.Height;
                     // A child that does not fit is not advanced past, so the next free rectangle
                     // is tried for the same child; if the stack empties, later children keep empty
                     // rects.
-                    if (abh >= 0 && aev >= 0)
+                    if (spareWidth >= 0 && spareHeight >= 0)
                     {//To check whether stacks can surround thechild but not only fill it.
-                        _rects[i] = new Rect(currentRect.Left, currentRect.Top, fabsed.Width, fabsed.Height);
+                        _rects[i] = new Rect(currentRect.Left, currentRect.Top, desired.Width, desired.Height);
                         totalWidth = Math.Max(totalWidth, _rects[i].Right);
                         totalHeight = Math.Max(totalHeight, _rects[i].Bottom);
-                        if (abh > 0 && aev > 0)
+                        if (spareWidth > 0 && spareHeight > 0)
                         {   //Both
                             //Dividing lines are surrounding the child.
                             //top first,left etc
                             //mouse-screen coordinate system
 
                             //Rectangles divided
-                            var seHorizontalRegion = new Rect(currentRect.Left + fabsed.Width, currentRect.Top, abh, currentRect.Height);
-                            var seVerticalRegion = new Rect(currentRect.Left, currentRect.Top + fabsed.Height, fabsed.Width, aev);
+                            var rightRegion = new Rect(currentRect.Left + desired.Width, currentRect.Top, spareWidth, currentRect.Height);
+                            var bottomRegion = new Rect(currentRect.Left, currentRect.Top + desired.Height, desired.Width, spareHeight);
                             //Both are not empty
                             if (Orientation == Orientation.Horizontal)
                             {
-                                _spaceStack.Push(seHorizontalRegion);
-                                _spaceStack.Push(seVerticalRegion);
+                                _spaceStack.Push(rightRegion);
+                                _spaceStack.Push(bottomRegion);
                             }
                             else
                             {
-                                _spaceStack.Push(seVerticalRegion);
-                                _spaceStack.Push(seHorizontalRegion);
+                                _spaceStack.Push(bottomRegion);
+                                _spaceStack.Push(rightRegion);
                             }
                         }
-                        else if (abh == 0 && aev > 0)
+                        else if (spareWidth == 0 && spareHeight > 0)
                         {//Not empty.
-                            var seVerticalRegion = new Rect(currentRect.Left, currentRect.Top + fabsed.Height, fabsed.Width, aev);
-                            _spaceStack.Push(seVerticalRegion);
+                            var bottomRegion = new Rect(currentRect.Left, currentRect.Top + desired.Height, desired.Width, spareHeight);
+                            _spaceStack.Push(bottomRegion);
                         }
-                        else if (abh > 0 && aev == 0)
+                        else if (spareWidth > 0 && spareHeight == 0)
                         {
-                            var seHorizontalRegion = new Rect(currentRect.Left + fabsed.Width, currentRect.Top, abh, currentRect.Height);
-                            _spaceStack.Push(seHorizontalRegion);
+                            var rightRegion = new Rect(currentRect.Left + desired.Width, currentRect.Top, spareWidth, currentRect.Height);
+                            _spaceStack.Push(rightRegion);
                         }
 
                        i++;

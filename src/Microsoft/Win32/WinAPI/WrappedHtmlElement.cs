@@ -5,33 +5,33 @@ namespace Microsoft.Win32.WinAPI
 {
     public class WrappedHtmlElement
     {
-        private IHTMLElement _ele;
+        private IHTMLElement _element;
 
         internal WrappedHtmlElement(IHTMLElement element)
         {
-            // Rejects null here so that every member can use _ele without a check.
+            // Rejects null here so that every member can use _element without a check.
             if (element == null) { throw new NullReferenceException(); }
-            _ele = element;
+            _element = element;
         }
 
         public void SetAttribute(string attribute, string value)
         {
             // Flag 1 makes MSHTML match the attribute name case-sensitively.
-            _ele.setAttribute(attribute, value, 1);
+            _element.setAttribute(attribute, value, 1);
         }
         public void Click()
         {
-            _ele.click();
+            _element.click();
         }
         public string InnerHtml
         {
             get
             {
-                return _ele.innerHTML;
+                return _element.innerHTML;
             }
             set
             {
-                _ele.innerHTML = value;
+                _element.innerHTML = value;
             }
         }
     }

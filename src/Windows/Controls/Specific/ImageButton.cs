@@ -41,8 +41,7 @@ namespace System.Windows.Controls.Specific
 
         protected override Size MeasureOverride(Size constraint)
         {
-            Size size = base.MeasureOverride(constraint);
-            return size;
+            return base.MeasureOverride(constraint);
         }
         private void ImageButton_SizeChanged(object sender, SizeChangedEventArgs e)
         {

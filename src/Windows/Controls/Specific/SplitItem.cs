@@ -112,7 +112,7 @@ namespace System.Windows.Controls.Specific
             // Along the main axis each child is measured with unlimited space, so the desired
             // width here is the sum of their natural widths.
             // USize takes screen values, so the unlimited main axis is the height for Vertical.
-            USize rSize = orientation == Orientation.Horizontal
+            USize measureSize = orientation == Orientation.Horizontal
                 ? new USize(double.MaxValue, availSize.Height, orientation)
                 : new USize(availSize.Height, double.MaxValue, orientation);
 
@@ -165,7 +165,7 @@ namespace System.Windows.Controls.Specific
 
                     this.InternalChildren.Add(element);
 
-                    element.Measure(rSize);
+                    element.Measure(measureSize);
 
                     _sizes[i] = element.DesiredSize.ToUSize(orientation);
 
@@ -217,7 +217,7 @@ namespace System.Windows.Controls.Specific
             // The overflow is the desired size minus the final size and the main-axis margins. For
             // example, a desired 300, a final 250 and margins of 10 gives 40 taken from the main
             // child.
-            double delay = desSize.Width - fSize.Width - (orientation == Orientation.Horizontal ? this.Margin.Left + this.Margin.Right : this.Margin.Top+this.Margin.Bottom);
+            double overflow = desSize.Width - fSize.Width - (orientation == Orientation.Horizontal ? this.Margin.Left + this.Margin.Right : this.Margin.Top+this.Margin.Bottom);
 
             double left = 0;
 
@@ -230,7 +230,7 @@ namespace System.Windows.Controls.Specific
                 {
                     USize usize = new USize(_sizes[i]);
                     // The main child takes the overflow, down to zero width.
-                    if (i == mainChildIndex && delay > 0) usize.Width = Math.Max(0, usize.Width - delay);
+                    if (i == mainChildIndex && overflow > 0) usize.Width = Math.Max(0, usize.Width - overflow);
                     Size size = usize;
 
                     _elements[i].Arrange(new Rect(left, top, size.Width, size.Height));
