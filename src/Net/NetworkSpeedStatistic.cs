@@ -32,13 +32,13 @@ namespace System.Net
         private double[] _history_speed;
         private int _len;
         private int _time;
-        private DateTime _n_lastupdate;
+        private DateTime _normal_lastupdate;
         private DateTime _lastupdate;
         private int _count;
         private int _failcount;
-        private int _c_failcount;
+        private int _continuous_failcount;
         private int _retrycount;
-        private int _c_retrycount;
+        private int _continuous_retrycount;
         private double[] _history_reliability;
         private Object _updatelock;
         internal void Save(Stream fs)
@@ -49,7 +49,7 @@ namespace System.Net
                 // exactly. Both arrays are written with a length prefix, and seven Int32 counters
                 // follow them.
                 fs.WriteDateTime(_lastupdate);
-                fs.WriteDateTime(_n_lastupdate);
+                fs.WriteDateTime(_normal_lastupdate);
                 fs.WriteInt32(_historyidx);
                 fs.WriteInt32(_history_speed.Length);
                 foreach (var n in _history_speed)
@@ -65,9 +65,9 @@ namespace System.Net
                 fs.WriteInt32(_time);
                 fs.WriteInt32(_count);
                 fs.WriteInt32(_failcount);
-                fs.WriteInt32(_c_failcount);
+                fs.WriteInt32(_continuous_failcount);
                 fs.WriteInt32(_retrycount);
-                fs.WriteInt32(_c_retrycount);
+                fs.WriteInt32(_continuous_retrycount);
             }
         }
         internal NetworkSpeedStatistic(Stream fs)
@@ -79,7 +79,7 @@ namespace System.Net
             if ((DateTime.Now - lastupdate).TotalMinutes <= ValidSpeedHistoryTime)
             {
                 _lastupdate = lastupdate;
-                _n_lastupdate = fs.ReadDateTime();
+                _normal_lastupdate = fs.ReadDateTime();
                 _historyidx = fs.ReadInt32();
                 int count = fs.ReadInt32();
                 _history_speed = new double[count];
@@ -97,9 +97,9 @@ namespace System.Net
                 _time = fs.ReadInt32();
                 _count = fs.ReadInt32();
                 _failcount = fs.ReadInt32();
-                _c_failcount = fs.ReadInt32();
+                _continuous_failcount = fs.ReadInt32();
                 _retrycount = fs.ReadInt32();
-                _c_retrycount = fs.ReadInt32();
+                _continuous_retrycount = fs.ReadInt32();
             }
             else
             {
@@ -125,10 +125,10 @@ namespace System.Net
             {
                 _count++;
                 _failcount++;
-                _c_failcount++;
+                _continuous_failcount++;
                 if (Disabled)
                 {
-                    _c_retrycount++;
+                    _continuous_retrycount++;
                     _retrycount++;
                 }
                 _lastupdate = DateTime.Now;
@@ -146,11 +146,11 @@ namespace System.Net
                 _len += len;
                 _time += time;
                 _count++;
-                _c_failcount = 0;
-                _c_retrycount = 0;
+                _continuous_failcount = 0;
+                _continuous_retrycount = 0;
                 // If no success has been recorded within ValidSpeedHistoryTime minutes, the old
                 // history is dropped and refilled from slot 0.
-                if ((DateTime.Now - _n_lastupdate).TotalMinutes > ValidSpeedHistoryTime)
+                if ((DateTime.Now - _normal_lastupdate).TotalMinutes > ValidSpeedHistoryTime)
                 {
                     _historyidx = 0;
                 }
@@ -160,7 +160,7 @@ namespace System.Net
                 // Each stored sample is the cumulative speed, total length divided by total time,
                 // not the speed of this download alone.
                 _history_speed[_historyidx++ % _history_speed.Length] = (double)_len / _time;
-                _n_lastupdate = DateTime.Now;
+                _normal_lastupdate = DateTime.Now;
                 _lastupdate = DateTime.Now;
             }
         }
@@ -288,7 +288,7 @@ namespace System.Net
         {
             get
             {
-                return _n_lastupdate;
+                return _normal_lastupdate;
             }
         }
         /// <summary>
@@ -320,7 +320,7 @@ namespace System.Net
             {
                 // Uses a strict comparison. With ContinuousFailLimit = 4, the source becomes
                 // disabled on the fifth consecutive failure.
-                return _c_failcount > ContinuousFailLimit;
+                return _continuous_failcount > ContinuousFailLimit;
             }
         }
         /// <summary>
@@ -335,7 +335,7 @@ namespace System.Net
             {
                 if (Disabled)
                 {
-                    if (_c_retrycount < RetryLimit)
+                    if (_continuous_retrycount < RetryLimit)
                     {
                         return (DateTime.Now - _lastupdate).TotalMinutes > RetryInterval;
                     }
@@ -426,7 +426,7 @@ namespace System.Net
         {
             // A new statistic counts as freshly updated, so its first _update does not reset the
             // history index.
-            _n_lastupdate = DateTime.Now;
+            _normal_lastupdate = DateTime.Now;
             _history_speed = new double[SpeedHistoryCount];
             _history_reliability = new double[SpeedHistoryCount];
             _updatelock = new Object();

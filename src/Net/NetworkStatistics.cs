@@ -5,33 +5,31 @@ using System.IO;
 namespace System.Net {
     public static class NetworkStatistics {
         public static double GetRouteTime(string url) {
-            DateTime Timer1 = DateTime.Now;
+            DateTime start = DateTime.Now;
             WebRequest httpRequest = WebRequest.Create(url); 
             HttpWebResponse webResponse = (HttpWebResponse)httpRequest.GetResponse();
-            double TimeSpent = (DateTime.Now - Timer1).TotalMilliseconds;
+            double timeSpent = (DateTime.Now - start).TotalMilliseconds;
             webResponse.Close();
 
-            return TimeSpent;
+            return timeSpent;
         }
 
         public static double GetRouteTime(string url, int tries, int interval, double updatePower) {
-            double TimeSpent = 0;
-            DateTime Timer1 = DateTime.Now;
+            double timeSpent = 0;
+            DateTime start = DateTime.Now;
             WebRequest httpRequest = WebRequest.Create(url);
             HttpWebResponse webResponse = (HttpWebResponse)httpRequest.GetResponse();
-            TimeSpan firstTimeSpanSpent = DateTime.Now - Timer1;
-            double TimeSpentFirst = firstTimeSpanSpent.TotalMilliseconds;
+            timeSpent = (DateTime.Now - start).TotalMilliseconds;
             webResponse.Close();
-            TimeSpent = TimeSpentFirst;
             tries--;
             while(tries-- > 0) {
-                Timer1 = DateTime.Now;
+                start = DateTime.Now;
                 httpRequest = WebRequest.Create(url);
                 webResponse = (HttpWebResponse)httpRequest.GetResponse();
-                TimeSpent = ((1 - updatePower) * TimeSpent) + (updatePower * (DateTime.Now - Timer1).TotalMilliseconds);
+                timeSpent = ((1 - updatePower) * timeSpent) + (updatePower * (DateTime.Now - start).TotalMilliseconds);
                 webResponse.Close();
             }
-            return TimeSpent;
+            return timeSpent;
         }
     }
 }

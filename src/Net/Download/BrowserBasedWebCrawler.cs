@@ -169,7 +169,7 @@ namespace System.Net.Download
 
 		protected override void QueryResultProcess()
 		{
-			var b = this.Browser;
+			var browser = this.Browser;
 			while (this._savingStatus == 1) ;
 			this._savingStatus = 0;
 			// In test mode the timer stops and NextTest takes over, beginning at step 0
@@ -183,7 +183,7 @@ namespace System.Net.Download
 				return;
 			}
 			this._nextScript = null;
-			if (!_currItem.Validate(b))
+			if (!_currItem.Validate(browser))
 			{
 				if (this.MessageGenerated != null)
 					this.MessageGenerated(WebCrawlerMessages.Error_PageValidationFailed, null);
@@ -191,7 +191,7 @@ namespace System.Net.Download
 				return;
 			}
 			while (!this._currItem.IsReady) ;
-			this._nextScript = _currItem.NextCommand(b);
+			this._nextScript = _currItem.NextCommand(browser);
 			// A null script means the page is done: success is reported and another link is
 			// picked. Otherwise the script runs on the same page and this handler runs again on
 			// its result.
@@ -344,9 +344,9 @@ namespace System.Net.Download
 			}
 			// If tasks still have links but none is ready, it waits one timer interval (10
 			// seconds) and saves in the meantime.
-			var rTasks = tasksWithUnprocess.Where(n => n.IsReady);
-			var cnt = rTasks.Count();
-			if (cnt == 0)
+			var readyTasks = tasksWithUnprocess.Where(n => n.IsReady);
+			var count = readyTasks.Count();
+			if (count == 0)
 			{
 				if (this.MessageGenerated != null)
 					this.MessageGenerated(WebCrawlerMessages.TasksNotReady,
@@ -356,25 +356,25 @@ namespace System.Net.Download
 				return;
 			}
 			// A ready task is picked at random, so ready tasks share the crawl.
-			var i = RandomEx.GetRandom().Next(0, cnt);
-			this._currItem = rTasks.ElementAt(i);
-			CrawlerData d = this._currItem.NextQuery();
-			if (d == null)
+			var i = RandomEx.GetRandom().Next(0, count);
+			this._currItem = readyTasks.ElementAt(i);
+			CrawlerData data = this._currItem.NextQuery();
+			if (data == null)
 			{
 				this._queryTimer.Start();
 				return;
 			}
-			if (d._dataType == CrawlerDataTypes.File)
+			if (data._dataType == CrawlerDataTypes.File)
 			{
 				if (this.MessageGenerated != null)
-					this.MessageGenerated(WebCrawlerMessages.NewFileQuery, d.Url);
-				DownloadEx.BeginDownload(new DownloadInfo(d.Url.StartsWith("http://") || d.Url.StartsWith("https://") ? d.Url : "http://" + d.Url,
+					this.MessageGenerated(WebCrawlerMessages.NewFileQuery, data.Url);
+				DownloadEx.BeginDownload(new DownloadInfo(data.Url.StartsWith("http://") || data.Url.StartsWith("https://") ? data.Url : "http://" + data.Url,
 						null, new MemoryStream(), 1024, 100000, null), info =>
 					{
 						if (info.Status == DownloadState.Completed)
 						{
-							var st = info.Stream as MemoryStream;
-							this._currItem.ReportSuccess(st.ToArray());
+							var stream = info.Stream as MemoryStream;
+							this._currItem.ReportSuccess(stream.ToArray());
 						}
 						else
 						{
@@ -394,10 +394,10 @@ namespace System.Net.Download
 			}
 			else
 			{
-				if (!StringEx.IsNullOrEmptyOrBlank(d.Url))
+				if (!StringEx.IsNullOrEmptyOrBlank(data.Url))
 				{
 					if (this.MessageGenerated != null)
-						this.MessageGenerated(WebCrawlerMessages.NewPageQuery, d.Url);
+						this.MessageGenerated(WebCrawlerMessages.NewPageQuery, data.Url);
 					// Browser settings come from the chosen task before every page query.
 					this.TimeOut = this._currItem.Timeout;
 					this.TimeOutAsFailure = this._currItem.TimeoutAsFailure;
@@ -405,7 +405,7 @@ namespace System.Net.Download
 					this.ScrollTrips = this._currItem.ScrollTrips;
 					this.ScrollSteps = this._currItem.ScrollSteps;
 					this.PageScrollWait = this._currItem.PageScrollWait;
-					BeginQuery(d.Url);
+					BeginQuery(data.Url);
 				}
 				else
 					this._queryTimer.Start();
@@ -420,10 +420,10 @@ namespace System.Net.Download
 				{
 					// Each seed entry is split on ':' into a task name and a seed. Entries whose
 					// task doesn't exist are skipped.
-					var p = StringEx.BiSplit(item, ':');
-					var t = this[p.Value1];
-					if (t != null)
-						t.AddSeed(p.Value2);
+					var pair = StringEx.BiSplit(item, ':');
+					var task = this[pair.Value1];
+					if (task != null)
+						task.AddSeed(pair.Value2);
 				}
 				this._status = WebCrawlerMessages.Status_InProgress;
 			}

@@ -63,19 +63,19 @@ namespace System.Net.Download
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             // The body is decoded in one step with the given encoding; any charset the server
             // declares is not consulted.
-            String s4 = encoding.GetString(ReadResponseBytes(response));
+            String text = encoding.GetString(ReadResponseBytes(response));
             routeTime = (DateTime.Now - totalBegin).TotalMilliseconds;
             response.Close();
-            return s4;
+            return text;
         }
 
         public static String ReadAllText(string url, Encoding encoding)
         {
             WebRequest request = WebRequest.Create(url);
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            String s4 = encoding.GetString(ReadResponseBytes(response));
+            String text = encoding.GetString(ReadResponseBytes(response));
             response.Close();
-            return s4;
+            return text;
         }
 
         /// <summary>

@@ -44,39 +44,39 @@ namespace System.Net.Download
             if (RemoveAfter != null && RemoveAfter.Length > 0)
                 url = url.RemoveAfter(RemoveAfter);
 
-            StringSplitResult[] va;
+            StringSplitResult[] parts;
             // With no Separators set, the url is split on '/'. Empty pieces are dropped.
             if (Separators != null && Separators.Length > 0)
-                va = url.SplitPreservingSeparators(Separators, StringSplitOptions.RemoveEmptyEntries);
+                parts = url.SplitPreservingSeparators(Separators, StringSplitOptions.RemoveEmptyEntries);
             else
-                va = url.SplitPreservingSeparators(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+                parts = url.SplitPreservingSeparators(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 
             // Last throws if the split produced no parts, for example when nothing is left of the
             // url after trimming.
-            var lastssr = va.Last();
+            var lastPart = parts.Last();
 
             // Only a last part with no separator after it and some non-ASCII text is resolved. If
             // splitting it gives a single piece, the original path is kept.
-            if (ResolveLastPath && lastssr.Separator == '\0' && !lastssr.Text.ContainsOnlyASCIIs())
+            if (ResolveLastPath && lastPart.Separator == '\0' && !lastPart.Text.ContainsOnlyASCIIs())
             {
-                List<StringSplitResult> __np = new List<StringSplitResult>();
+                List<StringSplitResult> newParts = new List<StringSplitResult>();
 
                 // All parts but the last are copied, and the pieces of the last part take its
                 // place.
-                __np.AddRange(va, 0, va.Length - 1);
+                newParts.AddRange(parts, 0, parts.Length - 1);
 
-                string[] va2 = lastssr.Text.Split(SpecialStringSplit.SplitASCIIPartsAndNonASCIIPartsAlsoSplitNonASCIIPartsToChars);
-                if (va2.Length > 1)
+                string[] pieces = lastPart.Text.Split(SpecialStringSplit.SplitASCIIPartsAndNonASCIIPartsAlsoSplitNonASCIIPartsToChars);
+                if (pieces.Length > 1)
                 {
-                    foreach (var i in va2)
+                    foreach (var piece in pieces)
                     {
-                        __np.Add(new StringSplitResult(i));
+                        newParts.Add(new StringSplitResult(piece));
                     }
-                    va = __np.ToArray();
+                    parts = newParts.ToArray();
                 }
             }
 
-            return va;
+            return parts;
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace System.Net.Download
                     this.NextQuery();
                     return;
                 }
-                if (cr != null) cr(QueryMessages.BrowserStatusUpdate, new object[] { _browser.ReadyState, _browser.StatusText });
+                if (_messageGenerated != null) _messageGenerated(QueryMessages.BrowserStatusUpdate, new object[] { _browser.ReadyState, _browser.StatusText });
 
                 if (_browser.ReadyState == WebBrowserReadyState.Interactive || _browser.ReadyState == WebBrowserReadyState.Complete)
                 {
@@ -56,7 +56,7 @@ namespace System.Net.Download
                             // Scroll trips restart with full counters for every new page.
                             _currStep = ScrollSteps; _currTrip = ScrollTrips;
                         }
-                        if (cr != null) cr(QueryMessages.InteractiveTimerStart, null);
+                        if (_messageGenerated != null) _messageGenerated(QueryMessages.InteractiveTimerStart, null);
                         _pgLoadTimer.Start();
                     }
                 }
@@ -94,7 +94,7 @@ namespace System.Net.Download
                 // Keep polling until a body exists; every step below dereferences it.
                 if (_browser.Document == null || _browser.Document.Body == null)
                 {
-                    if (cr != null) cr(QueryMessages.PageStillLoading, null);
+                    if (_messageGenerated != null) _messageGenerated(QueryMessages.PageStillLoading, null);
                     _pgLoadTimer.Start();
                     return;
                 }
@@ -103,7 +103,7 @@ namespace System.Net.Download
                 // the bottom once and moves it to 0, which marks "no height measured yet".
                 if (Scrolling && _prevHeight < 0)
                 {
-                    if (cr != null) cr(QueryMessages.Scrolling, -1);
+                    if (_messageGenerated != null) _messageGenerated(QueryMessages.Scrolling, -1);
                     browser.Document.Body.ScrollIntoView(false);
                     _prevHeight++; _pgLoadTimer.Start();
                     return;
@@ -127,7 +127,7 @@ namespace System.Net.Download
                             offset = currHeight * (ScrollSteps - _currStep);
 
                         browser.Document.Window.ScrollTo(0, offset);
-                        if (cr != null) cr(QueryMessages.Scrolling, offset);
+                        if (_messageGenerated != null) _messageGenerated(QueryMessages.Scrolling, offset);
                         this._currStep--;
                         // After the last step of a trip, the next trip starts again with
                         // ScrollSteps steps.
@@ -154,11 +154,11 @@ namespace System.Net.Download
                     // reported.
                     if (_prevHeight != _browser.Document.Body.ScrollRectangle.Height)
                     {                    
-                        if (cr != null)
+                        if (_messageGenerated != null)
                         {
                             if (_prevHeight != 0)
-                                cr(QueryMessages.UpdateDetectedWhenScrolling, new Pair<int>(_prevHeight, _browser.Document.Body.ScrollRectangle.Height));
-                            cr(QueryMessages.Scrolling, -1);
+                                _messageGenerated(QueryMessages.UpdateDetectedWhenScrolling, new Pair<int>(_prevHeight, _browser.Document.Body.ScrollRectangle.Height));
+                            _messageGenerated(QueryMessages.Scrolling, -1);
                         }
                         _prevHeight = _browser.Document.Body.ScrollRectangle.Height;
 
@@ -171,7 +171,7 @@ namespace System.Net.Download
                 // ready state reaches Complete.
                 if (_browser.ReadyState == WebBrowserReadyState.Interactive)
                 {
-                    if (cr != null) cr(QueryMessages.Scrolling, 0);
+                    if (_messageGenerated != null) _messageGenerated(QueryMessages.Scrolling, 0);
                     _browser.Document.Window.ScrollTo(0, 0);
                     _pgLoadTimer.Start();
                    return;
@@ -199,7 +199,7 @@ namespace System.Net.Download
             MaxRetry = maxRetry;
         }
         /// <summary>Occurs when query makes progress to notify its procedure.</summary>
-        public event Action<QueryMessages, object> MessageGenerated { add { cr += value; } remove { cr -= value; } }
+        public event Action<QueryMessages, object> MessageGenerated { add { _messageGenerated += value; } remove { _messageGenerated -= value; } }
         /// <summary>Gets the last used query.</summary>
         public  string CurrentQuery { get { return _currentQuery; } }
         /// <summary>Gets/sets the WebBrowser to use.</summary>
@@ -297,7 +297,7 @@ namespace System.Net.Download
         private void _timeout()
         {
             // stop query and report failure
-            if (cr != null) cr(QueryMessages.Timeout, _currentQuery);
+            if (_messageGenerated != null) _messageGenerated(QueryMessages.Timeout, _currentQuery);
             // Both timers and the browser are stopped so that no later tick or navigation can act
             // on the abandoned query.
             _pgLoadTimer.Stop();
@@ -331,14 +331,14 @@ namespace System.Net.Download
             catch (Exception ex)
             {
                 // search result fault
-                if (cr != null) cr(QueryMessages.CurrentQueryFailed, ex);
+                if (_messageGenerated != null) _messageGenerated(QueryMessages.CurrentQueryFailed, ex);
                 ReportFailure();
                 return;
             }
             // _currFailed is set if the subclass called ReportFailure during processing; in that
             // case success is not announced.
-            if (!_currFailed && cr != null)
-                cr(QueryMessages.CurrentQuerySucceeded, _currentQuery);
+            if (!_currFailed && _messageGenerated != null)
+                _messageGenerated(QueryMessages.CurrentQuerySucceeded, _currentQuery);
 
             // continue query list
             if (_currQueryList != null)
@@ -347,7 +347,7 @@ namespace System.Net.Download
                 if (_currQueryList.Length == 0)
                 {
                     _currQueryList = null;
-                    if (cr != null) cr(QueryMessages.AllDone, null);
+                    if (_messageGenerated != null) _messageGenerated(QueryMessages.AllDone, null);
                 }
                 else
                     NextQuery();
@@ -361,7 +361,7 @@ namespace System.Net.Download
         {
             // This flag suppresses the success message in _complete for this query.
             _currFailed = true;
-            if (cr != null) cr(QueryMessages.CurrentQueryFailed, new object[] { _currentQuery, ex });
+            if (_messageGenerated != null) _messageGenerated(QueryMessages.CurrentQueryFailed, new object[] { _currentQuery, ex });
             // _failList is locked because _queryFailList takes a copy and clears it under the same
             // lock.
             lock (_failList) _failList.Add(_currentQuery);
@@ -441,7 +441,7 @@ namespace System.Net.Download
                     // This snapshot is what ReportFailure restores Progress to.
                     _currProgress = this.Progress;
                     _currentQuery = query;
-                    if (cr != null) cr(QueryMessages.CurrentQueryStart, query);
+                    if (_messageGenerated != null) _messageGenerated(QueryMessages.CurrentQueryStart, query);
 
                     // "@Script" is 7 characters long, so the rest of the string is run as JScript
                     // on the current document.
@@ -617,7 +617,7 @@ namespace System.Net.Download
                         _currQueryList = null;
                         _currQueryIndex = -1;
                         _currRetry = 0;
-                        if (cr != null) cr(QueryMessages.AllDone, null);
+                        if (_messageGenerated != null) _messageGenerated(QueryMessages.AllDone, null);
                     }
                     return;
                 }
@@ -647,7 +647,7 @@ namespace System.Net.Download
                             _currQueryList = null;
                             _currQueryIndex = -1;
                             _currRetry = 0;
-                            if (cr != null) cr(QueryMessages.AllDone, null);
+                            if (_messageGenerated != null) _messageGenerated(QueryMessages.AllDone, null);
                         }
                         return;
                     }
@@ -703,7 +703,7 @@ namespace System.Net.Download
         private int _currStep;
 
         // Events
-        private Action<QueryMessages, object> cr;
+        private Action<QueryMessages, object> _messageGenerated;
 
         private bool _isTimeOut;
 

@@ -14,17 +14,17 @@ namespace System.Net.Download
 			if (this.RetrieveCommand == null) { return browser.Document.Body.InnerHtml; }
 			string result = null;
 
-			if (_rcmdtype == 1)
+			if (_retrieveCommandType == 1)
 			{
-				string rstr = this._rcmd as string;
-				if (rstr.StartsWith("@ByID"))
+				string command = this._retrieveCommand as string;
+				if (command.StartsWith("@ByID"))
 				{
 					// Substring(5) removes the five character "@ByID" prefix before trimming the
 					// element id. An id not in the page gives null.
-					result = browser.Document.All[rstr.Substring(5).Trim()]?.InnerHtml;
+					result = browser.Document.All[command.Substring(5).Trim()]?.InnerHtml;
 				}
 			}
-			else if (_rcmdtype == 2)
+			else if (_retrieveCommandType == 2)
 			{
 				result = StringEx.RetrieveFirst(
 					browser.Document.Body.InnerHtml,
@@ -39,22 +39,22 @@ namespace System.Net.Download
 
 		public int ID { get; set; }
 
-		private object _rcmd;
-		private byte _rcmdtype;
+		private object _retrieveCommand;
+		private byte _retrieveCommandType;
 		/// <summary>
 		/// Setting the command also records its kind: 1 for string, 2 for StringRetrievalOption, 0
 		/// for anything else, which is then neither used nor saved.
 		/// </summary>
 		public object RetrieveCommand 
 		{
-			get { return this._rcmd; } 
+			get { return this._retrieveCommand; } 
 			set
 			{ 
-				this._rcmd = value;
-				var type = this._rcmd == null ? null : this._rcmd.GetType();
-				if (type == typeof(string)) { this._rcmdtype = 1; }
-				else if (type == typeof(StringRetrievalOption)) { this._rcmdtype = 2; }
-				else { this._rcmdtype = 0; }
+				this._retrieveCommand = value;
+				var type = this._retrieveCommand == null ? null : this._retrieveCommand.GetType();
+				if (type == typeof(string)) { this._retrieveCommandType = 1; }
+				else if (type == typeof(StringRetrievalOption)) { this._retrieveCommandType = 2; }
+				else { this._retrieveCommandType = 0; }
 			}
 		}
 
@@ -66,17 +66,17 @@ namespace System.Net.Download
 
 			// The kind byte comes first so the reader knows which payload follows; kind 0 writes
 			// nothing more.
-			stream.WriteByte(this._rcmdtype);
-			if(_rcmdtype == 1)
+			stream.WriteByte(this._retrieveCommandType);
+			if(_retrieveCommandType == 1)
 			{
-				string rstr = this._rcmd as string;
-				stream.WriteString(rstr);
+				string command = this._retrieveCommand as string;
+				stream.WriteString(command);
 				return;
 			}
-			if(_rcmdtype == 2)
+			if(_retrieveCommandType == 2)
 			{
-				StringRetrievalOption rop = this.RetrieveCommand as StringRetrievalOption;
-				stream.WriteStringRetrieveOption(rop, true);
+				StringRetrievalOption option = this.RetrieveCommand as StringRetrievalOption;
+				stream.WriteStringRetrieveOption(option, true);
 				return;
 			}
 		}

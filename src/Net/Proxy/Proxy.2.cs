@@ -144,13 +144,13 @@ namespace System.Net.Proxy
 
         public static Proxy[] ReadProxys(this Stream stream)
         {
-            int cnt = stream.ReadInt32();
-            var res = new Proxy[cnt];
-            for (int i = 0; i < cnt; i++)
+            int count = stream.ReadInt32();
+            var proxies = new Proxy[count];
+            for (int i = 0; i < count; i++)
             {
-                res[i] = stream.ReadProxy();
+                proxies[i] = stream.ReadProxy();
             }
-            return res;
+            return proxies;
         }
     }
 }

@@ -425,77 +425,77 @@ namespace System.Net.Proxy
             // The last dot-separated label is used as the TLD. A host with no dot is its own TLD.
             string tld = host.Split('.').Last();            //主机的顶级域名
 
-            int L = _records.Count;             //项目总数
-            double _total_weight = 0;           //项目总重量
-            int tacc = 0;       //目前已经使用次数累计
-            int tuse = 0;       //代理使用总数
+            int count = _records.Count;             //项目总数
+            double totalWeight = 0;           //项目总重量
+            int rounds = 0;       //目前已经使用次数累计
+            int totalUses = 0;       //代理使用总数
             double minspeed = double.MaxValue;    //最小的项目速度用于确定使用次数
-            int accept_item = 0;        //满足速度要求的项目计数
+            int acceptedCount = 0;        //满足速度要求的项目计数
 
             //缓存各代理的统计数据，加快检索速度
-            NetworkSpeedStatistic[] pitems = new NetworkSpeedStatistic[L];
+            NetworkSpeedStatistic[] statistics = new NetworkSpeedStatistic[count];
 
             // Statistics lookup order: by exact host, then by TLD, then general. Each entry is
-            // cached in pitems for the selection pass.
-            for (int i = 0; i < L; i++)
+            // cached in statistics for the selection pass.
+            for (int i = 0; i < count; i++)
             {
-                var n = _records[i];
-                NetworkSpeedStatistic h;
+                var record = _records[i];
+                NetworkSpeedStatistic statistic;
                 //如果有专门对此主机的统计
-                if (n.HostSpecifiedStatistic.ContainsKey(host))
+                if (record.HostSpecifiedStatistic.ContainsKey(host))
                 {
-                    h = n.HostSpecifiedStatistic[host];
+                    statistic = record.HostSpecifiedStatistic[host];
                 }
                 //如果有含顶级域名的统计
-                else if (n.TLDSpecificStatistic.ContainsKey(tld))
+                else if (record.TLDSpecificStatistic.ContainsKey(tld))
                 {
-                    h = n.TLDSpecificStatistic[tld];
+                    statistic = record.TLDSpecificStatistic[tld];
                 }
                 //无专门对此主机的统计，使用一般统计
                 else
                 {
-                    h = n.GeneralStatistic;
+                    statistic = record.GeneralStatistic;
                 }
 
                 //缓存此代理的统计数据，加快索引速度
-                pitems[i] = h;
+                statistics[i] = statistic;
 
-                double item_weight = h.RecentSpeed;                                     //项目权重，最近测得某个代理的速度值
-                _total_weight += item_weight;                                             //所有项目的总权重
-                tuse += n.UseCount;                                                     //代理使用总数量
-                if (minspeed > item_weight) minspeed = item_weight;                     //最小速度
-                if (item_weight > RequiredSpeed) accept_item++;                         //接受项目
+                double itemWeight = statistic.RecentSpeed;                                     //项目权重，最近测得某个代理的速度值
+                totalWeight += itemWeight;                                             //所有项目的总权重
+                totalUses += record.UseCount;                                                     //代理使用总数量
+                if (minspeed > itemWeight) minspeed = itemWeight;                     //最小速度
+                if (itemWeight > RequiredSpeed) acceptedCount++;                         //接受项目
             }
-            // A round is 20 uses. tacc counts the rounds so far plus one; for example, tuse=45
-            // gives tacc=3.
-            tacc = (tuse / _use_per_round) + 1;    //第一次轮次的次数
+            // A round is 20 uses. rounds counts the rounds so far plus one; for example, totalUses=45
+            // gives rounds=3.
+            rounds = (totalUses / _use_per_round) + 1;    //第一次轮次的次数
 
             // The required-speed filter applies only when more than two proxies exceed
             // RequiredSpeed, so the filter never empties the candidate set.
-            bool judgeRequiredSpeed = accept_item > 2;                                          //应该对用户要求做出判断
+            bool judgeRequiredSpeed = acceptedCount > 2;                                          //应该对用户要求做出判断
             //最小速度权重低于用户要求权重 并且有足够满足权重要求的项目
-            bool judgeRequiredSpeedWeight = (minspeed / _total_weight) < RequiredSpeedWeight &&
-                pitems.Where(n => ((double)n.RecentSpeed / _total_weight) > RequiredSpeedWeight).Count() > 2;
+            bool judgeRequiredSpeedWeight = (minspeed / totalWeight) < RequiredSpeedWeight &&
+                statistics.Where(n => ((double)n.RecentSpeed / totalWeight) > RequiredSpeedWeight).Count() > 2;
             NetworkSpeedStatistic selected = null;
             int choice = 0;
 
             for (int i = 0; i < _records.Count; i++)
             {
-                var current = pitems.ElementAt(i);
+                var current = statistics.ElementAt(i);
                 //代理不可用并且代理重试计数用完了，就不必考虑
                 if (current.Disabled && !current.Retryable) continue;
 
-                double ccurspeed = current.RecentSpeed;                             //当前代理速度
+                double currentSpeed = current.RecentSpeed;                             //当前代理速度
                 //满足用户要求并且此代理速度达到用户要求
-                if (judgeRequiredSpeed && ccurspeed < RequiredSpeed) continue;
+                if (judgeRequiredSpeed && currentSpeed < RequiredSpeed) continue;
 
-                double cpweight = ccurspeed / _total_weight;                        //当前代理速度权重
-                if (judgeRequiredSpeedWeight && (cpweight) < RequiredSpeedWeight) continue;            //满足用户要求速度权重并且此代理的权重达到用户要求
+                double currentWeight = currentSpeed / totalWeight;                        //当前代理速度权重
+                if (judgeRequiredSpeedWeight && (currentWeight) < RequiredSpeedWeight) continue;            //满足用户要求速度权重并且此代理的权重达到用户要求
 
                 // Quota per proxy: its speed share times the allowed uses, plus one. For example,
-                // a share of 0.25 with tacc=2 gives (int)(0.25*2*20)+1 = 11, so the proxy
+                // a share of 0.25 with rounds=2 gives (int)(0.25*2*20)+1 = 11, so the proxy
                 // qualifies while UseCount < 11.
-                if (_records[i].UseCount < (int)((cpweight) * (tacc) * (_use_per_round)) + 1)
+                if (_records[i].UseCount < (int)((currentWeight) * (rounds) * (_use_per_round)) + 1)
                 {
                     // The default comparer returns -1 whenever selected is null, so the first
                     // eligible proxy is always taken.
@@ -505,21 +505,21 @@ namespace System.Net.Proxy
                         choice = i;
                     }
 
-                    // Each eligible proxy raises tuse and may lift tacc, which loosens the quota
+                    // Each eligible proxy raises totalUses and may lift rounds, which loosens the quota
                     // for proxies later in the list.
-                    tuse += 1;
-                    tacc = (tuse / _use_per_round) + 1;    //第一轮次的次数
+                    totalUses += 1;
+                    rounds = (totalUses / _use_per_round) + 1;    //第一轮次的次数
                 }
             }
             // If no proxy qualified, choice stays 0 and the first record is used anyway. An empty
             // pool throws here.
             var item = _records[choice];
-            Proxy sp = item._useproxy();
+            Proxy proxy = item._useproxy();
             if (ItemPicked != null)
             {
                 ItemPicked(this, new ProxyPoolItemEventArgs(item));
             }
-            return sp;
+            return proxy;
         }
 
         /// <summary>

@@ -51,8 +51,8 @@ namespace System.Net.Proxy
 	{
 		private ProxyPool m_pool;
 
-		private IWorker m_worker1;
-		private Dictionary<string, IWorker> m_worker2collection;
+		private IWorker m_listingWorker;
+		private Dictionary<string, IWorker> m_testWorkers;
 
 		private Dictionary<Proxy, int> m_proxyCache;
 
@@ -157,7 +157,7 @@ namespace System.Net.Proxy
 		}
 
 		private List<ProxyHunterCacheSettings> m_cacheSource;
-		private List<object[]> m_temptesturls;
+		private List<object[]> m_queuedTestUrls;
 		private Dictionary<string, DateTime> m_lastupdateRecord;
 
 		/// <summary>
@@ -202,8 +202,8 @@ namespace System.Net.Proxy
 
 				// The worker callback reads Argument as an object array of address and
 				// concurrency.
-				var info_ = new ProductInfo(downloadInfos.ToArray(), new WorkerCallback(m_huntedCallback)) { Argument = new object[] { testurl, testConcurrency } };
-				this.m_worker1.BeginWork(info_);
+				var huntInfo = new ProductInfo(downloadInfos.ToArray(), new WorkerCallback(m_huntedCallback)) { Argument = new object[] { testurl, testConcurrency } };
+				this.m_listingWorker.BeginWork(huntInfo);
 
 				return true;
 			}
@@ -217,9 +217,9 @@ namespace System.Net.Proxy
 			lock (m_updatelock)
 			{
 				Proxy[] collection = info.Product as Proxy[];
-				var temp = info.Argument as object[];
-				var testurl = temp[0] as string;
-				var concurrency = (int)temp[1];
+				var arguments = info.Argument as object[];
+				var testurl = arguments[0] as string;
+				var concurrency = (int)arguments[1];
 
 				if (collection != null)
 				{
@@ -231,7 +231,7 @@ namespace System.Net.Proxy
 				// again.
 				this.m_isupdatingcache = false;
 
-				foreach (var item in this.m_temptesturls)
+				foreach (var item in this.m_queuedTestUrls)
 				{
 					this.Hunt(
 						item[0] as string,
@@ -240,7 +240,7 @@ namespace System.Net.Proxy
 						null);
 				}
 
-				this.m_temptesturls.Clear();
+				this.m_queuedTestUrls.Clear();
 			}
 		}
 
@@ -260,7 +260,7 @@ namespace System.Net.Proxy
 			{
 				if (this.m_isupdatingcache)
 				{
-					m_temptesturls.Add(new object[] { testurl, testConcurrency });
+					m_queuedTestUrls.Add(new object[] { testurl, testConcurrency });
 					return;
 				}
 			}
@@ -305,7 +305,7 @@ namespace System.Net.Proxy
 		{
 			lock (m_huntlock)
 			{
-				if (m_worker2collection.ContainsKey(testurl)) { return; }
+				if (m_testWorkers.ContainsKey(testurl)) { return; }
 
 				DownloadInfo[] infos = new DownloadInfo[proxys.Length];
 				int count = 0;
@@ -324,10 +324,10 @@ namespace System.Net.Proxy
 				// its entry.
 				var worker = new ControlWorker(Workers.DownloadWorker, concurrency, true) { Argument = testurl };
 
-				worker.AllProductsProcessed += new EventHandler(m_worker2inner_AllProductsProcessed);
+				worker.AllProductsProcessed += new EventHandler(m_testWorker_AllProductsProcessed);
 				var managerWorker = new ManagerWorker(worker);
 
-				m_worker2collection.Add(testurl, managerWorker);
+				m_testWorkers.Add(testurl, managerWorker);
 				managerWorker.BeginWork(new ProductInfo(infos, new WorkerCallback(m_proxytested)));
 			}
 		}
@@ -335,9 +335,9 @@ namespace System.Net.Proxy
 		/// <summary>
 		/// Frees the address so it can be tested again.
 		/// </summary>
-		private void m_worker2inner_AllProductsProcessed(object sender, EventArgs e)
+		private void m_testWorker_AllProductsProcessed(object sender, EventArgs e)
 		{
-			lock (m_huntlock) this.m_worker2collection.Remove((sender as ControlWorker).Argument as string);
+			lock (m_huntlock) this.m_testWorkers.Remove((sender as ControlWorker).Argument as string);
 		}
 
 		/// <summary>
@@ -350,7 +350,7 @@ namespace System.Net.Proxy
 			this.m_proxyCache = new Dictionary<Proxy, int>();
 			this.m_cacheSource = new List<ProxyHunterCacheSettings>();
 			this.m_lastupdateRecord = new Dictionary<string, DateTime>();
-			this.m_temptesturls = new List<object[]>();
+			this.m_queuedTestUrls = new List<object[]>();
 			this.m_updatelock = new object();
 			if (cacheSteam != null && cacheSteam.Length != 0)
 			{
@@ -377,20 +377,20 @@ namespace System.Net.Proxy
 			if (pool != null)
 			{
 				this.m_pool = pool;
-				ReadOnlyCollection<Proxy> ps = m_pool.Proxys;
-				foreach (var item in ps)
+				ReadOnlyCollection<Proxy> proxies = m_pool.Proxys;
+				foreach (var item in proxies)
 				{
 					if (item != null && !m_proxyCache.ContainsKey(item)) { m_proxyCache.Add(item, 0); }
 				}
 			}
 
-			this.m_worker1 = new ManagerWorker(
+			this.m_listingWorker = new ManagerWorker(
 				new HtmlAnalyzingWorker(
 					new HtmlAnalyzerCollection(analyzers),
 					cacheUpdatingConcurrency,
 					m_huntedCallback));
 
-			this.m_worker2collection = new Dictionary<string, IWorker>();
+			this.m_testWorkers = new Dictionary<string, IWorker>();
 			this.m_huntlock = new object();
 		}
 

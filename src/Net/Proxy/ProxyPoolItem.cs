@@ -8,9 +8,9 @@ namespace System.Net.Proxy
     /// </summary>
     public class ProxyPoolItem
     {
-        int _ucount;
+        int _useCount;
         Proxy _proxy;
-        NetworkSpeedStatistic _inf;
+        NetworkSpeedStatistic _general;
         Dictionary<string, NetworkSpeedStatistic> _records,_suffix_records;
         /// <summary>
         /// 获取此实例所关联的代理的位置信息。
@@ -19,32 +19,32 @@ namespace System.Net.Proxy
         /// <summary>
         /// 获取最近更新的时间。
         /// </summary>
-        public DateTime LastUpdate { get { return _inf.LastUpdate; } }
+        public DateTime LastUpdate { get { return _general.LastUpdate; } }
         /// <summary>
         /// 获取最近成功更新的时间。
         /// </summary>
-        public DateTime LastSuccessfulUpdate { get { return _inf.LastNormalUpdate; } }
+        public DateTime LastSuccessfulUpdate { get { return _general.LastNormalUpdate; } }
         /// <summary>
         /// Each report updates three levels: the whole proxy, the exact host, and the last
         /// dot-separated label of the host. A new key starts from this sample rather than an
         /// update.
         /// </summary>
-        internal void _report(string host, int len, int time, double rel)
+        internal void _report(string host, int len, int time, double reliability)
         {
-            _inf._update(len, time, rel);
+            _general._update(len, time, reliability);
             if (host.IsNullOrEmpty()) return;
             if (!_records.ContainsKey(host))
             {
-                _records.Add(host, new NetworkSpeedStatistic(len, time, rel));
+                _records.Add(host, new NetworkSpeedStatistic(len, time, reliability));
             }
-            else _records[host]._update(len, time, rel);
+            else _records[host]._update(len, time, reliability);
             //Get TLD.
             var tld = host.Split('.').Last();
             if (!_suffix_records.ContainsKey(tld))
             {
-                _suffix_records.Add(tld, new NetworkSpeedStatistic(len, time, rel));
+                _suffix_records.Add(tld, new NetworkSpeedStatistic(len, time, reliability));
             }
-            else _suffix_records[tld]._update(len, time, rel);
+            else _suffix_records[tld]._update(len, time, reliability);
         }
         /// <summary>
         /// A failure is counted at the same three levels; a first-seen key starts as an empty
@@ -52,7 +52,7 @@ namespace System.Net.Proxy
         /// </summary>
         internal void _reportfail(string host)
         {
-            _inf._update_fail();
+            _general._update_fail();
             if (host.IsNullOrEmpty()) return;
             if (!_records.ContainsKey(host))
             {
@@ -76,25 +76,25 @@ namespace System.Net.Proxy
         /// </summary>
         internal Proxy _useproxy()
         {
-            _ucount++;
+            _useCount++;
             return _proxy;
         }
         internal void _releaseproxy()
         {
-            _ucount--;
+            _useCount--;
         }
         /// <summary>
         /// 获取此实例关联的代理的使用次数。
         /// </summary>
         public int UseCount
         {
-            get { return _ucount; }
+            get { return _useCount; }
         }
 
         /// <summary>
         /// 获取此实例关联的代理的常规统计信息。
         /// </summary>
-        public NetworkSpeedStatistic GeneralStatistic { get { return _inf; } }
+        public NetworkSpeedStatistic GeneralStatistic { get { return _general; } }
         /// <summary>
         /// 获取此实例关联的代理的Host特定统计信息。
         /// </summary>
@@ -106,7 +106,7 @@ namespace System.Net.Proxy
         internal ProxyPoolItem(Proxy proxy)
         {
             _proxy = proxy;
-            _inf = new NetworkSpeedStatistic();
+            _general = new NetworkSpeedStatistic();
             _records = new Dictionary<string, NetworkSpeedStatistic>();
             _suffix_records = new Dictionary<string, NetworkSpeedStatistic>();
         }
@@ -117,7 +117,7 @@ namespace System.Net.Proxy
         internal ProxyPoolItem(IO.Stream fs)
         {
             _proxy = fs.ReadProxy();
-            _inf = new NetworkSpeedStatistic(fs);
+            _general = new NetworkSpeedStatistic(fs);
             _records = new Dictionary<string, NetworkSpeedStatistic>();
             _suffix_records = new Dictionary<string, NetworkSpeedStatistic>();
             int count = IO.StreamEx.ReadInt32(fs);
@@ -143,7 +143,7 @@ namespace System.Net.Proxy
         {
             //Save the proxy.
             fs.WriteProxy(_proxy);
-            _inf.Save(fs);
+            _general.Save(fs);
             IO.StreamEx.WriteInt32(fs, _records.Count);
             foreach (var pair in _records)
             {
