@@ -153,7 +153,7 @@ namespace Tests
             var list = (IEnumerable)typeof(HtmlPath).GetField("_pathlist", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(path);
             var steps = list.Cast<object>().ToArray();
             Func<object, string> type = s => s.GetType().GetField("_type", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s).ToString();
-            Func<object, object[]> args = s => (object[])s.GetType().GetField("_argus", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s);
+            Func<object, object[]> args = s => (object[])s.GetType().GetField("_arguments", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s);
             Assert.Equal(new[] { "ID", "ClassName", "ElementChecker", "HtmlChecker", "Path" }, steps.Select(type));
             Assert.IsAssignableFrom<IChecker<HtmlElement>>(args(steps[2])[0]);
             Assert.Same(inner, args(steps[4])[0]);

@@ -83,32 +83,32 @@ namespace System.Windows.Forms
             // change.
             t.Tick += (o, e) =>
             {
-                var tt = o as Timer;
-                var arr = tt.Tag as object[];
-                var ss = (TimeSpan)arr[0];
+                var timer = o as Timer;
+                var arr = timer.Tag as object[];
+                var remaining = (TimeSpan)arr[0];
                 // Counts down one second per tick. Interval is 1000 ms, so the displayed time
                 // follows the real time only as closely as WinForms timer ticks do.
-                ss = ss.Subtract(new TimeSpan(TimeSpan.TicksPerSecond));
-                if (ss < TimeSpan.Zero)
-                    ss = TimeSpan.Zero;
-                arr[0] = ss;
+                remaining = remaining.Subtract(new TimeSpan(TimeSpan.TicksPerSecond));
+                if (remaining < TimeSpan.Zero)
+                    remaining = TimeSpan.Zero;
+                arr[0] = remaining;
                 var c = arr[1] as Control;
                 string mm, secc;
-                if (ss.Minutes < 10)
-                    mm = "0" + ss.Minutes.ToString();
-                else mm = ss.Minutes.ToString();
-                if (ss.Seconds < 10)
-                    secc = "0" + ss.Seconds.ToString();
-                else secc = ss.Seconds.ToString();
+                if (remaining.Minutes < 10)
+                    mm = "0" + remaining.Minutes.ToString();
+                else mm = remaining.Minutes.ToString();
+                if (remaining.Seconds < 10)
+                    secc = "0" + remaining.Seconds.ToString();
+                else secc = remaining.Seconds.ToString();
                 c.Text = mm + " : " + secc;
                 // The callback runs when the remaining time reaches zero, and the timer stops there;
                 // a timer created with 0 seconds stops at its first tick.
-                if (ss.TotalSeconds == 0)
+                if (remaining.TotalSeconds == 0)
                 {
-                    tt.Stop();
-                    var cb = arr[2] as Action<object>;
-                    if (cb != null)
-                        cb(arr[3]);
+                    timer.Stop();
+                    var callback = arr[2] as Action<object>;
+                    if (callback != null)
+                        callback(arr[3]);
                 }
             };
 
@@ -380,26 +380,26 @@ namespace System.Windows.Forms
         /// Drag options for each TreeView. The dictionary is only created by the first EnableDrag
         /// call, so calling DisableDrag before any EnableDrag meets a null dictionary.
         /// </summary>
-        static Dictionary<TreeView, TreeNodeDragDropOptions> _tvDrag;
+        static Dictionary<TreeView, TreeNodeDragDropOptions> _dragOptions;
         /// <summary>
         /// Single-entry cache of the last TreeView that was looked up, so drag events do not search
         /// the dictionary every time. DisableDrag must clear it, or a removed tree would still find
         /// its old options.
         /// </summary>
-        static TreeView _lasttv = null;
-        static TreeNodeDragDropOptions _lastops = null;
+        static TreeView _lastTreeView = null;
+        static TreeNodeDragDropOptions _lastOptions = null;
 
         public static void DisableDrag(this TreeView t)
         {
             // Calling this on a tree that is not registered throws, instead of silently doing
             // nothing.
-            if (!_tvDrag.ContainsKey(t))
+            if (!_dragOptions.ContainsKey(t))
                 throw new InvalidOperationException();
-            _tvDrag.Remove(t);
-            if (_lasttv == t)
+            _dragOptions.Remove(t);
+            if (_lastTreeView == t)
             {
-                _lasttv = null;
-                _lastops = null;
+                _lastTreeView = null;
+                _lastOptions = null;
             }
             t.AllowDrop = false;
             t.DragDrop -= t_DragDrop;
@@ -419,9 +419,9 @@ namespace System.Windows.Forms
         /// </summary>
         public static void EnableDrag(this TreeView t, TreeNodeDragDropOptions options)
         {
-            if (_tvDrag == null) _tvDrag = new Dictionary<TreeView, TreeNodeDragDropOptions>(3);
-            else if (_tvDrag.ContainsKey(t)) throw new InvalidOperationException();
-            _tvDrag.Add(t, options);
+            if (_dragOptions == null) _dragOptions = new Dictionary<TreeView, TreeNodeDragDropOptions>(3);
+            else if (_dragOptions.ContainsKey(t)) throw new InvalidOperationException();
+            _dragOptions.Add(t, options);
             t.AllowDrop = true;
             t.DragDrop += t_DragDrop;
             t.ItemDrag += t_ItemDrag;
@@ -436,16 +436,16 @@ namespace System.Windows.Forms
         static void t_DragEnterAndOver(object sender, DragEventArgs e)
         {
             var t = (TreeView)sender;
-            TreeNodeDragDropOptions ops;
+            TreeNodeDragDropOptions options;
             // Same cache lookup as in the other drag handlers. An event from a tree that is not
             // registered throws.
-            if (_lasttv == t) ops = _lastops;
+            if (_lastTreeView == t) options = _lastOptions;
             else
             {
-                if (!_tvDrag.ContainsKey(t))
+                if (!_dragOptions.ContainsKey(t))
                     throw new InvalidOperationException();
-                _lastops = ops = _tvDrag[t];
-                _lasttv = t;
+                _lastOptions = options = _dragOptions[t];
+                _lastTreeView = t;
             }
             var sourceNode = e.Data.GetData(typeof(TreeNode)) as TreeNode;
             var pt = t.PointToClient(new Point(e.X, e.Y));
@@ -458,39 +458,39 @@ namespace System.Windows.Forms
             {
                 e.Effect = DragDropEffects.None;
             }
-            else if (!ops.AllowCrossControl && sourceNode.TreeView != t)
+            else if (!options.AllowCrossControl && sourceNode.TreeView != t)
             {
                 e.Effect = DragDropEffects.None;
             }
-            else if (!ops.AllowRootDrag && sourceNode.Level == 0)
+            else if (!options.AllowRootDrag && sourceNode.Level == 0)
             {
                 e.Effect = DragDropEffects.None;
             }
-            else if (!ops.AllowCrossLevel && targetNode.Level != sourceNode.Level)
+            else if (!options.AllowCrossLevel && targetNode.Level != sourceNode.Level)
             {
                 e.Effect = DragDropEffects.None;
             }
             else
             {
-                e.Effect = ((Control.ModifierKeys & Keys.Control) == Keys.Control ? ops.CtrlPressedDragEffect : ops.PrimaryDragEffect);
+                e.Effect = ((Control.ModifierKeys & Keys.Control) == Keys.Control ? options.CtrlPressedDragEffect : options.PrimaryDragEffect);
             }
             // The custom hook runs after the built-in rules, including when they set None, and
             // cancels the drop by returning true. sourceNode or targetNode can be null here.
-            if (ops.CustomDragEffectProcess != null && ops.CustomDragEffectProcess(sourceNode, targetNode, ops, e))
+            if (options.CustomDragEffectProcess != null && options.CustomDragEffectProcess(sourceNode, targetNode, options, e))
                 e.Effect = DragDropEffects.None;
         }
 
         static void t_ItemDrag(object sender, ItemDragEventArgs e)
         {
             var t = (TreeView)sender;
-            TreeNodeDragDropOptions ops;
-            if (_lasttv == t) ops = _lastops;
+            TreeNodeDragDropOptions options;
+            if (_lastTreeView == t) options = _lastOptions;
             else
             {
-                if (!_tvDrag.ContainsKey(t))
+                if (!_dragOptions.ContainsKey(t))
                     throw new InvalidOperationException();
-                _lastops = ops = _tvDrag[t];
-                _lasttv = t;
+                _lastOptions = options = _dragOptions[t];
+                _lastTreeView = t;
             }
             // Get the dragged node.
             var srcNode = e.Item as TreeNode;
@@ -499,20 +499,20 @@ namespace System.Windows.Forms
             if (srcNode == null || e.Button != MouseButtons.Left || (t.Nodes.Count == 1 && srcNode == t.Nodes[0]))
                 return;
             // Begin dragging the node.
-            t.DoDragDrop(e.Item, ops.AllowedDragEffects);
+            t.DoDragDrop(e.Item, options.AllowedDragEffects);
         }
 
         static void t_DragDrop(object sender, DragEventArgs e)
         {
             var t = (TreeView)sender;
-            TreeNodeDragDropOptions ops;
-            if (_lasttv == t) ops = _lastops;
+            TreeNodeDragDropOptions options;
+            if (_lastTreeView == t) options = _lastOptions;
             else
             {
-                if (!_tvDrag.ContainsKey(t))
+                if (!_dragOptions.ContainsKey(t))
                     throw new InvalidOperationException();
-                _lastops = ops = _tvDrag[t];
-                _lasttv = t;
+                _lastOptions = options = _dragOptions[t];
+                _lastTreeView = t;
             }
             TreeNode movedNode = (TreeNode)e.Data.GetData(typeof(TreeNode));
             var pt = ((TreeView)sender).PointToClient(new Point(e.X, e.Y));
@@ -520,9 +520,9 @@ namespace System.Windows.Forms
 
             // When CustomDropProcess is set, it replaces the whole built-in copy and move logic.
             // OnDropCompleted still runs afterwards.
-            if (ops.CustomDropProcess != null)
+            if (options.CustomDropProcess != null)
             {
-                ops.CustomDropProcess(movedNode, targetNode, ops, e);
+                options.CustomDropProcess(movedNode, targetNode, options, e);
             }
             else if (e.Effect == DragDropEffects.Copy)
             {
@@ -537,15 +537,15 @@ namespace System.Windows.Forms
                 movedNode.Remove();
                 // Holding Alt reverses MoveAsChild: false then means "as a child" and true means
                 // "as a sibling before the target".
-                if (ops.AltAsMoveModeSwitcher)
+                if (options.AltAsMoveModeSwitcher)
                 {
-                    var alted = (Control.ModifierKeys & Keys.Alt) == Keys.Alt;
-                    if (alted)
+                    var altPressed = (Control.ModifierKeys & Keys.Alt) == Keys.Alt;
+                    if (altPressed)
                     {
-                        if (!ops.MoveAsChild)
+                        if (!options.MoveAsChild)
                         {
                             targetNode.Nodes.Add(movedNode);
-                            if (ops.ExpandAfterMovingAsChild)
+                            if (options.ExpandAfterMovingAsChild)
                                 targetNode.ExpandAll();
                         }
                         else
@@ -559,7 +559,7 @@ namespace System.Windows.Forms
                     }
                     else
                     {
-                        if (!ops.MoveAsChild)
+                        if (!options.MoveAsChild)
                         {
                             if (targetNode.Level == 0) // Root nodes.
                                 targetNode.TreeView.Nodes.Insert(targetNode.TreeView.Nodes.IndexOf(targetNode), movedNode);
@@ -568,17 +568,17 @@ namespace System.Windows.Forms
                         else
                         {
                             targetNode.Nodes.Add(movedNode);
-                            if (ops.ExpandAfterMovingAsChild)
+                            if (options.ExpandAfterMovingAsChild)
                                 targetNode.ExpandAll();
                         }
                     }
                 }
                 else
                 {
-                    if (ops.MoveAsChild)
+                    if (options.MoveAsChild)
                     {
                         targetNode.Nodes.Add(movedNode);
-                        if (ops.ExpandAfterMovingAsChild)
+                        if (options.ExpandAfterMovingAsChild)
                             targetNode.ExpandAll();
                     }
                     else
@@ -591,7 +591,7 @@ namespace System.Windows.Forms
                     }
                 }
             }
-            ops.OnDropCompleted(movedNode, targetNode);
+            options.OnDropCompleted(movedNode, targetNode);
         }
 
         /// <summary>
@@ -786,7 +786,7 @@ namespace System.Windows.Forms
         /// </summary>
         public static void PreOrderSearch(this TreeView t, Action<TreeSearchItem<TreeNode>> process, object argument)
         {
-            var v = new Stack<Pair<TreeNode, int>>();
+            var stack = new Stack<Pair<TreeNode, int>>();
             int orderCount = 0;
             // afterPos counts the nodes still to be visited: the roots at the start, plus each
             // visited node's children, minus one per visit. It first reaches 0 at the last node in
@@ -795,52 +795,52 @@ namespace System.Windows.Forms
             int afterPos = t.Nodes.Count;
             for (int i = 0; i < t.Nodes.Count; i++)
             {
-                var n = t.Nodes[i];
-                var sp = SpecialPosition.NotSpecial;
+                var root = t.Nodes[i];
+                var position = SpecialPosition.NotSpecial;
                 if (i == 0)
-                    sp |= SpecialPosition.First;
-                afterPos += n.Nodes.Count;
+                    position |= SpecialPosition.First;
+                afterPos += root.Nodes.Count;
                 afterPos--;
                 if (afterPos == 0)
-                    sp |= SpecialPosition.Last;
-                process(new TreeSearchItem<TreeNode>(n, orderCount++, sp, argument));
-                var r = n;
-                var s = 0;
-                if (r.Nodes.Count > 0)
+                    position |= SpecialPosition.Last;
+                process(new TreeSearchItem<TreeNode>(root, orderCount++, position, argument));
+                var node = root;
+                var childIndex = 0;
+                if (node.Nodes.Count > 0)
                 {
-                    v.Push(new Pair<TreeNode, int>(r, 0));
-                    // The loop ends when the walk returns to the root n with all of its children
+                    stack.Push(new Pair<TreeNode, int>(node, 0));
+                    // The loop ends when the walk returns to the root with all of its children
                     // done.
-                    while (r != n || s != r.Nodes.Count)
+                    while (node != root || childIndex != node.Nodes.Count)
                     {
-                        r = r.Nodes[s];
-                        afterPos += r.Nodes.Count;
-                        sp = SpecialPosition.NotSpecial;
+                        node = node.Nodes[childIndex];
+                        afterPos += node.Nodes.Count;
+                        position = SpecialPosition.NotSpecial;
                         afterPos--;
                         if (afterPos == 0)
-                            sp |= SpecialPosition.Last;
-                        process(new TreeSearchItem<TreeNode>(r, orderCount++, sp, argument));
-                        if (r.Nodes.Count == 0)
+                            position |= SpecialPosition.Last;
+                        process(new TreeSearchItem<TreeNode>(node, orderCount++, position, argument));
+                        if (node.Nodes.Count == 0)
                         {
-                            var tp = v.Peek();
-                            s = ++tp.Value2;
+                            var top = stack.Peek();
+                            childIndex = ++top.Value2;
                             // Climbing back up pops parents whose children are all done, but stops
-                            // at n, so n's entry is popped only once, after the loop.
-                            while (s == tp.Value1.Nodes.Count && tp.Value1 != n)
+                            // at root, so root's entry is popped only once, after the loop.
+                            while (childIndex == top.Value1.Nodes.Count && top.Value1 != root)
                             {
-                                v.Pop();
-                                tp = v.Peek();
-                                s = ++tp.Value2;
+                                stack.Pop();
+                                top = stack.Peek();
+                                childIndex = ++top.Value2;
                             }
-                            r = tp.Value1;
+                            node = top.Value1;
                         }
                         else
                         {
-                            v.Push(new Pair<TreeNode, int>(r, 0));
-                            s = 0;
+                            stack.Push(new Pair<TreeNode, int>(node, 0));
+                            childIndex = 0;
                         }
                     }
-                    v.Pop();
+                    stack.Pop();
                 }
             }
         }
@@ -851,66 +851,66 @@ namespace System.Windows.Forms
         /// </summary>
         public static void PostOrderSearch(this TreeView t, Action<TreeSearchItem<TreeNode>> process, object argument)
         {
-            var v = new Stack<Pair<TreeNode, int>>();
+            var stack = new Stack<Pair<TreeNode, int>>();
             int prevPos = 0;
             // afterPos works as in PreOrderSearch, but is lowered when a node is reported rather
             // than when it is entered, so Last marks the final root that is reported.
             int afterPos = t.Nodes.Count;
             for (int i = 0; i < t.Nodes.Count; i++)
             {
-                var n = t.Nodes[i];
-                var sp = SpecialPosition.NotSpecial;
-                afterPos += n.Nodes.Count;
-                var r = n;
-                var s = 0;
-                if (r.Nodes.Count > 0)
+                var root = t.Nodes[i];
+                var position = SpecialPosition.NotSpecial;
+                afterPos += root.Nodes.Count;
+                var node = root;
+                var childIndex = 0;
+                if (node.Nodes.Count > 0)
                 {
-                    v.Push(new Pair<TreeNode, int>(r, 0));
-                    while (r != n || s != r.Nodes.Count)
+                    stack.Push(new Pair<TreeNode, int>(node, 0));
+                    while (node != root || childIndex != node.Nodes.Count)
                     {
-                        r = r.Nodes[s];
-                        afterPos += r.Nodes.Count;
-                        sp = SpecialPosition.NotSpecial;
-                        if (r.Nodes.Count == 0)
+                        node = node.Nodes[childIndex];
+                        afterPos += node.Nodes.Count;
+                        position = SpecialPosition.NotSpecial;
+                        if (node.Nodes.Count == 0)
                         {
                             if (prevPos == 0)
-                                sp |= SpecialPosition.First;
+                                position |= SpecialPosition.First;
                             afterPos--;
                             if (afterPos == 0)
-                                sp |= SpecialPosition.Last;
-                            process(new TreeSearchItem<TreeNode>(r, prevPos++, sp, argument));
-                            var tp = v.Peek();
-                            s = ++tp.Value2;
-                            while (s == tp.Value1.Nodes.Count && tp.Value1 != n)
+                                position |= SpecialPosition.Last;
+                            process(new TreeSearchItem<TreeNode>(node, prevPos++, position, argument));
+                            var top = stack.Peek();
+                            childIndex = ++top.Value2;
+                            while (childIndex == top.Value1.Nodes.Count && top.Value1 != root)
                             {
-                                v.Pop();
-                                sp = SpecialPosition.NotSpecial;
+                                stack.Pop();
+                                position = SpecialPosition.NotSpecial;
                                 if (prevPos == 0)
-                                    sp |= SpecialPosition.First;
+                                    position |= SpecialPosition.First;
                                 afterPos--;
                                 if (afterPos == 0)
-                                    sp |= SpecialPosition.Last;
-                                process(new TreeSearchItem<TreeNode>(tp.Value1, prevPos++, sp, argument));
-                                tp = v.Peek();
-                                s = ++tp.Value2;
+                                    position |= SpecialPosition.Last;
+                                process(new TreeSearchItem<TreeNode>(top.Value1, prevPos++, position, argument));
+                                top = stack.Peek();
+                                childIndex = ++top.Value2;
                             }
-                            r = tp.Value1;
+                            node = top.Value1;
                         }
                         else
                         {
-                            v.Push(new Pair<TreeNode, int>(r, 0));
-                            s = 0;
+                            stack.Push(new Pair<TreeNode, int>(node, 0));
+                            childIndex = 0;
                         }
                     }
-                    v.Pop();
+                    stack.Pop();
                 }
                 afterPos--;
-                sp = SpecialPosition.NotSpecial;
+                position = SpecialPosition.NotSpecial;
                 if (prevPos == 0)
-                    sp |= SpecialPosition.First;
+                    position |= SpecialPosition.First;
                 if (afterPos == 0)
-                    sp |= SpecialPosition.Last;
-                process(new TreeSearchItem<TreeNode>(n, prevPos++, sp, argument));
+                    position |= SpecialPosition.Last;
+                process(new TreeSearchItem<TreeNode>(root, prevPos++, position, argument));
             }
         }
 

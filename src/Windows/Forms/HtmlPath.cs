@@ -21,7 +21,7 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.Path,
-                _argus = new object[] { pathSegment }
+                _arguments = new object[] { pathSegment }
             };
             _pathlist.AddLast(seg);
         }
@@ -35,7 +35,7 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.Paths,
-                _argus = new object[] { pathSegments }
+                _arguments = new object[] { pathSegments }
             };
             _pathlist.AddLast(seg);
         }
@@ -45,7 +45,7 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.ID,
-                _argus = new object[] { new string[] { ID }, onlyDirectChildren }
+                _arguments = new object[] { new string[] { ID }, onlyDirectChildren }
             };
             _pathlist.AddLast(seg);
         }
@@ -54,7 +54,7 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.ID,
-                _argus = new object[] { IDs, onlyDirectChildren }
+                _arguments = new object[] { IDs, onlyDirectChildren }
             };
             _pathlist.AddLast(seg);
         }
@@ -67,7 +67,7 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.ID,
-                _argus = new object[] { IDs, true }
+                _arguments = new object[] { IDs, true }
             };
             _pathlist.AddLast(seg);
         }
@@ -86,7 +86,7 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.TagName,
-                _argus = new object[] { tagNames, fromBeginningToEnd, onlyDriectChildren, checker, indexes }
+                _arguments = new object[] { tagNames, fromBeginningToEnd, onlyDriectChildren, checker, indexes }
             };
             _pathlist.AddLast(seg);
         }
@@ -101,7 +101,7 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.ClassName,
-                _argus = new object[] { classNames, fromBeginningToEnd, onlyDriectChildren, checker, indexes }
+                _arguments = new object[] { classNames, fromBeginningToEnd, onlyDriectChildren, checker, indexes }
             };
             _pathlist.AddLast(seg);
         }
@@ -120,7 +120,7 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.TextContains,
-                _argus = new object[] { texts, onlyDriectChildren, containsAny }
+                _arguments = new object[] { texts, onlyDriectChildren, containsAny }
             };
             _pathlist.AddLast(seg);
         }
@@ -134,7 +134,7 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.HtmlContains,
-                _argus = new object[] { htmls, onlyDriectChildren, containsAny }
+                _arguments = new object[] { htmls, onlyDriectChildren, containsAny }
             };
             _pathlist.AddLast(seg);
         }
@@ -144,7 +144,7 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.ElementChecker,
-                _argus = new object[] { checker, fromBeginningToEnd, onlyDriectChildren, indexes }
+                _arguments = new object[] { checker, fromBeginningToEnd, onlyDriectChildren, indexes }
             };
             _pathlist.AddLast(seg);
         }
@@ -153,7 +153,7 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.TextChecker,
-                _argus = new object[] { checker, fromBeginningToEnd, onlyDriectChildren, indexes }
+                _arguments = new object[] { checker, fromBeginningToEnd, onlyDriectChildren, indexes }
             };
             _pathlist.AddLast(seg);
         }
@@ -162,13 +162,13 @@ namespace System.Windows.Forms
             _htmlPathSeg seg = new _htmlPathSeg()
             {
                 _type = _htmlPathSegType.HtmlChecker,
-                _argus = new object[] { checker, fromBeginningToEnd, onlyDriectChildren, indexes }
+                _arguments = new object[] { checker, fromBeginningToEnd, onlyDriectChildren, indexes }
             };
             _pathlist.AddLast(seg);
         }
 
         /// <summary>
-        /// Each segment stores its arguments in _argus by position. GetElements reads them back by
+        /// Each segment stores its arguments in _arguments by position. GetElements reads them back by
         /// the same indexes and casts, so the order written by the Add methods must stay in step
         /// with it.
         /// </summary>
@@ -194,8 +194,8 @@ namespace System.Windows.Forms
                 {
                     case _htmlPathSegType.ID:
                         {
-                            string[] currentids = seg._argus[0] as string[];
-                            bool onlyDirectChildrenID = (bool)seg._argus[1];
+                            string[] currentids = seg._arguments[0] as string[];
+                            bool onlyDirectChildrenID = (bool)seg._arguments[1];
                             // Each id is looked up once per current element, so the step adds ids
                             // times current elements entries. For example, 2 current elements and
                             // ids "a" and "b" add 4 entries.
@@ -217,11 +217,11 @@ namespace System.Windows.Forms
                         break;
                     case _htmlPathSegType.TagName:
                         {
-                            string[] currenttagnames = seg._argus[0] as string[];
-                            bool fromBeginningToEndtag = (bool)seg._argus[1];
-                            bool onlyDriectChildrentag = (bool)seg._argus[2];
-                            IChecker<HtmlElement> checker = seg._argus[3] as IChecker<HtmlElement>;
-                            int[] indexestag = seg._argus[4] as int[];
+                            string[] currenttagnames = seg._arguments[0] as string[];
+                            bool fromBeginningToEndtag = (bool)seg._arguments[1];
+                            bool onlyDriectChildrentag = (bool)seg._arguments[2];
+                            IChecker<HtmlElement> checker = seg._arguments[3] as IChecker<HtmlElement>;
+                            int[] indexestag = seg._arguments[4] as int[];
 
                             foreach (HtmlElement currentelem in currentElements)
                             {
@@ -231,11 +231,11 @@ namespace System.Windows.Forms
                         break;
                     case _htmlPathSegType.ClassName:
                         {
-                            string[] currentclassnames = seg._argus[0] as string[];
-                            bool fromBeginningToEndclass = (bool)seg._argus[1];
-                            bool onlyDriectChildrenclass = (bool)seg._argus[2];
-                            IChecker<HtmlElement> checker = seg._argus[3] as IChecker<HtmlElement>;
-                            int[] indexesclass = seg._argus[4] as int[];
+                            string[] currentclassnames = seg._arguments[0] as string[];
+                            bool fromBeginningToEndclass = (bool)seg._arguments[1];
+                            bool onlyDriectChildrenclass = (bool)seg._arguments[2];
+                            IChecker<HtmlElement> checker = seg._arguments[3] as IChecker<HtmlElement>;
+                            int[] indexesclass = seg._arguments[4] as int[];
 
                             foreach (HtmlElement currentelem in currentElements)
                             {
@@ -245,9 +245,9 @@ namespace System.Windows.Forms
                         break;
                     case _htmlPathSegType.TextContains:
                         {
-                            string[] contains = seg._argus[0] as string[];
-                            bool onlyDirectChildren = (bool)seg._argus[1];
-                            bool containsAny = (bool)seg._argus[2];
+                            string[] contains = seg._arguments[0] as string[];
+                            bool onlyDirectChildren = (bool)seg._arguments[1];
+                            bool containsAny = (bool)seg._arguments[2];
                             if (containsAny)
                                 foreach (HtmlElement currentelem in currentElements)
                                 {
@@ -264,9 +264,9 @@ namespace System.Windows.Forms
                         break;
                     case _htmlPathSegType.HtmlContains:
                         {
-                            string[] contains = seg._argus[0] as string[];
-                            bool onlyDirectChildren = (bool)seg._argus[1];
-                            bool containsAny = (bool)seg._argus[2];
+                            string[] contains = seg._arguments[0] as string[];
+                            bool onlyDirectChildren = (bool)seg._arguments[1];
+                            bool containsAny = (bool)seg._arguments[2];
 
                             if (containsAny)
                                 foreach (HtmlElement currentelem in currentElements)
@@ -284,10 +284,10 @@ namespace System.Windows.Forms
                         break;
                     case _htmlPathSegType.TextChecker:
                         {
-                            IChecker<string> checker = seg._argus[0] as IChecker<string>;
-                            bool fromBeginningtext = (bool)seg._argus[1];
-                            bool onlyDriecttext = (bool)seg._argus[2];
-                            int[] indexestext = seg._argus[3] as int[];
+                            IChecker<string> checker = seg._arguments[0] as IChecker<string>;
+                            bool fromBeginningtext = (bool)seg._arguments[1];
+                            bool onlyDriecttext = (bool)seg._arguments[2];
+                            int[] indexestext = seg._arguments[3] as int[];
 
                             foreach (HtmlElement currentelem in currentElements)
                             {
@@ -297,10 +297,10 @@ namespace System.Windows.Forms
                         break;
                     case _htmlPathSegType.HtmlChecker:
                         {
-                            IChecker<string> checker = seg._argus[0] as IChecker<string>;
-                            bool fromBeginninghtml = (bool)seg._argus[1];
-                            bool onlyDirectChildrenhtml = (bool)seg._argus[2];
-                            int[] indexeshtml = seg._argus[3] as int[];
+                            IChecker<string> checker = seg._arguments[0] as IChecker<string>;
+                            bool fromBeginninghtml = (bool)seg._arguments[1];
+                            bool onlyDirectChildrenhtml = (bool)seg._arguments[2];
+                            int[] indexeshtml = seg._arguments[3] as int[];
 
                             foreach (HtmlElement currentelem in currentElements)
                             {
@@ -310,10 +310,10 @@ namespace System.Windows.Forms
                         break;
                     case _htmlPathSegType.ElementChecker:
                         {
-                            IChecker<HtmlElement> checker = seg._argus[0] as IChecker<HtmlElement>;
-                            bool fromBeginningpath = (bool)seg._argus[1];
-                            bool onlyDriectpath = (bool)seg._argus[2];
-                            int[] indexespath = seg._argus[3] as int[];
+                            IChecker<HtmlElement> checker = seg._arguments[0] as IChecker<HtmlElement>;
+                            bool fromBeginningpath = (bool)seg._arguments[1];
+                            bool onlyDriectpath = (bool)seg._arguments[2];
+                            int[] indexespath = seg._arguments[3] as int[];
 
                             foreach (HtmlElement currentelem in currentElements)
                             {
@@ -323,14 +323,14 @@ namespace System.Windows.Forms
                         break;
                     case _htmlPathSegType.Path:
                         {
-                            HtmlPath path = seg._argus[0] as HtmlPath;
+                            HtmlPath path = seg._arguments[0] as HtmlPath;
                             foreach (var currentelem in currentElements)
                                 nextElements.AddRange(path.GetElements(currentelem));
                         }
                         break;
                     case _htmlPathSegType.Paths:
                         {
-                            HtmlPath[] pathes = seg._argus[0] as HtmlPath[];
+                            HtmlPath[] pathes = seg._arguments[0] as HtmlPath[];
                             foreach (var currentelem in currentElements)
                             {
                                 foreach (HtmlPath path in pathes)
@@ -371,12 +371,12 @@ namespace System.Windows.Forms
     }
 
     /// <summary>
-    /// One step of the chain. _type selects the branch in GetElements, and _argus holds that
+    /// One step of the chain. _type selects the branch in GetElements, and _arguments holds that
     /// branch's arguments in a fixed order.
     /// </summary>
     internal class _htmlPathSeg
     {
         internal _htmlPathSegType _type;
-        internal object[] _argus;
+        internal object[] _arguments;
     }
 }

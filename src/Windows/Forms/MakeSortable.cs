@@ -16,10 +16,10 @@ namespace System.Windows.Forms
             // would break it.
             listView.ListViewItemSorter = new ListViewColumnSorter();
 
-            listView.ColumnClick += new ColumnClickEventHandler(_listviewShort);
+            listView.ColumnClick += new ColumnClickEventHandler(_listviewSort);
         }
 
-        private static void _listviewShort(object sender, ColumnClickEventArgs e)
+        private static void _listviewSort(object sender, ColumnClickEventArgs e)
         {
             ListView lv = sender as ListView;
 

@@ -295,13 +295,13 @@ namespace System.Windows.Forms
         {
             // The count is read once, so the array reflects the collection as it was when this
             // call began.
-            int l = elementCollection.Count;
-            HtmlElement[] es = new HtmlElement[l];
-            for (int i = 0; i < l; ++i)
+            int count = elementCollection.Count;
+            HtmlElement[] elements = new HtmlElement[count];
+            for (int i = 0; i < count; ++i)
             {
-                es[i] = elementCollection[i];
+                elements[i] = elementCollection[i];
             }
-            return es;
+            return elements;
         }
 
         public static string GetSelectionHtml(this HtmlDocument document)

@@ -61,10 +61,10 @@ namespace System.Windows.Input {
                     System.Windows.Forms.MessageBox.Show(arguments);
                     break;
                 case ActionType.Hotkey:
-                    CommonShortcut cs =
+                    CommonShortcut shortcut =
                         (CommonShortcut)Enum.Parse(typeof(CommonShortcut), arguments);
 
-                    InputSimulator.SendInput(WindowAPI.GetActiveWindow(), cs, System.Windows.Forms.Cursor.Position);
+                    InputSimulator.SendInput(WindowAPI.GetActiveWindow(), shortcut, System.Windows.Forms.Cursor.Position);
                     break;
                 case ActionType.Run:
 
@@ -73,8 +73,8 @@ namespace System.Windows.Input {
                     string[] args = arguments.Split(new string[] { InputCommand.ArgumentSeparator }, StringSplitOptions.RemoveEmptyEntries);
 
                     try {
-                        var k = ReflectionEx.GetObject(args[0], args[1]);
-                        k.GetType().GetMethod(args[2]).Invoke(k, new object[] { (args.Length == 3 ? null : args[3]) });
+                        var target = ReflectionEx.GetObject(args[0], args[1]);
+                        target.GetType().GetMethod(args[2]).Invoke(target, new object[] { (args.Length == 3 ? null : args[3]) });
                         return true;
                     } catch {
                         return false;

@@ -277,8 +277,8 @@ namespace System.Windows.Input
             else
             {
                 return _gestureLib
-                        .Where(n1 => n1.Value.Value2 == gesture)
-                        .Select(n2 => n2.Key)
+                        .Where(entry => entry.Value.Value2 == gesture)
+                        .Select(entry => entry.Key)
                         .ToArray();
             }
         }
@@ -411,34 +411,34 @@ namespace System.Windows.Input
 
             for (int i = 1; i < pointsCount; i++)
             {
-                var q = pointRecord[i * BasePointInterval];
+                var point = pointRecord[i * BasePointInterval];
                 var prev = pointRecord[(i - 1) * BasePointInterval];
                 // Repeated positions carry no direction and would give an undefined angle.
-                if (prev == q)
+                if (prev == point)
                 {
                     continue;
                 }
 
                 #region FindMinMax
-                if (q.X < minX)
+                if (point.X < minX)
                 {
-                    minX = q.X;
+                    minX = point.X;
                 }
-                else if (q.X > maxX)
+                else if (point.X > maxX)
                 {
-                    maxX = q.X;
+                    maxX = point.X;
                 }
-                if (q.Y < minY)
+                if (point.Y < minY)
                 {
-                    minY = q.Y;
+                    minY = point.Y;
                 }
-                else if (q.Y > maxY)
+                else if (point.Y > maxY)
                 {
-                    maxY = q.Y;
+                    maxY = point.Y;
                 }
                 #endregion
-                var dx = q.X - prev.X;
-                var dy = q.Y - prev.Y;
+                var dx = point.X - prev.X;
+                var dy = point.Y - prev.Y;
 
                 #region Determine Direction
                 #region Single Direction
@@ -513,7 +513,7 @@ namespace System.Windows.Input
                 // Zero means no direction yet, so the first step never starts a stroke.
                 newStroke = previousStrokeDirection != 0 && previousStrokeDirection != curdir;
 
-                var curdeg = prev.GetAngle(q);
+                var curdeg = prev.GetAngle(point);
                 var deltadeg = curdeg - prevdeg;
                 // Angles run from 0 to 2pi, so the change is taken the short way round.
                 if (deltadeg > Math.PI)
@@ -735,8 +735,8 @@ namespace System.Windows.Input
                         }
                     }
 
-                    minX = maxX = q.X;
-                    minY = maxY = q.Y;
+                    minX = maxX = point.X;
+                    minY = maxY = point.Y;
                     if (deferCount > 0)
                     {
                         // The deferred samples start the next stroke, so their count and angles
