@@ -194,20 +194,20 @@ namespace System
         public static Dictionary<TKey, TNewValue> NewDictionary<TKey, TOldValue, TNewValue>(this IDictionary<TKey, TOldValue> oldDict, Func<TOldValue, TNewValue> converter = null)
         {
             int count = oldDict.Count;
-            var ndict = new Dictionary<TKey, TNewValue>(count);
-            oldDict.ForEach(pair => ndict.Add(pair.Key, converter == null ? default(TNewValue) : converter(pair.Value)));
+            var newDict = new Dictionary<TKey, TNewValue>(count);
+            oldDict.ForEach(pair => newDict.Add(pair.Key, converter == null ? default(TNewValue) : converter(pair.Value)));
 
-            return ndict;
+            return newDict;
         }
 
         public static IDictionary<TKey, TNewValue> NewDicionary<TKey, TOldValue, TNewValue, TNewDictionary>(this IDictionary<TKey, TOldValue> oldDict, Func<TOldValue, TNewValue> converter = null)
             where TNewDictionary : IDictionary<TKey, TNewValue>, new()
         {
             var count = oldDict.Count;
-            var ndict = new TNewDictionary();
-            oldDict.ForEach(pair => ndict.Add(pair.Key, converter == null ? default(TNewValue) : converter(pair.Value)));
+            var newDict = new TNewDictionary();
+            oldDict.ForEach(pair => newDict.Add(pair.Key, converter == null ? default(TNewValue) : converter(pair.Value)));
 
-            return ndict;
+            return newDict;
         }
 
         public static void ForEach<T>(this IEnumerable<T> collection, Action<T> action)

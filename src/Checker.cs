@@ -19,13 +19,13 @@ namespace System
     /// <summary>
     /// Combines checkers with a single AND or OR relation, chosen once at construction.
     /// </summary>
-    class _multiChecker1<T> : IChecker<T>
+    class _relationMultiChecker<T> : IChecker<T>
     {
         //是并且还是并列
         bool _relation;
         IChecker<T>[] _checkers;
 
-        public _multiChecker1(IChecker<T>[] checkers, bool checkerRelationIsAnd)
+        public _relationMultiChecker(IChecker<T>[] checkers, bool checkerRelationIsAnd)
         {
             this._relation = checkerRelationIsAnd;
             this._checkers = checkers;
@@ -43,10 +43,10 @@ namespace System
     /// <summary>
     /// OR over groups, where each group is ANDed.
     /// </summary>
-    class _multiChecker2<T> : IChecker<T>
+    class _groupMultiChecker<T> : IChecker<T>
     {
         IChecker<T>[][] _checkers;
-        public _multiChecker2(IChecker<T>[][] checkers)
+        public _groupMultiChecker(IChecker<T>[][] checkers)
         {
             this._checkers = checkers;
         }
@@ -70,7 +70,7 @@ namespace System
         /// <returns>对象检查接口</returns>
         public static IChecker<T> ToMultiChecker<T>(this IChecker<T>[] checkers, bool checkerRelationIsAnd = true)
         {
-            return new _multiChecker1<T>(checkers, checkerRelationIsAnd);
+            return new _relationMultiChecker<T>(checkers, checkerRelationIsAnd);
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace System
         /// <param name="checkers">多个数据对象检查接口对象</param>
         public static IChecker<T> ToMultiChecker<T>(this IChecker<T>[][] checkers)
         {
-            return new _multiChecker2<T>(checkers);
+            return new _groupMultiChecker<T>(checkers);
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace System
     }
 
 
-    class _validator1 : ITextChecker
+    class _containsAnyValidator : ITextChecker
     {
         internal string[] _targets;
         internal int _startIndex;
@@ -154,7 +154,7 @@ namespace System
             return text.ContainsAny(_targets, _startIndex);
         }
     }
-    class _validator2 : ITextChecker
+    class _containsAllValidator : ITextChecker
     {
         internal string[] _targets;
         internal int _startIndex;
@@ -163,7 +163,7 @@ namespace System
             return text.ContainsAll(_targets, _startIndex);
         }
     }
-    class _validator3 : ITextChecker
+    class _containsAllSequentiallyValidator : ITextChecker
     {
         internal string[] _targets;
         internal int _startIndex;
@@ -172,7 +172,7 @@ namespace System
             return text.ContainsAllSequentially(  _targets , _startIndex);
         }
     }
-    class _validator4 : ITextChecker
+    class _optionValidator : ITextChecker
     {
         internal StringSearchOption _option;
 
@@ -181,7 +181,7 @@ namespace System
             return text.ContainsByOption(_option);
         }
     }
-    class _validator5 : ITextChecker
+    class _containsValidator : ITextChecker
     {
         internal string _target;
         internal int _startIndex;
@@ -197,7 +197,7 @@ namespace System
     /// strips it, and matches the rest against reg. The order matters because the prefix is
     /// measured after the tail cut.
     /// </summary>
-    class _rvalidator1 : ITextChecker
+    class _cutTrimRegexValidator : ITextChecker
     {
         internal string[] removeAfter;
         internal string[] trims;
@@ -224,7 +224,7 @@ namespace System
             return text.REGConformsTo(reg, RegexOptions.Compiled);                 //返回检查是否合法的数据
         }
     }
-    class _rvalidator2 : ITextChecker
+    class _cutOneTrimRegexValidator : ITextChecker
     {
         internal string removeAfter;
         internal string[] trims;
@@ -247,7 +247,7 @@ namespace System
             return text.REGConformsTo(reg, RegexOptions.Compiled);                 //返回检查是否合法的数据
         }
     }
-    class _rvalidator3 : ITextChecker
+    class _cutTrimOneRegexValidator : ITextChecker
     {
         internal string[] removeAfter;
         internal string trims;
@@ -272,7 +272,7 @@ namespace System
             return text.REGConformsTo(reg, RegexOptions.Compiled);                 //返回检查是否合法的数据
         }
     }
-    class _rvalidator4 : ITextChecker
+    class _trimRegexValidator : ITextChecker
     {
         internal string[] trims;
         internal string reg;
@@ -289,7 +289,7 @@ namespace System
             return text.REGConformsTo(reg, RegexOptions.Compiled);                 //返回检查是否合法的数据
         }
     }
-    class _rvalidator5 : ITextChecker
+    class _trimOneRegexValidator : ITextChecker
     {
         internal string trims;
         internal string reg;
@@ -306,7 +306,7 @@ namespace System
             return text.REGConformsTo(reg, RegexOptions.Compiled);                 //返回检查是否合法的数据
         }
     }
-    class _rvalidator6 : ITextChecker
+    class _regexValidator : ITextChecker
     {
         internal string reg;
         public bool Check(string text)
@@ -319,7 +319,7 @@ namespace System
     /// OR of its validators. A null _validators array throws in foreach, and an empty one returns
     /// false.
     /// </summary>
-    class _cvalidator1 : ITextChecker
+    class _anyValidator : ITextChecker
     {
         internal ITextChecker[] _validators;
         public bool Check(string text)
@@ -355,7 +355,7 @@ namespace System
         /// <returns></returns>
         public static ITextChecker REGCreate(string[] removeAfter, string[] trimStart, string pattern)
         {
-            return new _rvalidator1()
+            return new _cutTrimRegexValidator()
             {
                 reg = pattern,
                 removeAfter = removeAfter,
@@ -371,7 +371,7 @@ namespace System
         /// <returns></returns>
         public static ITextChecker REGCreate(string removeAfter, string[] trimStart, string pattern)
         {
-            return new _rvalidator2()
+            return new _cutOneTrimRegexValidator()
             {
                 reg = pattern,
                 removeAfter = removeAfter,
@@ -387,7 +387,7 @@ namespace System
         /// <returns></returns>
         public static ITextChecker REGCreate(string[] removeAfter, string trimStart, string pattern)
         {
-            return new _rvalidator3()
+            return new _cutTrimOneRegexValidator()
             {
                 reg = pattern,
                 removeAfter = removeAfter,
@@ -402,7 +402,7 @@ namespace System
         /// <returns></returns>
         public static ITextChecker REGCreate(string[] trimStart, string pattern)
         {
-            return new _rvalidator4()
+            return new _trimRegexValidator()
             {
                 reg = pattern,
                 trims = trimStart
@@ -416,7 +416,7 @@ namespace System
         /// <returns></returns>
         public static ITextChecker REGCreate(string trimStart, string pattern)
         {
-            return new _rvalidator5()
+            return new _trimOneRegexValidator()
             {
                 reg = pattern,
                 trims = trimStart
@@ -430,7 +430,7 @@ namespace System
         /// <returns></returns>
         public static ITextChecker REGCreate(string pattern)
         {
-            return new _rvalidator6()
+            return new _regexValidator()
             {
                 reg = pattern
             };
@@ -444,7 +444,7 @@ namespace System
         public static ITextChecker Create(params ITextChecker[] validators)
         {
             // The combined checker passes when any one of the given validators passes.
-            return new _cvalidator1() { _validators = validators };
+            return new _anyValidator() { _validators = validators };
         }
 
         /// <summary>
@@ -459,21 +459,21 @@ namespace System
             {
                 case StringSearchMode.Any:
                     //返回检查器
-                    return new _validator1()
+                    return new _containsAnyValidator()
                     {
                         _targets = targets,
                         _startIndex = startIndex
                     };
                 case StringSearchMode.All:
                     //返回检查器
-                    return new _validator2()
+                    return new _containsAllValidator()
                     {
                         _targets = targets,
                         _startIndex = startIndex
                     };
                 case StringSearchMode.SequentialAll:
                     //返回检查器
-                    return new _validator3()
+                    return new _containsAllSequentiallyValidator()
                     {
                         _targets = targets,
                         _startIndex = startIndex
@@ -494,7 +494,7 @@ namespace System
         {
             //返回一个封装好内容的检查器
             // The checker keeps its own copy, so the caller's option is left as it is.
-            return new _validator4()
+            return new _optionValidator()
             {
                  _option = new StringSearchOption()
                  {
@@ -514,8 +514,8 @@ namespace System
         /// <param name="startIndex">开始搜索的位置</param>
         public static ITextChecker Create(string target, int startIndex)
         {
-            // startIndex is passed on to the Contains extension used by _validator5.
-            return new _validator5()
+            // startIndex is passed on to the Contains extension used by _containsValidator.
+            return new _containsValidator()
             {
                 _target = target ,
                 _startIndex = startIndex

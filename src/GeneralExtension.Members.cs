@@ -516,10 +516,10 @@ namespace System
         }
         public static void ClearCheck(this System.Windows.Forms.ToolStripItemCollection items)
         {
-            foreach (var va in items)
+            foreach (var item in items)
             {
                 // An exact type match is used, so subclasses of ToolStripMenuItem stay checked.
-                if (va.GetType() == typeof(System.Windows.Forms.ToolStripMenuItem)) ((System.Windows.Forms.ToolStripMenuItem)va).Checked = false;
+                if (item.GetType() == typeof(System.Windows.Forms.ToolStripMenuItem)) ((System.Windows.Forms.ToolStripMenuItem)item).Checked = false;
             }
         }
         /// <summary>

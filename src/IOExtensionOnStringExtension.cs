@@ -108,19 +108,19 @@ namespace System
             switch (stream.ReadByte())
             {
                 case 1:
-                    return new _validator1()
+                    return new _containsAnyValidator()
                     {
                         _targets = stream.ReadStringList(true),
                         _startIndex = stream.ReadInt32()
                     };
                 case 2:
-                    return new _validator2()
+                    return new _containsAllValidator()
                     {
                         _targets = stream.ReadStringList(true),
                         _startIndex = stream.ReadInt32()
                     };
                 case 3:
-                    return new _validator3()
+                    return new _containsAllSequentiallyValidator()
                     {
                         _targets = stream.ReadStringList(true),
                         _startIndex = stream.ReadInt32()
@@ -128,12 +128,12 @@ namespace System
                 case 4:
                     // The nested search option carries its own check code because it is written
                     // with validityCheck true.
-                    return new _validator4()
+                    return new _optionValidator()
                     {
                         _option = stream.ReadStringSearchOption(true)
                     };
                 case 5:
-                    return new _validator5()
+                    return new _containsValidator()
                     {
                         _target = stream.ReadString(true),
                         _startIndex = stream.ReadInt32()
@@ -161,45 +161,45 @@ namespace System
             // Each type is tested in turn and its tag and field order must match
             // ReadTextValidator; a checker of any other type is written as tag 0, so it reads back
             // as null and the stream stays in step.
-            _validator1 v1;
-            if ((v1 = (validator as _validator1)) != null)
+            _containsAnyValidator any;
+            if ((any = (validator as _containsAnyValidator)) != null)
             {
                 stream.WriteByte(1);
-                stream.WriteStringList(v1._targets, true);
-                stream.WriteInt32(v1._startIndex);
+                stream.WriteStringList(any._targets, true);
+                stream.WriteInt32(any._startIndex);
                 return;
             }
-            _validator2 v2;
-            if ((v2 = (validator as _validator2)) != null)
+            _containsAllValidator all;
+            if ((all = (validator as _containsAllValidator)) != null)
             {
                 stream.WriteByte(2);
-                stream.WriteStringList(v2._targets, true);
-                stream.WriteInt32(v2._startIndex);
+                stream.WriteStringList(all._targets, true);
+                stream.WriteInt32(all._startIndex);
                 return;
             }
-            _validator3 v3;
-            if ((v3 = (validator as _validator3)) != null)
+            _containsAllSequentiallyValidator sequential;
+            if ((sequential = (validator as _containsAllSequentiallyValidator)) != null)
             {
                 stream.WriteByte(3);
-                stream.WriteStringList(v3._targets, true);
-                stream.WriteInt32(v3._startIndex);
+                stream.WriteStringList(sequential._targets, true);
+                stream.WriteInt32(sequential._startIndex);
                 return;
             }
-            _validator4 v4;
-            if ((v4 = (validator as _validator4)) != null)
+            _optionValidator byOption;
+            if ((byOption = (validator as _optionValidator)) != null)
             {
                 stream.WriteByte(4);
-                stream.WriteStringSearchOption(v4._option, true);
+                stream.WriteStringSearchOption(byOption._option, true);
                 return;
             }
-            _validator5 v5;
-            if ((v5 = (validator as _validator5)) != null)
+            _containsValidator single;
+            if ((single = (validator as _containsValidator)) != null)
             {
                 stream.WriteByte(5);
                 // Written with no encoding and no compression so ReadString(true) on the read side
                 // can decode it.
-                stream.WriteString(v5._target, (Encoding)null, ByteCompressionMethods.None, false, true);
-                stream.WriteInt32(v5._startIndex);
+                stream.WriteString(single._target, (Encoding)null, ByteCompressionMethods.None, false, true);
+                stream.WriteInt32(single._startIndex);
                 return;
             }
             stream.WriteByte(0);

@@ -60,40 +60,40 @@ namespace System
         /// <returns></returns>
         public static int NextInteger(this int fromValue, int toValue)
         {
-            int fromV, toV;
+            int low, high;
             if (fromValue < toValue)
             {
-                fromV = fromValue;
-                toV = toValue;
+                low = fromValue;
+                high = toValue;
             }
             else
             {
-                fromV = toValue;
-                toV = fromValue;
+                low = toValue;
+                high = fromValue;
             }
             Random r = GetRandom();
             // Both ends are included, e.g. 5.NextInteger(1) returns 1 through 5.
-            return r.Next(fromV, toV + 1);
+            return r.Next(low, high + 1);
         }
 
         #region 扩展方法的例子
 
         public static int Next(this Random r, int fromValue, int toValue, bool toValueInclusive)
         {
-            int fromV, toV;
+            int low, high;
             if (fromValue < toValue)
             {
-                fromV = fromValue;
-                toV = toValue;
+                low = fromValue;
+                high = toValue;
             }
             else
             {
-                fromV = toValue;
-                toV = fromValue;
+                low = toValue;
+                high = fromValue;
             }
             // When the larger bound is excluded and the bounds are equal, Random.Next(x, x)
             // returns x.
-            return r.Next(fromV, toValueInclusive ? toV + 1 : toV);
+            return r.Next(low, toValueInclusive ? high + 1 : high);
         }
 
         /// <summary>
@@ -101,20 +101,20 @@ namespace System
         /// </summary>
         public static long Next(this Random r, long fromValue, long toValue)
         {
-            long fromV, toV;
+            long low, high;
             if (fromValue < toValue)
             {
-                fromV = fromValue;
-                toV = toValue;
+                low = fromValue;
+                high = toValue;
             }
             else
             {
-                fromV = toValue;
-                toV = fromValue;
+                low = toValue;
+                high = fromValue;
             }
             // Scales a value in [0, 1) over the span and truncates it, e.g. 10 and 20 yield 10 to
             // 19.
-            return (long)(r.NextDouble() * (toV - fromV)) + fromV;
+            return (long)(r.NextDouble() * (high - low)) + low;
         }
 
         /// <summary>
@@ -193,19 +193,19 @@ namespace System
         /// </example>
         public static double NextDouble(this Random r, double fromValue, double toValue)
         {
-            double fromV, toV;
+            double low, high;
             if (fromValue < toValue)
             {
-                fromV = fromValue;
-                toV = toValue;
+                low = fromValue;
+                high = toValue;
             }
             else
             {
-                fromV = toValue;
-                toV = fromValue;
+                low = toValue;
+                high = fromValue;
             }
-            // The result lies in [fromV, toV), e.g. 3.1415 and 1.414 give 1.414 plus up to 1.7275.
-            return r.NextDouble() * (toV - fromV) + fromV;
+            // The result lies in [low, high), e.g. 3.1415 and 1.414 give 1.414 plus up to 1.7275.
+            return r.NextDouble() * (high - low) + low;
         }
         /// <summary>
         /// 创建指定最小值与最大值之间的某个随机值
@@ -216,18 +216,18 @@ namespace System
         /// <returns></returns>
         public static float NextFloat(this Random r, float fromValue, float toValue)
         {
-            float fromV, toV;
+            float low, high;
             if (fromValue < toValue)
             {
-                fromV = fromValue;
-                toV = toValue;
+                low = fromValue;
+                high = toValue;
             }
             else
             {
-                fromV = toValue;
-                toV = fromValue;
+                low = toValue;
+                high = fromValue;
             }
-            return (float)r.NextDouble() * (toV - fromV) + fromV;
+            return (float)r.NextDouble() * (high - low) + low;
         }
 
         /// <summary>

@@ -88,26 +88,26 @@ namespace System
         {
             var str = obj as string;
             if(str==null){
-                var sstr = obj as SubString;
-                if(sstr==null) return false;
-                if(Length!=sstr.Length) return false;
-                if(_origin && sstr._origin){
-                    for(int i=_startIndex,j=sstr._startIndex;i<_endIndex;i++,j++){
-                        if(this._text[i]!=sstr._text[j]) return false;
+                var other = obj as SubString;
+                if(other==null) return false;
+                if(Length!=other.Length) return false;
+                if(_origin && other._origin){
+                    for(int i=_startIndex,j=other._startIndex;i<_endIndex;i++,j++){
+                        if(this._text[i]!=other._text[j]) return false;
                     }
                     return true;
-                }else if(_origin && !sstr._origin){
+                }else if(_origin && !other._origin){
                     for(int i=_startIndex,j=0;i<_endIndex;i++,j++){
-                        if(this._text[i]!=sstr._text[j]) return false;
+                        if(this._text[i]!=other._text[j]) return false;
                     }
                     return true;
-                }else if(!_origin && sstr._origin){
-                    for(int i=0,j=sstr._startIndex;j<sstr._endIndex;i++,j++){
-                        if(this._text[i]!=sstr._text[j]) return false;
+                }else if(!_origin && other._origin){
+                    for(int i=0,j=other._startIndex;j<other._endIndex;i++,j++){
+                        if(this._text[i]!=other._text[j]) return false;
                     }
                     return true;
                 }
-                return this._text==sstr._text;
+                return this._text==other._text;
             }
             else{
                 if (_origin)

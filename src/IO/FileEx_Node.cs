@@ -16,13 +16,13 @@ namespace System.IO
         internal byte _bytesFor;
 
         /// <summary>
-        /// Header size in bytes: three positions of bfp bytes, a length of bfc bytes, 8 for the
-        /// tag, 2 for the allocation flag and 1 for the width byte. For example, bfp=5 and bfc=3
-        /// gives 15+3+11=29.
+        /// Header size in bytes: three positions of bytesForPosition bytes, a length of
+        /// bytesForLength bytes, 8 for the tag, 2 for the allocation flag and 1 for the width byte.
+        /// For example, bytesForPosition=5 and bytesForLength=3 gives 15+3+11=29.
         /// </summary>
-        internal byte _size(byte bfp, byte bfc)
+        internal byte _size(byte bytesForPosition, byte bytesForLength)
         {
-            return (byte)(bfp + bfp + bfp + bfc + 8 + 2 + 1);
+            return (byte)(bytesForPosition + bytesForPosition + bytesForPosition + bytesForLength + 8 + 2 + 1);
         }
         internal _frinfo(Stream stream)
         {
@@ -30,10 +30,10 @@ namespace System.IO
             // High nibble is the byte width of each position, low nibble the width of the length.
             byte bytesForPosition = (byte)((_bytesFor & 0xF0) >> 4);
             byte bytesForLength = (byte)(_bytesFor & 0x0F);
-            _endPosition = stream.ReadInt64((int)bytesForPosition);
-            _currPosition = stream.ReadInt64((int)bytesForPosition);
-            _blockStart = stream.ReadInt64((int)bytesForPosition);
-            _blockLen = stream.ReadInt32((int)bytesForLength);
+            _endPosition = stream.ReadInt64(bytesForPosition);
+            _currPosition = stream.ReadInt64(bytesForPosition);
+            _blockStart = stream.ReadInt64(bytesForPosition);
+            _blockLen = stream.ReadInt32(bytesForLength);
             _autoalloc = stream.ReadUInt16();
             _tag = stream.ReadUInt64();
         }
@@ -50,15 +50,15 @@ namespace System.IO
             stream.SeekForward(bytesForPosition + bytesForPosition + bytesForPosition + bytesForLength + 2);
             return stream.ReadUInt64();
         }
-        internal void _write(Stream stream, byte bfp, byte bfc)
+        internal void _write(Stream stream, byte bytesForPosition, byte bytesForLength)
         {
-            // bfp and bfc must equal the nibbles of _bytesFor, or reading the header back
-            // misaligns.
+            // bytesForPosition and bytesForLength must equal the nibbles of _bytesFor, or reading
+            // the header back misaligns.
             stream.WriteByte(_bytesFor);
-            stream.WriteInt64(_endPosition, (int)bfp);
-            stream.WriteInt64(_currPosition, (int)bfp);
-            stream.WriteInt64(_blockStart, (int)bfp);
-            stream.WriteInt32(_blockLen, (int)bfc);
+            stream.WriteInt64(_endPosition, bytesForPosition);
+            stream.WriteInt64(_currPosition, bytesForPosition);
+            stream.WriteInt64(_blockStart, bytesForPosition);
+            stream.WriteInt32(_blockLen, bytesForLength);
             stream.WriteUInt16(_autoalloc);
             stream.WriteUInt64(_tag);
         }

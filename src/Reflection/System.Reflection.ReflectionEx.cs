@@ -142,8 +142,8 @@ namespace System.Reflection
             {
                 foreach (var e in extensions)
                 {
-                    var methods2 = e.GetMethods();
-                    ok = _invokeMethod2(methods2, methodName, obj, parameters, out r);
+                    var extensionMethods = e.GetMethods();
+                    ok = _invokeExtensionMethod(extensionMethods, methodName, obj, parameters, out r);
                     if (ok) return r;
                 }
             }
@@ -205,7 +205,7 @@ namespace System.Reflection
             return false;
         }
 
-        private static bool _invokeMethod2(MethodInfo[] methods, string methodName, object obj, string[] parameters, out object output)
+        private static bool _invokeExtensionMethod(MethodInfo[] methods, string methodName, object obj, string[] parameters, out object output)
         {
             foreach (var method in methods)
             {
@@ -321,17 +321,17 @@ namespace System.Reflection
 
         private static MethodInfo _getMethod(MethodInfo[] methods, string name, Type[] paraTypes)
         {
-            var pl = paraTypes == null ? 0 : paraTypes.Length;
+            var paraCount = paraTypes == null ? 0 : paraTypes.Length;
             foreach (var method in methods)
             {
                 if (method.Name != name) continue;
                 var parameters = method.GetParameters();
-                if (parameters.Length >= pl)
+                if (parameters.Length >= paraCount)
                 {
-                    if (parameters.Length == pl)
+                    if (parameters.Length == paraCount)
                     {
                         var ok = true;
-                        for (int i = 0; i < pl; i++)
+                        for (int i = 0; i < paraCount; i++)
                         {
                             if (!parameters[i].ParameterType.Equals(paraTypes[i]))
                             {
@@ -342,10 +342,10 @@ namespace System.Reflection
                         if (!ok) continue;
                         return method;
                     }
-                    if (parameters[pl].IsOptional)
+                    if (parameters[paraCount].IsOptional)
                     {
                         var ok = true;
-                        for (int i = 0; i < pl; i++)
+                        for (int i = 0; i < paraCount; i++)
                         {
                             if (!parameters[i].ParameterType.Equals(paraTypes[i]))
                             {
@@ -445,11 +445,11 @@ namespace System.Reflection
                 case "image": return typeof(Bitmap);
                 case "sbyte": return typeof(sbyte);
                 case "decimal": return typeof(decimal);
-                default: return _getType2(type, namespaces);
+                default: return _findType(type, namespaces);
             }
         }
 
-        private static Type _getType2(this string type, IList<string> namespaces)
+        private static Type _findType(this string type, IList<string> namespaces)
         {
             var t = Type.GetType(type);
             if (namespaces == null) return t;
@@ -480,27 +480,27 @@ namespace System.Reflection
             if (type.EndsWith("[]")) return ConvertToType(type.Substring(0, type.Length - 2), namespaces).MakeArrayType();
             if (type.StartsWith("arrayOf")) return ConvertToType(type.Substring(7), namespaces).MakeArrayType();
             if (type.EndsWith("*")) return ConvertToType(type.Substring(0, type.Length - 1), namespaces).MakePointerType();
-            var ind = type.IndexOfAny(new[] { '<', '`', '_' });
-            if (ind != -1)
+            var open = type.IndexOfAny(new[] { '<', '`', '_' });
+            if (open != -1)
             {
-                if (ind == 0) return null;
-                ind++;
-                int ind2 = type.LastIndexOfAny(new[] { '>', '`', '_' });
-                if (ind2 > -1)
+                if (open == 0) return null;
+                open++;
+                int close = type.LastIndexOfAny(new[] { '>', '`', '_' });
+                if (close > -1)
                 {
-                    var i = ind2 - ind;
+                    var i = close - open;
                     if (i > 0)
                     {
-                        var subTypes = ConvertToTypes(type.Substring(ind, ind2 - ind).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), namespaces);
+                        var subTypes = ConvertToTypes(type.Substring(open, close - open).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), namespaces);
 
-                        var genericTypeStr = type.Substring(0, ind - 1) + '`' + subTypes.Length.ToString();
+                        var genericTypeStr = type.Substring(0, open - 1) + '`' + subTypes.Length.ToString();
                         if (genericTypeStr == "List`1") genericTypeStr = "System.Collections.Generic.List`1";
                         else if (genericTypeStr == "Dictionary`2") genericTypeStr = "System.Collections.Generic.Dictionary`2";
                         else if (genericTypeStr == "Pair`2") genericTypeStr = "System.Pair`2";
                         else if (genericTypeStr == "Pair`1") genericTypeStr = "System.Pair`1";
                         else if (genericTypeStr == "Range`1") genericTypeStr = "System.Range`1";
 
-                        Type genericType = _getType2(genericTypeStr, namespaces);
+                        Type genericType = _findType(genericTypeStr, namespaces);
                         return genericType.MakeGenericType(subTypes);
                     }
                     return null;
@@ -513,10 +513,10 @@ namespace System.Reflection
         private static Type[] ConvertToTypes(this IList<string> types, IList<string> namespaces = null)
         {
             var count = types.Count;
-            var conv = new Type[count];
+            var converted = new Type[count];
             for (int i = 0; i < count; i++)
-                conv[i] = types[i].ConvertToType(namespaces);
-            return conv;
+                converted[i] = types[i].ConvertToType(namespaces);
+            return converted;
         }
 
         /// <summary>
@@ -674,12 +674,12 @@ namespace System.Reflection
                         var argument = subTypes[0];
                         var ret = value.Split(new[] { delimiter });
                         if (trim) ret.TrimAll();
-                        dynamic ret2 = Activator.CreateInstance(type);
+                        dynamic collection = Activator.CreateInstance(type);
                         foreach (var r in ret)
                         {
-                            ret2.Add((dynamic)_convertTo(r, argument));
+                            collection.Add((dynamic)_convertTo(r, argument));
                         }
-                        return ret2;
+                        return collection;
                         #endregion
                     }
                     else if (type.GetInterface("IDictionary") != null)//dictionary
@@ -689,12 +689,12 @@ namespace System.Reflection
                         var val = subTypes[1];
                         var ret = value.Split(new[] { delimiter });
                         if (trim) ret.TrimAll();
-                        dynamic ret2 = Activator.CreateInstance(type);
+                        dynamic collection = Activator.CreateInstance(type);
                         for (int i = 0; i < ret.Length; i += 2)
                         {
-                            ret2.Add((dynamic)_convertTo(ret[i], key, supportOptionalParameters), (dynamic)_convertTo(ret[i + 1], val, supportOptionalParameters));
+                            collection.Add((dynamic)_convertTo(ret[i], key, supportOptionalParameters), (dynamic)_convertTo(ret[i + 1], val, supportOptionalParameters));
                         }
-                        return ret2;
+                        return collection;
                         #endregion
                     }
                     else
@@ -706,20 +706,20 @@ namespace System.Reflection
                             var striped = value.Split(new[] { delimiter });
                             if (striped.Length == 2)
                             {
-                                var proceed1 = _convertTo(striped[0], subType, supportOptionalParameters);
-                                var proceed2 = _convertTo(striped[1], subType, supportOptionalParameters);
-                                if (subType == typeof(int)) return new Range<int>((int)proceed1, (int)proceed2);
-                                else if (subType == typeof(long)) return new Range<long>((long)proceed1, (long)proceed2);
-                                else if (subType == typeof(byte)) return new Range<byte>((byte)proceed1, (byte)proceed2);
-                                else if (subType == typeof(double)) return new Range<double>((double)proceed1, (double)proceed2);
-                                else if (subType == typeof(float)) return new Range<float>((float)proceed1, (float)proceed2);
-                                else if (subType == typeof(DateTime)) return new Range<DateTime>((DateTime)proceed1, (DateTime)proceed2);
-                                else if (subType == typeof(short)) return new Range<short>((short)proceed1, (short)proceed2);
-                                else if (subType == typeof(uint)) return new Range<uint>((uint)proceed1, (uint)proceed2);
-                                else if (subType == typeof(ulong)) return new Range<ulong>((ulong)proceed1, (ulong)proceed2);
-                                else if (subType == typeof(ushort)) return new Range<ushort>((ushort)proceed1, (ushort)proceed2);
-                                else if (subType == typeof(sbyte)) return new Range<sbyte>((sbyte)proceed1, (sbyte)proceed2);
-                                else if (subType == typeof(decimal)) return new Range<decimal>((decimal)proceed1, (decimal)proceed2);
+                                var first = _convertTo(striped[0], subType, supportOptionalParameters);
+                                var second = _convertTo(striped[1], subType, supportOptionalParameters);
+                                if (subType == typeof(int)) return new Range<int>((int)first, (int)second);
+                                else if (subType == typeof(long)) return new Range<long>((long)first, (long)second);
+                                else if (subType == typeof(byte)) return new Range<byte>((byte)first, (byte)second);
+                                else if (subType == typeof(double)) return new Range<double>((double)first, (double)second);
+                                else if (subType == typeof(float)) return new Range<float>((float)first, (float)second);
+                                else if (subType == typeof(DateTime)) return new Range<DateTime>((DateTime)first, (DateTime)second);
+                                else if (subType == typeof(short)) return new Range<short>((short)first, (short)second);
+                                else if (subType == typeof(uint)) return new Range<uint>((uint)first, (uint)second);
+                                else if (subType == typeof(ulong)) return new Range<ulong>((ulong)first, (ulong)second);
+                                else if (subType == typeof(ushort)) return new Range<ushort>((ushort)first, (ushort)second);
+                                else if (subType == typeof(sbyte)) return new Range<sbyte>((sbyte)first, (sbyte)second);
+                                else if (subType == typeof(decimal)) return new Range<decimal>((decimal)first, (decimal)second);
                             }
                             else return null;
                             #endregion
@@ -734,27 +734,27 @@ namespace System.Reflection
                                 if (subTypes.Length == 1)
                                 {
                                     var subType = subTypes[0];
-                                    var proceed1 = _convertTo(striped[0], subType, supportOptionalParameters);
-                                    var proceed2 = _convertTo(striped[1], subType, supportOptionalParameters);
-                                    if (subType == typeof(int)) return new Pair<int>((int)proceed1, (int)proceed2);
-                                    else if (subType == typeof(long)) return new Pair<long>((long)proceed1, (long)proceed2);
-                                    else if (subType == typeof(byte)) return new Pair<byte>((byte)proceed1, (byte)proceed2);
-                                    else if (subType == typeof(double)) return new Pair<double>((double)proceed1, (double)proceed2);
-                                    else if (subType == typeof(float)) return new Pair<float>((float)proceed1, (float)proceed2);
-                                    else if (subType == typeof(DateTime)) return new Pair<DateTime>((DateTime)proceed1, (DateTime)proceed2);
-                                    else if (subType == typeof(short)) return new Pair<short>((short)proceed1, (short)proceed2);
-                                    else if (subType == typeof(uint)) return new Pair<uint>((uint)proceed1, (uint)proceed2);
-                                    else if (subType == typeof(ulong)) return new Pair<ulong>((ulong)proceed1, (ulong)proceed2);
-                                    else if (subType == typeof(ushort)) return new Pair<ushort>((ushort)proceed1, (ushort)proceed2);
-                                    else if (subType == typeof(sbyte)) return new Pair<sbyte>((sbyte)proceed1, (sbyte)proceed2);
-                                    else if (subType == typeof(decimal)) return new Pair<decimal>((decimal)proceed1, (decimal)proceed2);
-                                    else if (subType == typeof(char[])) return new Pair<char[]>((char[])proceed1, (char[])proceed2);
+                                    var first = _convertTo(striped[0], subType, supportOptionalParameters);
+                                    var second = _convertTo(striped[1], subType, supportOptionalParameters);
+                                    if (subType == typeof(int)) return new Pair<int>((int)first, (int)second);
+                                    else if (subType == typeof(long)) return new Pair<long>((long)first, (long)second);
+                                    else if (subType == typeof(byte)) return new Pair<byte>((byte)first, (byte)second);
+                                    else if (subType == typeof(double)) return new Pair<double>((double)first, (double)second);
+                                    else if (subType == typeof(float)) return new Pair<float>((float)first, (float)second);
+                                    else if (subType == typeof(DateTime)) return new Pair<DateTime>((DateTime)first, (DateTime)second);
+                                    else if (subType == typeof(short)) return new Pair<short>((short)first, (short)second);
+                                    else if (subType == typeof(uint)) return new Pair<uint>((uint)first, (uint)second);
+                                    else if (subType == typeof(ulong)) return new Pair<ulong>((ulong)first, (ulong)second);
+                                    else if (subType == typeof(ushort)) return new Pair<ushort>((ushort)first, (ushort)second);
+                                    else if (subType == typeof(sbyte)) return new Pair<sbyte>((sbyte)first, (sbyte)second);
+                                    else if (subType == typeof(decimal)) return new Pair<decimal>((decimal)first, (decimal)second);
+                                    else if (subType == typeof(char[])) return new Pair<char[]>((char[])first, (char[])second);
                                 }
                                 else
                                 {
-                                    var proceed1 = _convertTo(striped[0], subTypes[0], supportOptionalParameters);
-                                    var proceed2 = _convertTo(striped[1], subTypes[1], supportOptionalParameters);
-                                    dynamic pair = Activator.CreateInstance(type, proceed1, proceed2);
+                                    var first = _convertTo(striped[0], subTypes[0], supportOptionalParameters);
+                                    var second = _convertTo(striped[1], subTypes[1], supportOptionalParameters);
+                                    dynamic pair = Activator.CreateInstance(type, first, second);
                                     return pair;
                                 }
                             }
@@ -770,16 +770,16 @@ namespace System.Reflection
                     if (ret == null)
                     {
                         #region primitive objects and classes that do not follow xml naming styles
-                        string[] ret2 = value.Split(new[] { delimiter });
-                        if (trim) ret2.TrimAll();
+                        string[] parts = value.Split(new[] { delimiter });
+                        if (trim) parts.TrimAll();
                         var constructor = type.GetConstructor(new[] { typeof(IList<string>) });
                         if (constructor != null)
                         {
-                            return constructor.Invoke(new object[] { ret2 }, supportOptionalParameters);
+                            return constructor.Invoke(new object[] { parts }, supportOptionalParameters);
                         }
                         else
                         {
-                            return type.InvokeConstructor(ret2);
+                            return type.InvokeConstructor(parts);
                         }
                         #endregion
                     }
@@ -877,42 +877,42 @@ namespace System.Reflection
                             else objectInfo._obj = parentObj._type.GetField(refObj._name).GetValue(parentObj._obj);
                             break;
                         case 4:
-                            var parentObj2 = refObj._parentObj;
-                            if (parentObj2._obj == null && !parentObj2._static) _fillObject(parentObj2, dict, extensions);
+                            var methodParent = refObj._parentObj;
+                            if (methodParent._obj == null && !methodParent._static) _fillObject(methodParent, dict, extensions);
 
                             var parameters = refObj._obj as object[];
                             var para = parameters == null ? null : parameters.Select(n => n.GetType()).ToArray();
-                            var method = parentObj2._type.GetMethod(refObj._name, para, true);
+                            var method = methodParent._type.GetMethod(refObj._name, para, true);
                             if (method == null)
                             {
-                                extensions.TryGetValue(parentObj2._type, out var exts);//extension
+                                extensions.TryGetValue(methodParent._type, out var exts);//extension
                                 if (exts != null)
                                 {
                                     foreach (var ext in exts)
                                     {
-                                        method = ext.GetMethod(refObj._name, para.AddFirst(parentObj2._type), true);
+                                        method = ext.GetMethod(refObj._name, para.AddFirst(methodParent._type), true);
                                         if (method != null) break;
                                     }
                                 }
                                 if (method != null)
                                 {
-                                    parameters = parameters.AddFirst(parentObj2._obj);
+                                    parameters = parameters.AddFirst(methodParent._obj);
                                     if (method.ReturnType.Equals(typeof(void))) method.Invoke(null, parameters, true);
                                     else objectInfo._obj = method.Invoke(null, parameters, true);
                                 }
-                                else throw new InvalidOperationException(StringEx.Scan(ReflectionResources.ERR_ReflectionEx_MethodNotFound, refObj._name, parentObj2._type));
+                                else throw new InvalidOperationException(StringEx.Scan(ReflectionResources.ERR_ReflectionEx_MethodNotFound, refObj._name, methodParent._type));
                             }
                             else
                             {
-                                if (method.ReturnType.Equals(typeof(void))) method.Invoke(parentObj2._obj, parameters, true);
-                                else objectInfo._obj = method.Invoke(parentObj2._obj, parameters, true);
+                                if (method.ReturnType.Equals(typeof(void))) method.Invoke(methodParent._obj, parameters, true);
+                                else objectInfo._obj = method.Invoke(methodParent._obj, parameters, true);
                             }
                             break;
                     }
                     if (refer.Length > 1)
                     {
-                        object refObj2 = objectInfo._obj;
-                        Type refObj2Type = refObj2 == null ? null : refObj2.GetType();
+                        object target = objectInfo._obj;
+                        Type targetType = target == null ? null : target.GetType();
                         for (int i = 1; i < refer.Length; i++)
                         {
                             var curr = refer[i].Trim();
@@ -920,7 +920,7 @@ namespace System.Reflection
                             {
                                 var split = curr.Split(new[] { '(' }, StringSplitOptions.RemoveEmptyEntries);
                                 var param = split[1].Split(new[] { ',', ')' }, StringSplitOptions.RemoveEmptyEntries);
-                                extensions.TryGetValue(refObj2Type, out var exts);
+                                extensions.TryGetValue(targetType, out var exts);
                                 var methodFound = true;
                                 var paramCount = param.Length;
                                 if (paramCount > 0)
@@ -943,30 +943,30 @@ namespace System.Reflection
                                             types[j] = typeof(string);
                                         }
                                     }
-                                    if (methodFound) refObj2 = refObj2Type.InvokeMethod(split[0], refObj2, param, exts);
+                                    if (methodFound) target = targetType.InvokeMethod(split[0], target, param, exts);
                                     else
                                     {
-                                        var invoke = refObj2Type.GetMethod(split[0], types, true, exts);
-                                        refObj2 = invoke.Invoke(refObj2, objs, true);
+                                        var invoke = targetType.GetMethod(split[0], types, true, exts);
+                                        target = invoke.Invoke(target, objs, true);
                                     }
                                 }
                                 else
-                                    refObj2 = refObj2Type.InvokeMethod(split[0], refObj2, param, exts);
+                                    target = targetType.InvokeMethod(split[0], target, param, exts);
                             }
                             else
-                                refObj2 = refObj2.GetPropertyValue(curr);
-                            refObj2Type = refObj2 == null ? null : refObj2.GetType();
+                                target = target.GetPropertyValue(curr);
+                            targetType = target == null ? null : target.GetType();
                         }
-                        if (objectInfo._type != null && !objectInfo._type.Equals(typeof(object)) && !objectInfo._type.Equals(refObj2Type))
+                        if (objectInfo._type != null && !objectInfo._type.Equals(typeof(object)) && !objectInfo._type.Equals(targetType))
                         {
-                            objectInfo._obj = refObj2.ConvertTo(objectInfo._type);
-                            if (objectInfo._obj == null && refObj2 != null)
+                            objectInfo._obj = target.ConvertTo(objectInfo._type);
+                            if (objectInfo._obj == null && target != null)
                                 throw new InvalidOperationException(ReflectionResources.ERR_ReflectionEx_TypeNotMatch);
                         }
                         else
                         {
-                            objectInfo._obj = refObj2;
-                            objectInfo._type = refObj2Type;
+                            objectInfo._obj = target;
+                            objectInfo._type = targetType;
                         }
                     }
                     return;
@@ -977,29 +977,29 @@ namespace System.Reflection
                     #region
                     var arrayGen = objectInfo._type != null && objectInfo._type.IsArray;
                     int index = 0;
-                    object arobj = null;
+                    object instance = null;
                     if (arrayGen)
-                        arobj = Array.CreateInstance(objectInfo._type.GetElementType(), objectInfo._arraylen);
+                        instance = Array.CreateInstance(objectInfo._type.GetElementType(), objectInfo._arraylen);
                     for (int i = 0; i < objectInfo._properties.Count; i++)
                     {
                         var prop = objectInfo._properties[i];
-                        var prop2 = prop as _tempObjectInfo;
-                        if (prop2 != null)
+                        var member = prop as _tempObjectInfo;
+                        if (member != null)
                         {
                             #region nested object
 
-                            if (prop2._obj == null) _fillObject(prop2, dict, extensions);
+                            if (member._obj == null) _fillObject(member, dict, extensions);
                             if (i == 0 && objectInfo._tag == 1 && !arrayGen && !objectInfo._static)
                             {
                                 #region constructor
-                                if (prop2._tag == 2)
+                                if (member._tag == 2)
                                 {
                                     bool ok = false;
                                     try
                                     {
-                                        var paras = prop2._obj as object[];
+                                        var paras = member._obj as object[];
                                         ok = paras != null;
-                                        if (ok) arobj = Activator.CreateInstance(objectInfo._type, paras);
+                                        if (ok) instance = Activator.CreateInstance(objectInfo._type, paras);
                                     }
                                     catch
                                     {
@@ -1007,7 +1007,7 @@ namespace System.Reflection
                                     }
 
                                     if (ok) continue;
-                                    var constuctorpara = prop2._obj as string;
+                                    var constuctorpara = member._obj as string;
                                     if (constuctorpara == null) continue;
                                     var constructorParameters = constuctorpara.Split(new[] { ',' });
                                     var constructors = objectInfo._type.GetConstructors();
@@ -1022,7 +1022,7 @@ namespace System.Reflection
                                                 var paras = new object[needParameterCount];
                                                 for (int j = 0; j < needParameterCount; j++)
                                                     paras[j] = constructorParameters[j].ConvertTo(paraInfos[j].ParameterType, false);
-                                                arobj = Activator.CreateInstance(objectInfo._type, paras);
+                                                instance = Activator.CreateInstance(objectInfo._type, paras);
                                                 break;
                                             }
                                         }
@@ -1035,50 +1035,50 @@ namespace System.Reflection
                                 }
                                 #endregion
 
-                                arobj = Activator.CreateInstance(objectInfo._type);
+                                instance = Activator.CreateInstance(objectInfo._type);
                             }
 
-                            switch (prop2._tag)
+                            switch (member._tag)
                             {
                                 case 1://obj
                                     if (arrayGen)
                                     {
-                                        (arobj as Array).SetValue(prop2._obj, index++);
+                                        (instance as Array).SetValue(member._obj, index++);
                                         continue;
                                     }
-                                    else arobj = prop2._obj;
+                                    else instance = member._obj;
                                     continue;
                                 case 3://prop
                                     {
-                                        if (!prop2._run) continue;
-                                        var p = objectInfo._type.GetProperty(prop2._name);
+                                        if (!member._run) continue;
+                                        var p = objectInfo._type.GetProperty(member._name);
                                         if (p != null)
                                         {
                                             try
                                             {
-                                                p.SetValue(arobj, prop2._obj, null);
+                                                p.SetValue(instance, member._obj, null);
                                             }
                                             catch
                                             {
                                                 #region basic obj set error
                                                 var type = p.PropertyType;
-                                                var propo = prop2._obj as string;
-                                                if (propo != null)
+                                                var text = member._obj as string;
+                                                if (text != null)
                                                 {
                                                     if (type.IsArray)
                                                     {
                                                         var argument = type.GetElementType();
-                                                        var ret = propo.Split(new[] { ',' });
+                                                        var ret = text.Split(new[] { ',' });
                                                         var array = Array.CreateInstance(argument, ret.Length);
                                                         for (int j = 0; j < ret.Length; j++)
                                                             array.SetValue(ret[j].ConvertTo(argument, false), j);
-                                                        p.SetValue(arobj, array, null);
+                                                        p.SetValue(instance, array, null);
                                                     }
                                                     else if (type.IsEnum)
                                                     {
-                                                        p.SetValue(arobj, Enum.Parse(type, propo), null);
+                                                        p.SetValue(instance, Enum.Parse(type, text), null);
                                                     }
-                                                    else p.SetValue(arobj, propo.ConvertTo(p.PropertyType, false), null);
+                                                    else p.SetValue(instance, text.ConvertTo(p.PropertyType, false), null);
                                                 }
                                                 #endregion
                                             }
@@ -1086,32 +1086,32 @@ namespace System.Reflection
                                         }
 
                                         {
-                                            var f = objectInfo._type.GetField(prop2._name);
+                                            var f = objectInfo._type.GetField(member._name);
                                             try
                                             {
-                                                f.SetValue(arobj, prop2._obj);
+                                                f.SetValue(instance, member._obj);
                                             }
                                             catch
                                             {
                                                 #region basic obj set error
                                                 var type = f.FieldType;
-                                                var propo = prop2._obj as string;
-                                                if (propo != null)
+                                                var text = member._obj as string;
+                                                if (text != null)
                                                 {
                                                     if (type.IsArray)
                                                     {
                                                         var argument = type.GetElementType();
-                                                        var ret = propo.Split(new[] { ',' });
+                                                        var ret = text.Split(new[] { ',' });
                                                         var array = Array.CreateInstance(argument, ret.Length);
                                                         for (int j = 0; j < ret.Length; j++)
                                                             array.SetValue(ret[j].ConvertTo(argument, false), j);
-                                                        f.SetValue(arobj, array);
+                                                        f.SetValue(instance, array);
                                                     }
                                                     else if (type.IsEnum)
                                                     {
-                                                        f.SetValue(arobj, Enum.Parse(type, propo));
+                                                        f.SetValue(instance, Enum.Parse(type, text));
                                                     }
-                                                    else f.SetValue(arobj, propo.ConvertTo(f.FieldType, false));
+                                                    else f.SetValue(instance, text.ConvertTo(f.FieldType, false));
                                                 }
                                                 #endregion
                                             }
@@ -1120,17 +1120,17 @@ namespace System.Reflection
                                     }
                                 case 4://meth
                                     {
-                                        if (!prop2._run) continue;
-                                        if (prop2._typeSpecified)
+                                        if (!member._run) continue;
+                                        if (member._typeSpecified)
                                         {
-                                            var parameters = prop2._obj as object[];
+                                            var parameters = member._obj as object[];
                                             var para = parameters == null ? Type.EmptyTypes : parameters.Select(n => n.GetType()).ToArray();
-                                            var meth = objectInfo._type.GetMethod(prop2._name, para, true);
+                                            var meth = objectInfo._type.GetMethod(member._name, para, true);
                                             if (meth != null)
                                             {
                                                 try
                                                 {
-                                                    meth.Invoke(arobj, parameters, true);
+                                                    meth.Invoke(instance, parameters, true);
                                                 }
                                                 catch
                                                 {
@@ -1140,8 +1140,8 @@ namespace System.Reflection
                                             continue;
                                         }
 
-                                        var parastr = prop2._obj as string[];
-                                        objectInfo._type.InvokeMethod(prop2._name, arobj, parastr, null);
+                                        var parastr = member._obj as string[];
+                                        objectInfo._type.InvokeMethod(member._name, instance, parastr, null);
                                         continue;
                                     }
                                 default:
@@ -1150,10 +1150,10 @@ namespace System.Reflection
                             #endregion
                         }
 
-                        if (arrayGen) (arobj as Array).SetValue(prop, index++);
-                        else arobj = prop;
+                        if (arrayGen) (instance as Array).SetValue(prop, index++);
+                        else instance = prop;
                     }
-                    objectInfo._obj = arobj;
+                    objectInfo._obj = instance;
                     #endregion
                 }
             }

@@ -3,37 +3,37 @@ using System.IO;
 
 namespace System.Text.NaturalLanguage {
     public class BilinguialSentence : Sentence {
-        List<SegmentMapping> _bmlist;
+        List<SegmentMapping> _mappings;
 
         public BilinguialSentence(string text, NaturalLanguages language) : base(text, language) {
-            _bmlist = new List<SegmentMapping>();
+            _mappings = new List<SegmentMapping>();
         }
 
         public BilinguialSentence(Stream stream):base(stream) {
             Translation = stream.ReadString(true);
             int countOfBM = stream.ReadInt32();
 
-            _bmlist = new List<SegmentMapping>(countOfBM);
+            _mappings = new List<SegmentMapping>(countOfBM);
 
             while(countOfBM-- > 0)
-                _bmlist.Add(stream.ReadSegmentMapping(false));
+                _mappings.Add(stream.ReadSegmentMapping(false));
         }
 
         public string Translation { get; set; }
 
         public List<SegmentMapping> BilinguialMappings {
-            get { return _bmlist; }
+            get { return _mappings; }
         }
 
         public void RemoveBilinguialMappings() {
-            _bmlist = null;
+            _mappings = null;
         }
 
         public override void UpdateTo(Sentence targetSentence) {
-            BilinguialSentence bisen = targetSentence as BilinguialSentence;
+            BilinguialSentence other = targetSentence as BilinguialSentence;
 
-            if(bisen != null && Translation != bisen.Translation)
-                bisen.Translation = Translation;
+            if(other != null && Translation != other.Translation)
+                other.Translation = Translation;
         }
 
         public override void SaveToStream(Stream stream) {
@@ -41,12 +41,12 @@ namespace System.Text.NaturalLanguage {
 
             stream.WriteString(Translation, null, 0, false, true);
 
-            if(_bmlist != null) {
-                int count = _bmlist.Count;
+            if(_mappings != null) {
+                int count = _mappings.Count;
 
                 stream.WriteInt32(count);
 
-                foreach(var bm in _bmlist)
+                foreach(var bm in _mappings)
                     stream.WriteSegmentMapping(bm, false);
             } else
                 stream.WriteInt32(0);

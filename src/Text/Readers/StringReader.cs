@@ -11,11 +11,11 @@ namespace System.Text.Readers {
 
         bool _readStopChar;
 
-        int _pre;
+        int _tokenStart;
         int _pos;
 
         string _current;
-        char _c;
+        char _stopChar;
         bool _readCache;
 
         public StringReader(string source, bool cache, bool readStopChar, params char[] stopChars) {
@@ -46,63 +46,63 @@ namespace System.Text.Readers {
                     _current = _cache[_pos++];
                     return true;
                 } else {
-                    _pos = _pre;
+                    _pos = _tokenStart;
                     _readCache = false;
                 }
             }
 
-            if(_c != '\0' && _readStopChar) {//Does read stop
-                _current = _c.ToString();
+            if(_stopChar != '\0' && _readStopChar) {//Does read stop
+                _current = _stopChar.ToString();
 
                 if(_cache != null)
                     _cache.Add(_current);
 
-                _c = '\0';
+                _stopChar = '\0';
             } else {
-                _c = '\0';
+                _stopChar = '\0';
                 //Does try to read: not return
                 if(_pos == _source.Length)
                     return false;
 
                 while(true) {
                     if(_pos == _source.Length) {//The last token has no stop char after it
-                        _current = _source.Substring(_pre, _pos - _pre);
+                        _current = _source.Substring(_tokenStart, _pos - _tokenStart);
 
                         if(_cache != null)
                             _cache.Add(_current);
 
-                        _pre = _pos;
+                        _tokenStart = _pos;
                         break;
                     }
-                    _c = _source[_pos];
+                    _stopChar = _source[_pos];
 
-                    if(_stopChars.Contains(_c)) {
-                        if(_pos == _pre && !_readStopChar) {
-                            _c = '\0';
-                            _pre = ++_pos;
+                    if(_stopChars.Contains(_stopChar)) {
+                        if(_pos == _tokenStart && !_readStopChar) {
+                            _stopChar = '\0';
+                            _tokenStart = ++_pos;
                             if(_pos == _source.Length)
                                 return false;
                             continue;
-                        } else if(_pos == _pre) {
-                            _current = _c.ToString();
+                        } else if(_pos == _tokenStart) {
+                            _current = _stopChar.ToString();
 
                             if(_cache != null)
                                 _cache.Add(_current);
 
-                            _c = '\0';
-                        } else if(_pos > _pre) {
+                            _stopChar = '\0';
+                        } else if(_pos > _tokenStart) {
 
-                            _current = _source.Substring(_pre, _pos - _pre);
+                            _current = _source.Substring(_tokenStart, _pos - _tokenStart);
 
                             if(_cache != null)
                                 _cache.Add(_current);
                         }
 
-                        _pre = ++_pos;
+                        _tokenStart = ++_pos;
                         break;
                     } else {
                         _pos++;
-                        _c = '\0';
+                        _stopChar = '\0';
                     }
                 }
             }
@@ -114,8 +114,8 @@ namespace System.Text.Readers {
             _pos = 0;
 
             if(_cache == null) {
-                _pre = 0;
-                _c = '\0';
+                _tokenStart = 0;
+                _stopChar = '\0';
             } else if(_cache.Count > 0)
                 _readCache = true;
         }
